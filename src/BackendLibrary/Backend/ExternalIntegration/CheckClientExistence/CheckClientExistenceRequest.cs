@@ -1,0 +1,29 @@
+using BackendLibrary.Backend.EngineFolder;
+using BackendLibrary.Backend.Network.Requests;
+
+namespace BackendLibrary.Backend.ExternalIntegration.CheckClientExistence
+{
+    /// <summary>
+    /// Body for check-client-existence: public-id attribute, then the phone as CDATA.
+    /// </summary>
+    public class CheckClientExistenceRequest : Request
+    {
+        private readonly string _phone;
+
+        public CheckClientExistenceRequest(string phone) : base("check-client-existence")
+        {
+            _phone = phone;
+        }
+
+        public override void Generate()
+        {
+            StartRequest();
+            // Written before the phone element; attributes cannot follow child content.
+            Writer.WriteAttributeString("public-id", Engine.Instance.Model.PublicId.ToString());
+            Writer.WriteStartElement("phone");
+            Writer.WriteCData(_phone);
+            Writer.WriteEndElement();
+            EndRequest();
+        }
+    }
+}

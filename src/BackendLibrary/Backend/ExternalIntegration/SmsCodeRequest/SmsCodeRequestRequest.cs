@@ -1,0 +1,28 @@
+using BackendLibrary.Backend.EngineFolder;
+using BackendLibrary.Backend.Network.Requests;
+
+namespace BackendLibrary.Backend.ExternalIntegration.SmsCodeRequest
+{
+    /// <summary>
+    /// Body for sms-code-request: public-id attribute, then the phone as CDATA.
+    /// </summary>
+    internal class SmsCodeRequestRequest : Request
+    {
+        private readonly string _phone;
+        public SmsCodeRequestRequest(string phone) : base("sms-code-request")
+        {
+            _phone = phone;
+        }
+
+        public override void Generate()
+        {
+            StartRequest();
+            // Written before the phone element, since attributes must precede child content.
+            Writer.WriteAttributeString("public-id", Engine.Instance.Model.PublicId.ToString());
+            Writer.WriteStartElement("phone");
+            Writer.WriteCData(_phone);
+            Writer.WriteEndElement();
+            EndRequest();
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using BackendLibrary.Backend.Network.ResponseParser;
+
+namespace BackendLibrary.Backend.Network.Responses
+{
+    public class SendUserDataResponse : Response
+    {
+        public bool Result { get; set; }
+
+        public SendUserDataResponse(string response)
+            : base(response)
+        {
+        }
+
+        public override void Parse()
+        {
+            // Parsed the same way as other flags: "true"/"false" only, otherwise Result stays
+            // false.
+            Result = Convert.ToBoolean(RootElement.GetAttributeValue(@"accepted"));
+        }
+    }
+}

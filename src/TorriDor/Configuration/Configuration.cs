@@ -1,0 +1,32 @@
+using BackendLibrary.Backend.ModelFolder.Server;
+
+
+namespace TorriDor.Configuration
+{
+    public static class Configuration
+    {
+        public static BuildMode BuildMode { get { return BuildMode.Release; } }
+
+        public static int PartnerId { get { return 1303; } }
+
+        public static int VersionPrefix { get { return 30; } }
+
+		public static int DefaultLanguageId { get { return 1; } }
+
+        public static string ApplicationName { get { return "DK"; } }
+
+        public static string ProtocolVersion { get { return "9"; } }
+
+        public static string ServerUrl
+        {
+            get
+            {
+                if (BuildMode == BuildMode.Release)
+                {
+                    return RELEASE_SERVER.UrlGet;
+                }
+                return TEST_SERVER.UrlGet;
+            }
+        }
+    }
+}
