@@ -1,4 +1,4 @@
-using BackendLibrary.Backend.Blackbox.Analytics;
+using static BackendLibrary.Backend.Blackbox.Analytics;
 using Newtonsoft.Json;
 
 namespace AnalyticsFolder

@@ -9,19 +9,15 @@ using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.ModelFolder.Cards;
 using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
+using ModelFolder.Cards.Coupons;
 using BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards;
 using BackendLibrary.Backend.ModelFolder.Internal;
-using BackendLibrary.Backend.ApiFolder.Responses;
-using BackendLibrary.Backend.ModelFolder.Internal.Events;
 using BackendLibrary.Backend.ModelFolder.Questions;
 using BackendLibrary.Backend.TasksFolder;
 using BackendLibrary.Backend.Utils;
-using BackendLibrary.Backend.Utils.Extensions;
 using BackendLibrary.Backend.Utils.Messages;
-using BackendLibrary.Backend.Utils.Requests.Internal;
 using BackendLibrary.Frontend;
 using BackendLibrary.LogFolder;
-using BackendLibrary.Utils.Attributes;
 using BackendLibrary.Utils.i18n;
 using TorriDor.ModelFolder.Cards.Coupons;
 using RestSharp;
@@ -123,7 +119,7 @@ namespace BackendLibrary {
                 LpBackendUtils.OnClickedShowQRCodeCardCardOnMainScreen(card as ShowQRCodeCard);
             }
             else if (card is ShowFeedbackFormCard) {
-                ApplicationMessage.CreateLeaveFeedbackAfterBonusCardValidationMessage(Engine.Instance.Model.PartnerInfo.TextLeaveFeedbackAfterBonusCardValidation);
+                ApplicationMessage.CreateLeaveFeedbackAfterBonusCardValidationMessage(Engine.Instance.Model.PartnerInfo.TextLeaveFeedbackAfterBonusCardValidation, true);
             }
             else if (card is FormCard) {
                 LpBackendUtils.OnClickedFormCardOnMainScreen(card as FormCard);

@@ -3,29 +3,22 @@ using System.Collections.Generic;
 using System.Linq;
 using BackendLibrary.Backend;
 using BackendLibrary.Backend.Blackbox;
-using BackendLibrary.Backend.Blackbox.Information;
-using BackendLibrary.Backend.DbWorkFolder.SQLiteDatabase;
 using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.EngineFolder.Network;
-using BackendLibrary.Backend.EngineFolder.Parsing;
-using BackendLibrary.Backend.EngineFolder.Synchro;
 using BackendLibrary.Backend.Exceptions;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.ModelFolder.Cards;
 using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
+using ModelFolder.Cards.Coupons;
 using BackendLibrary.Backend.ModelFolder.Questions;
-using BackendLibrary.Backend.Requests;
 using BackendLibrary.Backend.TasksFolder;
 using BackendLibrary.Backend.Utils.Messages;
-using BackendLibrary.DataStore;
 using BackendLibrary.Frontend;
 using BackendLibrary.LogFolder;
 using BackendLibrary.QuestionProxy;
 using BackendLibrary.SocialNetworks;
 using BackendLibrary.SocialNetworks.Facebook;
-using BackendLibrary.SocialNetworks.Twitter;
 using BackendLibrary.SocialNetworks.Vkontakte;
-using BackendLibrary.Testing;
 using BackendLibrary.Utils.i18n;
 using BackendLibrary.PlatformConfiguration;
 
@@ -591,7 +584,7 @@ namespace BackendLibrary
                 return false;
             }
 
-            var handyPersonalInfoQuestions = Instance.PersonalInfoQuestions.Where(question => question.WhenShow != WhenShow.DefaultOption).ToList();
+            var handyPersonalInfoQuestions = Instance.PersonalInfoQuestions.Where(question => question.WhenShow != WhenShow.Default).ToList();
             // If any personal-info question has a non-default WhenShow, the EULA is shown only
             // with a set that includes an email question.
             if ((handyPersonalInfoQuestions.Any() && !Instance.GetPersonalInfoQuestions(whenShow).Any(question => question.Type == QuestionType.EditEmail)))

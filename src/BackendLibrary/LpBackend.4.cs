@@ -6,7 +6,6 @@ using BackendLibrary.UserInterface;
 
 using BackendLibrary.Utils.i18n;
 
-using Backend.BlackBox;
 
 using BackendLibrary.Backend.Blackbox;
 using BackendLibrary.Backend.EngineFolder;
@@ -25,7 +24,7 @@ using BackendLibrary.LogFolder;
 using BackendLibrary.PlatformConfiguration;
 using BackendLibrary.QuestionProxy;
 using BackendLibrary.SocialNetworks.Odnoklassniki;
-using BackendLibrary.SocialNetworks.SocialAccount;
+using static BackendLibrary.SocialNetworks.SocialAccount;
 
 
 namespace BackendLibrary
@@ -201,7 +200,7 @@ namespace BackendLibrary
                 ApplicationMessage.CreateSelectCityMessage(
                     Engine.Instance.Model.TextToAskCity,
                     Engine.Instance.Model.Districts,
-                    I18N.CANCEL, delegate { });
+                    I18N.CANCEL, delegate { }, false);
 
             }));
         }

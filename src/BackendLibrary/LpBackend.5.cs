@@ -4,7 +4,6 @@ using System.Linq;
 using System.Resources;
 using System.Threading.Tasks;
 using BackendLibrary.Backend.Blackbox;
-using BackendLibrary.Backend.Blackbox.Billing.PurchasesDataTransferObjects;
 using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.EngineFolder.Network;
 using BackendLibrary.Backend.ModelFolder;
@@ -13,14 +12,11 @@ using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
 using BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards;
 using BackendLibrary.Backend.ModelFolder.GiftCertificates;
 using BackendLibrary.Backend.ModelFolder.Internal;
-using BackendLibrary.Backend.ModelFolder.Internal.Enums;
 using BackendLibrary.Backend.ModelFolder.Questions;
-using BackendLibrary.Backend.ModelFolder.Vouchers;
 using BackendLibrary.Backend.PaymentProcessing;
 using BackendLibrary.Backend.PaymentProcessing.PaymentIntent;
 using BackendLibrary.Backend.TasksFolder;
 using BackendLibrary.Backend.Utils.Messages;
-using BackendLibrary.Backend.Utils.Timers;
 using BackendLibrary.SocialNetworks;
 using BackendLibrary.UserInterface;
 using BackendLibrary.Utils;
@@ -154,7 +150,7 @@ namespace BackendLibrary
 
             // The cache load runs on the thread pool. The image is checked again afterwards
             // because the load may leave it unloaded, and in that case null is returned.
-            await Task.Run(() => new LoadImagesFromCacheTask(card.PreviewImage).DoTaskAndCatchExceptions());
+            await System.Threading.Tasks.Task.Run(() => new LoadImagesFromCacheTask(card.PreviewImage).DoTaskAndCatchExceptions());
 
             return card.PreviewImage.IsLoaded() ? card.PreviewImage : null;
         }

@@ -8,11 +8,8 @@ using BackendLibrary.Backend.ModelFolder.Cards;
 using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
 using BackendLibrary.Backend.ModelFolder.Questions;
 using BackendLibrary.Frontend;
-using BackendLibrary.Frontend.Abstract;
-using BackendLibrary.ModelFolder;
 using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Utils.i18n;
-using BackendLibrary.Utils.Proxy;
 using BackendLibrary.Backend.PaymentProcessing;
 using BackendLibrary.Backend.Utils.Messages;
 using TorriDor.ModelFolder.Cards.Coupons;
@@ -68,7 +65,7 @@ namespace BackendLibrary
 		{
 			// Only NormalConnection continues. Any other state shows a message and creates no
 			// payment model.
-			if(Engine.NetworkState != Network.NetworkState.NormalConnection)
+			if(Engine.NetworkState != Backend.EngineFolder.Network.NetworkState.NormalConnection)
 			{
 				ApplicationMessage.CreateOkMessage(MessageLogicType.InternetRequiredToContinue, I18N.INET_REQUIRED_TO_CONTINUE);
 			}
@@ -76,14 +73,14 @@ namespace BackendLibrary
 			{
 				Frontend.ShowLoadingIndicator (I18N.PLEASE_WAIT);
 
-				Engine.Instance.PaymentProcessingModel = new PaymentProcessingModel(PaymentIntent.PaymentIntentTask.PaymentProcessType.Donation)
+				Engine.Instance.PaymentProcessingModel = new PaymentProcessingModel(Backend.PaymentProcessing.PaymentIntent.PaymentIntentTask.PaymentProcessType.Donation)
 				{
 					DonationId = id,
 					MakePaymentCard = card,
 					Amount = card.PaymentPriceSuggest
 				};
 
-				Engine.ScheduleTaskImmediately(new GetBoundBankCards.GetBoundBankCardsTask(PaymentIntent.PaymentIntentTask.PaymentProcessType.Donation));
+				Engine.ScheduleTaskImmediately(new Backend.PaymentProcessing.GetBoundBankCards.GetBoundBankCardsTask(Backend.PaymentProcessing.PaymentIntent.PaymentIntentTask.PaymentProcessType.Donation));
 			}
 		}
 

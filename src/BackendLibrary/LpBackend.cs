@@ -4,9 +4,7 @@ using System.Linq;
 using BackendLibrary.Backend;
 using BackendLibrary.Backend.Blackbox;
 using BackendLibrary.Backend.BlackboxFolder;
-using BackendLibrary.Backend.CardsListFolder;
 using BackendLibrary.Backend.EngineFolder;
-using BackendLibrary.Backend.HistoryFolder;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.ModelFolder.Cards;
 using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
@@ -15,11 +13,9 @@ using BackendLibrary.Backend.ModelFolder.Internal;
 using BackendLibrary.Backend.ModelFolder.Questions;
 using BackendLibrary.Backend.TasksFolder;
 using BackendLibrary.Backend.Utils.Messages;
-using BackendLibrary.ComponentsModuleFolder.ComponentsStorageFolder;
 using BackendLibrary.Frontend;
 using BackendLibrary.LogFolder;
 using BackendLibrary.PlatformConfiguration;
-using BackendLibrary.ProviderFolder;
 using BackendLibrary.QuestionProxy;
 using BackendLibrary.SocialNetworks;
 using BackendLibrary.Utils.i18n;
@@ -364,7 +360,7 @@ namespace BackendLibrary {
 			if ((whenShow == WhenShow.FirstLaunch && IsFeatureActive ("enter-personal-info-at-first-launch")) || 
 				(whenShow == WhenShow.SecondLaunch && IsFeatureActive ("enter-personal-info-at-second-launch")) || 
 				(whenShow == WhenShow.AfterValidation && IsFeatureActive ("enter-personal-info-after-validation")) ||
-			    whenShow == WhenShow.None) {
+			    whenShow == WhenShow.Default) {
 				//SORTED PERSONAL INFO QUESTIONS
 				result.AddRange(Engine.Instance.Model.GetSortedPersonalInfoQuestions().Where(question => question.WhenShow == WhenShow.Default));
 			}
@@ -439,24 +435,24 @@ namespace BackendLibrary {
 
 		public string DeliveryFormText {
 			get {
-				if (Engine.Instance.Model.Menu.Type == Menu.DeliveryType.Restaurant) {
+				if (Engine.Instance.Model.Menu.Type == Menu.DeliveryType.Delivery) {
 					return Engine.Instance.Model.Menu.DeliveryFormText;
 				} else if (Engine.Instance.Model.Menu.Type == Menu.DeliveryType.PickUp) {
 					return Engine.Instance.Model.Menu.PickUpFormText;
 				}
-				// Delivery types other than Restaurant and PickUp have no form text.
+				// Delivery types other than Delivery and PickUp have no form text.
 				return "";
 			}
 		}
 
 		public List<Question> DeliveryQuestions {
 			get {
-				if (Engine.Instance.Model.Menu.Type == Menu.DeliveryType.Restaurant) {
+				if (Engine.Instance.Model.Menu.Type == Menu.DeliveryType.Delivery) {
 					return Engine.Instance.Model.Menu.DeliveryQuestions;
 				} else if (Engine.Instance.Model.Menu.Type == Menu.DeliveryType.PickUp) {
 					return Engine.Instance.Model.Menu.PickUpFormQuestions;
 				}
-				// Delivery types other than Restaurant and PickUp have no form questions, so
+				// Delivery types other than Delivery and PickUp have no form questions, so
 				// callers get null.
 				return null;
 			}

@@ -7,7 +7,6 @@ using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.ModelFolder.Cards;
 using BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards;
-using BackendLibrary.Backend.ModelFolder.Cards.PrepayCard;
 using BackendLibrary.Backend.ModelFolder.Questions;
 using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.CacheFolder;
@@ -340,7 +339,7 @@ namespace BackendLibrary
                 return;
             }
 
-            if(Engine.NetworkState == NetworkState.Ok)
+            if(Engine.NetworkState == NetworkState.HasInternetButServiceUnvaliable)
             {
                 ApplicationMessage.CreateOkMessage(MessageLogicType.SorryFunctionUnvailable, I18N.SORRY_FUNCTION_UNVAILABLE);
                 return;

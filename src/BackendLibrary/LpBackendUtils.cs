@@ -4,6 +4,7 @@ using BackendLibrary.Backend.EngineFolder.Network;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.ModelFolder.Cards;
 using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
+using ModelFolder.Cards.Coupons;
 using BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards;
 using BackendLibrary.Backend.ModelFolder.Questions;
 using BackendLibrary.Backend.TasksFolder;

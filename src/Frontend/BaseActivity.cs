@@ -20,11 +20,10 @@ using Android.Webkit;
 using Android.Widget;
 using Android.Gms.Common;
 using BackendLibrary;
-using BackendLibrary.Analytics.AnalyticsParams;
 using BackendLibrary.Backend.EngineFolder;
-using BackendLibrary.Backend.EngineFolder.MessageCenter;
-using BackendLibrary.Backend.HintsCenter;
+using BackendLibrary.Backend;
 using BackendLibrary.LogFolder;
+using Log = Android.Util.Log;
 using BackendLibrary.SocialNetworks;
 using BackendLibrary.UserInterface;
 using BackendLibrary.Utils.i18n;
@@ -33,17 +32,14 @@ using Frontend.Activities.Delivery;
 using Frontend.Activities.ExternalRegistration;
 using Frontend.Activities.Billing;
 using Frontend.Activities.SmsAuthorization;
-using Frontend.App.Shared;
 using Frontend.Customviews;
 using Frontend.Helpers;
-using Frontend.Helpers.Consts;
 using Java.Lang;
 using Java.Security;
 using Java.Security.Cert;
 using Java.Util;
 using Exception = System.Exception;
-using Frontend.Modules;
-using Frontend.Modules.Multicode;
+using Modules.Multicode;
 using BackendLibrary.UtilsFolder;
 using Android.Support.V7.Internal.App;
 using Java.Util.Concurrent;
@@ -669,7 +665,7 @@ namespace Frontend
 			methodManager.HideSoftInputFromWindow(CurrentFocus.WindowToken, HideSoftInputFlags.None);
 		}
 
-		public void LoadLPImage(View view, LPImage lpImage, ImageTypesToLoad type = ImageTypesToLoad.ImageView)
+		public void LoadLPImage(View view, LPImage lpImage, Consts.ImageTypesToLoad type = Consts.ImageTypesToLoad.ImageView)
 		{
 			if (!lpImage.IsLoaded())
 				return;
@@ -680,7 +676,7 @@ namespace Frontend
 
 
 
-		public void LoadImage(View view, byte[] image, ImageTypesToLoad type = ImageTypesToLoad.ImageView)
+		public void LoadImage(View view, byte[] image, Consts.ImageTypesToLoad type = Consts.ImageTypesToLoad.ImageView)
 		{
 			try
 			{
@@ -701,7 +697,7 @@ namespace Frontend
 				var bitmapFactoryOptions = new BitmapFactory.Options();
 
 				// Use less quality for better memory optimization
-				if (ImageTypesToLoad.QRcode.Equals(type))
+				if (Consts.ImageTypesToLoad.QRcode.Equals(type))
 				{
 					// Rgb565 uses 2 bytes per pixel instead of 4 and has no alpha, which suits
 					// two-color QR codes.
@@ -717,7 +713,7 @@ namespace Frontend
 				}
 
 				//Drawing into ImageView
-				if (ImageTypesToLoad.BackgroundImage.Equals(type))
+				if (Consts.ImageTypesToLoad.BackgroundImage.Equals(type))
 				{
 					view.SetBackgroundDrawable(new BitmapDrawable(bmp));
 				}

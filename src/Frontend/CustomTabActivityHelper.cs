@@ -61,4 +61,16 @@ namespace Frontend
 
         public string PackageName { get; private set; }
     }
+
+    /// <summary>
+    /// Placeholders for the custom-tab helper's contracts; nothing in the app uses the helper.
+    /// </summary>
+    public interface ICustomTabActivityHelper
+    {
+    }
+
+    public interface ICustomTabFallback
+    {
+        void OpenUri(Activity activity, Android.Net.Uri uri);
+    }
 }

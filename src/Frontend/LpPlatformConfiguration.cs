@@ -239,7 +239,7 @@ namespace Frontend
         {
             // Each call adds another handler, so calling it twice reports every change twice.
             CrossConnectivity.Current.ConnectivityChanged += (sender, args) => {
-                LpBackend.Instance.SetConnectionType(args.IsConnected ? NetworkState.Connected : NetworkState.Disconnected);
+                LpBackend.Instance.SetConnectionType(args.IsConnected ? NetworkState.NormalConnection : NetworkState.NoInternetConnection);
             };
         }
 

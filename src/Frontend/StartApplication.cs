@@ -6,7 +6,6 @@ using Android.Runtime;
 using BackendLibrary;
 using BackendLibrary.Backend.Exceptions;
 using BackendLibrary.LogFolder;
-using com.syvetor.partner.briralio;
 using Frontend.Activities;
 
 namespace Frontend

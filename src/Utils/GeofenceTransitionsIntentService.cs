@@ -8,13 +8,10 @@ using Android.OS;
 using Android.Content.PM;
 
 using Frontend;
-using Frontend.Styles;
 
 using BackendLibrary;
 using BackendLibrary.Backend;
 using BackendLibrary.Backend.EngineFolder;
-using BackendLibrary.Backend.EngineFolder.Messages;
-using BackendLibrary.Backend.EngineFolder.Messages.Messages;
 using BackendLibrary.Backend.Utils;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
@@ -51,6 +48,40 @@ namespace Utils
 	}
 
 	
+	/// <summary>
+	/// Takes the geofence broadcast handed over by GeofenceBroadcastReceiver: an entered zone is
+	/// passed on as CrossGeofenceListener does it, an error stops the monitoring. The wake lock is
+	/// released at the end.
+	/// </summary>
+	[Service]
+	public class GeofenceTransitionsIntentService1 : IntentService
+	{
+		public GeofenceTransitionsIntentService1() : base("GeofenceTransitionsIntentService")
+		{
+		}
+
+		protected override void OnHandleIntent(Intent intent)
+		{
+			var geofencingEvent = GeofencingEvent.FromIntent(intent);
+			if (geofencingEvent.HasError)
+			{
+				CrossGeofenceListener.OnStaticError("Geofencing error code: " + geofencingEvent.ErrorCode);
+			}
+			else if (geofencingEvent.GeofenceTransition == Android.Gms.Location.Geofence.GeofenceTransitionEnter)
+			{
+				foreach (var geofence in geofencingEvent.TriggeringGeofences)
+				{
+					CrossGeofenceListener.OnStaticRegionStateChanged(new GeofenceResult
+					{
+						RegionId = geofence.RequestId,
+						Transition = GeofenceTransition.Entered
+					});
+				}
+			}
+			WakefulBroadcastReceiver.CompleteWakefulIntent(intent);
+		}
+	}
+
 	[BroadcastReceiver]
 	[IntentFilter(new[] { Android.Content.Intent.ActionBootCompleted })]
 	public class GeofenceBootReceiver : BroadcastReceiver

@@ -27,7 +27,7 @@ namespace BackendLibrary.CacheFolder
         /// PersistenceFields objects are written as DataContract XML and everything else through
         /// BinaryFormatter. The type passed on load must match, because it picks the reader.
         /// </summary>
-        public static void CryptoSaveObject(string fileName, Object objectToSave, FileMode fileMode)
+        public static void CryptoSaveObject(string fileName, Object objectToSave, FileMode fileMode = FileMode.Create)
         {
             if (objectToSave is PersistenceFields)
             {

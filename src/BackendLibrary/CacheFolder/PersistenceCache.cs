@@ -1,4 +1,3 @@
-using BackendLibrary.Backend.Configuration;
 using BackendLibrary.Backend.EngineFolder;
 
 namespace BackendLibrary.CacheFolder

@@ -1,6 +1,5 @@
 using System;
 using BackendLibrary.TextsFolder;
-using BackendLibrary.Utilities;
 using Newtonsoft.Json;
 
 namespace BackendLibrary.CacheFolder {

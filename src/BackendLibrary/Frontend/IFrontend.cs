@@ -5,6 +5,7 @@ using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.ModelFolder.Billing;
 using BackendLibrary.Backend.ModelFolder.Cards;
 using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
+using ModelFolder.Cards.Coupons;
 using BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards;
 using BackendLibrary.Backend.ModelFolder.GiftCertificates;
 using BackendLibrary.Backend.ModelFolder.Questions;

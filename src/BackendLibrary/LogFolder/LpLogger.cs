@@ -8,6 +8,7 @@ using SQLite;
 using System.Threading.Tasks;
 using BackendLibrary.Backend;
 using BackendLibrary.Backend.EngineFolder;
+using Task = System.Threading.Tasks.Task;
 
 namespace BackendLibrary.LogFolder
 {

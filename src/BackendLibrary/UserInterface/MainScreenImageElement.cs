@@ -1,4 +1,3 @@
-using BackendLibrary.Backend.NativeInterface;
 
 namespace BackendLibrary.UserInterface
 {

@@ -104,6 +104,22 @@ namespace Frontend.Activities
             int _cardHeight;
 
             /// <summary>
+            /// A card takes one column of the 2-column grid: half the padded screen width, at the
+            /// height of the preview icon proportion.
+            /// </summary>
+            public BackCardListAdapter2(object elementsPackId)
+                : base(new Dictionary<int, int>
+                {
+                    { Resource.Layout.PaymentProcessingBusinessCardTitleList, Resource.Layout.PaymentProcessingBusinessCardTitleList },
+                    { Resource.Layout.PaymentProcessingBankCardItemList, Resource.Layout.PaymentProcessingBankCardItemList }
+                }, elementsPackId)
+            {
+                var previewIconSize = LpBackend.Instance.PlatformConfiguration.GetPreviewIconSize();
+                _cardWidth = previewIconSize.Width / 2;
+                _cardHeight = previewIconSize.Height / 2;
+            }
+
+            /// <summary>
             /// The title row gets 1. Each card gets 2 + BankCardId * 10, so card ids end in 2 and
             /// never equal the title's. BankCardId 7 gives 72. A position outside the list gives
             /// -1.

@@ -1,7 +1,6 @@
 using System;
 using Android.App;
 using Android.OS;
-using SyveTor;
 using BackendLibrary;
 using Android.Widget;
 using Android.Support.V4.Widget;

@@ -14,13 +14,9 @@ namespace Frontend.Activities
 	using BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards;
 	using BackendLibrary.Backend.TasksFolder;
 	using BackendLibrary.Backend.Utils.Messages;
-	using BackendLibrary.Backend.Utils.Ui;
 	using BackendLibrary.Utils.i18n;
 	using Customviews;
-	using frontend.activities;
-	using Frontend.Base;
 	using Frontend.Helpers;
-	using Frontend.Helpers.ImageLoaderConfig.ImageLoadingViews;
 	using Geofence.Plugin;
 	using System;
 	using System.Threading.Tasks;
@@ -335,11 +331,9 @@ namespace Frontend.Activities
 	using BackendLibrary.Backend.ModelFolder;
 	using Geofence.Plugin;
 	using Android.Widget;
-	using Com.Syvetor.Partner.BriralioP003;
 	using System.Threading.Tasks;
 	using BackendLibrary.Backend.TasksFolder;
 	using BackendLibrary.Backend.Utils.Messages;
-	using Frontend.Base;
 	using System;
 
 
@@ -375,7 +369,7 @@ namespace Frontend.Activities
 				if (CrossGeofence.IsInitialized && CrossGeofence.Current != null && !string.IsNullOrWhiteSpace(LpApplication.LastZoneId))
 				{
 					var task = new GeofenceTriggeredTask(LpApplication.LastZoneId);
-					new Task(() =>
+					new System.Threading.Tasks.Task(() =>
 					{
 						task.DoGeofenceActions();
 						ApplicationMessage.CreateOkMessage(

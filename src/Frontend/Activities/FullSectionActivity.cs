@@ -9,12 +9,7 @@ using Android.OS;
 using BackendLibrary;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.ModelFolder.Cards;
-using BackendLibrary.Communications;
-using BackendLibrary.Communications.RestApi;
-using BackendLibrary.Communications.RestApi.Resources;
-using BackendLibrary.Communications.RestApi.Resources.Base;
 using BackendLibrary.UserInterface;
-using BackendLibrary.UserInterface.Navigation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -51,7 +46,7 @@ namespace Frontend.Activities
             SupportActionBar.SetDisplayHomeAsUpEnabled(true);
 
             // A missing extra yields -1, which is passed to GetSection unchanged.
-            int sectionId = Intent.GetIntExtra(IntentKeys.SECTION_ID, -1);
+            int sectionId = Intent.GetIntExtra(Consts.SectionId, -1);
             _section = LpBackend.Instance.GetSection(sectionId);
 
             // The points action is hidden only when this is the offer section. With no offer
@@ -133,8 +128,8 @@ namespace Frontend.Activities
         {
             base.OnContentUpdated(null);      
             int updateType = -1;
-            if (bundle != null && bundle.ContainsKey(IntentKeys.UPDATE_TYPE))
-                updateType = bundle.GetInt(IntentKeys.UPDATE_TYPE);
+            if (bundle != null && bundle.ContainsKey(Consts.UpdateType))
+                updateType = bundle.GetInt(Consts.UpdateType);
 
             // Only update types 102 and 103 reload the list. A null bundle or a missing key gives
             // -1 and returns.
@@ -142,7 +137,7 @@ namespace Frontend.Activities
                 return;
             // When the update names a card, it is skipped unless that card is in the last loaded
             // list. An update with no card id always reloads.
-            if (bundle != null && (bundle.ContainsKey(IntentKeys.CARD_ID) && !_fullSectionAdapter.LoadedCardIds.Contains(bundle.GetInt(IntentKeys.CARD_ID))))
+            if (bundle != null && (bundle.ContainsKey(Consts.CardId) && !_fullSectionAdapter.LoadedCardIds.Contains(bundle.GetInt(Consts.CardId))))
                 return; // card was not loaded, no need to reload content
 
             _fullSectionAdapter.Update();

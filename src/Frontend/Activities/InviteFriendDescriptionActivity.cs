@@ -31,7 +31,7 @@ namespace Frontend.Activities
 
             SupportActionBar.Title = I18N.NAVIGATION_SHARE_WITH_FRIEND;
 
-            int cardId = Intent.GetIntExtra(IntentKeys.CARD_ID, -1);
+            int cardId = Intent.GetIntExtra(Consts.CardId, -1);
             // The id must refer to an InviteFriendCard. Any other card type makes the cast yield
             // null.
             _card = LpBackend.Instance.GetCard(cardId) as InviteFriendCard;

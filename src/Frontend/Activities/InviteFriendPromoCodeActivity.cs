@@ -17,8 +17,8 @@ using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
 using BackendLibrary.Backend.Utils.QRCode;
 using BackendLibrary.Utils.i18n;
 using Frontend.Helpers;
-using Frontend.Helpers.Consts;
-using BackendLibrary.SocialNetworks.SocialAccount;
+using static Frontend.Helpers.Consts;
+using static BackendLibrary.SocialNetworks.SocialAccount;
 using Xamarin.Facebook;
 
 namespace Frontend.Activities

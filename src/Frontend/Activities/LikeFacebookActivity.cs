@@ -7,7 +7,7 @@ using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
 using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.LogFolder;
 using BackendLibrary.Utils.i18n;
-using Frontend.Helpers.Consts;
+using static Frontend.Helpers.Consts;
 using Xamarin.Facebook;
 using Xamarin.Facebook.Share.Widget;
 using Android.Net;

@@ -23,9 +23,7 @@ using Java.Lang;
 using Exception = Java.Lang.Exception;
 
 using Android.Gms.Common;
-using BackendLibrary.Backend.ModelFolder.Cards.RecommendationCards;
 using BackendLibrary.Utils.i18n;
-using Frontend.Helpers.Consts;
 using Fragment = Android.App.Fragment;
 using Android.Support.V7.Widget;
 

@@ -33,7 +33,6 @@ using Frontend.Customviews;
 using Frontend.Helpers;
 using Math = System.Math;
 using FragmentTransaction = Android.Support.V4.App.FragmentTransaction;
-using GuiElementSubType = BackendLibrary.Backend.ModelFolder.GuiElementSubType;
 
 namespace Frontend.Activities
 {

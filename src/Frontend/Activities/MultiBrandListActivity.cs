@@ -8,7 +8,6 @@ using Android.Widget;
 using BackendLibrary;
 using BackendLibrary.Backend;
 using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
-using BackendLibrary.Backend.ModelFolder.Starts.Control;
 using Frontend.Helpers;
 
 namespace Frontend.Activities

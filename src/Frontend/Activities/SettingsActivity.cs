@@ -8,7 +8,6 @@ using BackendLibrary;
 using BackendLibrary.Backend.Exceptions;
 using BackendLibrary.Backend.ModelFolder.Cards;
 using BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards;
-using BackendLibrary.Requests;
 using BackendLibrary.Utils;
 using BackendLibrary.Utils.i18n;
 using Frontend.Customviews;

@@ -4,26 +4,20 @@ using Android.OS;
 using BackendLibrary;
 using BackendLibrary.Backend.ModelFolder.Cards;
 using BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards;
-using BackendLibrary.Logger;
 using BackendLibrary.Utils.i18n;
-using Frontend.Helpers.Text;
 using Android.Widget;
 using Android.Graphics;
 using Android.Support.V4.Widget;
-using BackendLibrary.Backend.ModelFolder.Configuration;
-using BackendLibrary.Backend.ModelFolder.Mcc;
 using BackendLibrary.Utils;
 using Frontend.Helpers;
 using Android.Support.V4.App;
 using Android.Views;
 using Frontend.Customviews;
-using BackendLibrary.Utils.CounterManager;
 using System.Runtime;
 using Android.Content;
 using Android.Content.PM;
 using ZXing.Common;
 using ZXing.Mobile;
-using Frontend.Logger;
 using Frontend.Fragments;
 using System.Runtime.CompilerServices;
 using ZXing;
@@ -56,12 +50,12 @@ namespace Frontend.Activities
 
             // _card stays null when VALIDATION_TYPE is missing or matches neither type. The screen
             // type is then Default, and Done and Back reach no backend call.
-            if (Intent.GetIntExtra("VALIDATION_TYPE", -1) == (int)CardType.DISCOUNT)
+            if (Intent.GetIntExtra("VALIDATION_TYPE", -1) == Consts.ValidationCardType.DISCOUNT_CARD)
             {
                 _card = LpBackend.Instance.DiscountCard;
             }
 
-            if (Intent.GetIntExtra("VALIDATION_TYPE", -1) == (int)CardType.BONUS)
+            if (Intent.GetIntExtra("VALIDATION_TYPE", -1) == Consts.ValidationCardType.BONUS_CARD)
             {
                 _card = LpBackend.Instance.BonusCard;
             }

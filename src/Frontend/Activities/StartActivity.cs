@@ -7,19 +7,13 @@ using Android.Views;
 using Android.Widget;
 using BackendLibrary;
 using BackendLibrary.Backend.Exceptions;
-using BackendLibrary.Logger.Models;
-using BackendLibrary.Network.Strategies.ControlStrategyPattern;
-using BackendLibrary.Requests;
 using BackendLibrary.Utils;
-using BackendLibrary.Utils.CounterManager;
 using BackendLibrary.Utils.i18n;
 using Frontend.Customviews;
-using Frontend.Helpers.Application;
-using Frontend.Logger;
-using Frontend.Services;
 using Geofence.Plugin.Service;
 using Android.Gms.Common;
 using BackendLibrary.LogFolder;
+using Log = Android.Util.Log;
 using Frontend;
 
 namespace Frontend.Activities

@@ -7,7 +7,6 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using com.syvetor.partner.briralio;
 using Frontend.Helpers;
 
 namespace Frontend.Customviews

@@ -6,7 +6,6 @@ using Android.Widget;
 using Android.Util;
 using Android.Runtime;
 using Android.Views;
-using com.syvetor.partner.briralio;
 using Frontend.Customviews;
 using Frontend.Helpers;
 

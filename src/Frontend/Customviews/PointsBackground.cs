@@ -5,7 +5,6 @@ using Android.Util;
 using Android.Runtime;
 using Android.Graphics;
 using Android.Views;
-using com.syvetor.partner.briralio;
 
 namespace Frontend.Customviews
 {

@@ -4,7 +4,6 @@ using Android.Runtime;
 using Android.Support.V7.Widget;
 using Android.Graphics;
 using Android.Util;
-using com.syvetor.partner.briralio;
 using Frontend.Helpers;
 
 namespace Frontend.Customviews

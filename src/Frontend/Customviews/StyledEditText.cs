@@ -10,7 +10,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using BackendLibrary;
-using com.syvetor.partner.briralio;
 using Frontend.Helpers;
 using Java.Lang;
 using Application = Android.App.Application;
@@ -95,6 +94,16 @@ namespace Frontend.Customviews
             // Text must already be at least as long as CurrencyString, or this index is negative.
             SetSelection(Text.Length - LpBackend.Instance.CurrencyString.Length);        
             TextChanged += OnTextChangedSum;
+        }
+
+        public void SetLpPhoneStyle()
+        {
+            _lpInputStyle = true;
+            // Digits already in the field after the prefix are kept, so a phone passed in stays.
+            var prefix = LpBackend.Instance.PhonePrefix;
+            _actualInput = new string((Text.StartsWith(prefix) ? Text.Substring(prefix.Length) : Text).Where(Char.IsDigit).ToArray());
+            Text = prefix + " " + FormatPhoneNumber(_actualInput);
+            TextChanged += OnTextChangedPhone;
         }
 
         protected override void OnSelectionChanged(int selStart, int selEnd)

@@ -4,7 +4,6 @@ using Android.Content.Res;
 using Android.Graphics;
 using Android.Util;
 using Android.Widget;
-using com.syvetor.partner.briralio;
 using Frontend.Helpers;
 using Java.Lang;
 

@@ -13,13 +13,10 @@ using Android.Content.PM;
 using Android.Views.Animations;
 
 using BackendLibrary;
-using BackendLibrary.Backend.DataBaseFolder;
 using BackendLibrary.Utils.i18n;
-using Frontend.Exceptions;
 using Frontend.Helpers;
 using BackendLibrary.LogFolder;
 using BackendLibrary.Backend;
-using BackendLibrary.Messages;
 using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.ModelFolder;
 

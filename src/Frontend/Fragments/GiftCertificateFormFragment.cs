@@ -9,7 +9,7 @@ using BackendLibrary.Backend.ModelFolder.GiftCertificates;
 using BackendLibrary.Utils.i18n;
 using Frontend.Activities;
 using Frontend.Customviews;
-using Frontend.Helpers.Consts;
+using static Frontend.Helpers.Consts;
 using Fragment = Android.Support.V4.App.Fragment;
 
 namespace Frontend.Fragments

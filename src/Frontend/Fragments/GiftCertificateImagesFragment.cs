@@ -64,6 +64,18 @@ namespace Frontend.Fragments
             private int _certificateImageWidth;
 
             /// <summary>
+            /// Each certificate design is shown at the preview icon size.
+            /// </summary>
+            public CertificateImagesAdapter2(GiftCertificateActivity activity)
+                : base(new Dictionary<int, int> { { Resource.Id.card_wrapper, Resource.Layout.gift_certificate_image_list_item } })
+            {
+                _activityRef = new WeakReference<GiftCertificateActivity>(activity);
+                var previewIconSize = LpBackend.Instance.PlatformConfiguration.GetPreviewIconSize();
+                _certificateImageWidth = previewIconSize.Width;
+                _certificateImageHeight = previewIconSize.Height;
+            }
+
+            /// <summary>
             /// Maps a data id to a stable row id, for example Id 7 gives 71. Rows that are not
             /// cards, or positions out of range, return -1, which RecyclerView treats as "no id".
             /// </summary>

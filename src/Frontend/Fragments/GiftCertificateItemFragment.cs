@@ -11,7 +11,6 @@ using BackendLibrary.Backend.ModelFolder.GiftCertificates;
 using BackendLibrary.Utils.i18n;
 using Frontend.Activities;
 using Frontend.Helpers;
-using Frontend.Helpers.Consts;
 using Fragment = Android.Support.V4.App.Fragment;
 
 namespace Frontend.Fragments
@@ -44,6 +43,12 @@ namespace Frontend.Fragments
         public partial class CertificateGiftsAdapter2 : UniversalRecyclerAdapter2<GiftCertificateItem>
         {
             private WeakReference<GiftCertificateActivity> _activityRef;
+
+            public CertificateGiftsAdapter2(GiftCertificateActivity activity)
+                : base(new Dictionary<int, int> { { Resource.Id.card_wrapper, Resource.Layout.gift_certificate_gift_list_item } })
+            {
+                _activityRef = new WeakReference<GiftCertificateActivity>(activity);
+            }
 
 
             /// <summary>

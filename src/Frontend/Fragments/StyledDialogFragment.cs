@@ -17,7 +17,6 @@ using BackendLibrary.LogFolder;
 using Frontend.Activities;
 using Android.Support.V4.App;
 using BackendLibrary.Backend.Exceptions;
-using BackendLibrary.Backend.Utils.Network;
 using Android.Content;
 using Android.Webkit;
 using Frontend.Customviews;

@@ -21,10 +21,11 @@ using BackendLibrary;
 using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.ModelFolder.Cards;
 using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
+using ModelFolder.Cards.Coupons;
 using BackendLibrary.SocialNetworks;
 using BackendLibrary.SocialNetworks.Facebook;
 using BackendLibrary.SocialNetworks.Odnoklassniki;
-using BackendLibrary.SocialNetworks.SocialAccount;
+using static BackendLibrary.SocialNetworks.SocialAccount;
 using BackendLibrary.SocialNetworks.Vkontakte;
 
 using Frontend;

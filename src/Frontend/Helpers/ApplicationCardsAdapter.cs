@@ -8,7 +8,7 @@ using Android.Widget;
 using BackendLibrary;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.ModelFolder.Billing;
-using BackendLibrary.Backend.ModelFolder.MenuItem;
+using static BackendLibrary.Backend.ModelFolder.MenuItem;
 using BackendLibrary.UserInterface;
 using Frontend.Helpers;
 using Utils.Customdrawables;
@@ -25,6 +25,35 @@ namespace Frontend.Helpers
         protected int SectionHeight;
         protected int SectionRowWidth;
         protected int CardImageHeight;
+
+        /// <summary>
+        /// Each view type is the layout it inflates. The sizes follow the preview icon size: the
+        /// padded screen width for wide rows, half of it for a grid column, and a 2:3 image height.
+        /// </summary>
+        protected ApplicationCardsAdapter(object elementsPackId = null)
+            : base(new Dictionary<int, int>
+            {
+                { Resource.Layout.Main_Screen_Image_Element, Resource.Layout.Main_Screen_Image_Element },
+                { Resource.Layout.Main_Screen_Feedback_Element, Resource.Layout.Main_Screen_Feedback_Element },
+                { Resource.Layout.Main_Screen_Card_Special_Element, Resource.Layout.Main_Screen_Card_Special_Element },
+                { Resource.Layout.Main_Screen_Card_Big_Header_Element, Resource.Layout.Main_Screen_Card_Big_Header_Element },
+                { Resource.Layout.Main_Screen_Card_Simple_Wide_Element, Resource.Layout.Main_Screen_Card_Simple_Wide_Element },
+                { Resource.Layout.Main_Screen_Card_Simple_Element, Resource.Layout.Main_Screen_Card_Simple_Element },
+                { Resource.Layout.Main_Screen_Section_Child_Holder, Resource.Layout.Main_Screen_Section_Child_Holder },
+                { Resource.Layout.Main_Screen_Section_Child_Wide_Holder, Resource.Layout.Main_Screen_Section_Child_Wide_Holder },
+                { Resource.Layout.Main_Screen_Text_Element, Resource.Layout.Main_Screen_Text_Element },
+                { Resource.Layout.Main_Screen_Bill_Element, Resource.Layout.Main_Screen_Bill_Element },
+                { Resource.Layout.Main_Screen_Delivery_Card_Image_Element, Resource.Layout.Main_Screen_Delivery_Card_Image_Element },
+                { Resource.Layout.Main_Screen_Delivery_Card_Text_Element, Resource.Layout.Main_Screen_Delivery_Card_Text_Element },
+                { Resource.Layout.Main_Screen_Button_Text_Element, Resource.Layout.Main_Screen_Button_Text_Element }
+            }, elementsPackId)
+        {
+            var previewIconSize = LpBackend.Instance.PlatformConfiguration.GetPreviewIconSize();
+            SectionWideRowWidth = previewIconSize.Width;
+            SectionRowWidth = previewIconSize.Width / 2;
+            CardImageHeight = previewIconSize.Height / 2;
+            SectionHeight = CardImageHeight;
+        }
 
         /// <summary>
         /// The value is passed to GetScreenCardType, so the same element can map to a different

@@ -19,10 +19,10 @@ using Android.Widget;
 using Android.Support.V4.Widget;
 using Android.Support.V4.Util;
 
-using CheesebaronDemoApp;
 
 using BackendLibrary;
 using BackendLibrary.LogFolder;
+using Log = Android.Util.Log;
 using BackendLibrary.Utils;
 
 using Frontend.Activities;

@@ -11,6 +11,7 @@ using BackendLibrary;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.ModelFolder.Billing;
 using BackendLibrary.UserInterface;
+using Frontend;
 using Frontend.Helpers;
 using BackendLibrary.Utils.i18n;
 using Exception = System.Exception;

@@ -8,7 +8,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using BackendLibrary.Backend.Utils;
-using BackendLibrary.Backend.Utils.AlertsAndPopups;
 using BackendLibrary.LogFolder;
 using Frontend;
 using Frontend.Customviews;

@@ -141,6 +141,19 @@ namespace Modules.Feedback
 			private readonly FeedbackSearchActivity _parent;
 			private readonly FeedbackMainFragment _feedbackMainFragment;
 
+			/// <summary>
+			/// The base constructor has already listed every outlet, so the list is built again
+			/// from the outlets given.
+			/// </summary>
+			public SearchAdapter(List<Outlet> outlets, FeedbackSearchActivity parent, FeedbackMainFragment feedbackMainFragment)
+				: base(new Dictionary<int, int> { { 2131362190, Resource.Layout.Feedback_search_list_item } })
+			{
+				_outlets = outlets;
+				_parent = parent;
+				_feedbackMainFragment = feedbackMainFragment;
+				_items = GetAdapterItemList();
+			}
+
 			protected override IList<AdapterItem> GetAdapterItemList()
 			{
 				// With no list held, the adapter falls back to all backend outlets.

@@ -51,7 +51,7 @@ namespace Modules.Multicode
             noElementsViewMessageTextView.Text = I18N.MULTICODE_EMPTY_CART;
 
             noElementsViewImageView.Text = "@";
-            var iconTypeface = FontsLoader.LoadTypeface(this, FontsLoader.ICON_FONTS_TYPEFACE_FILE_NAME);
+            var iconTypeface = FontsLoader.LoadTypeface(this, FontsLoader.IconFontFilename);
             noElementsViewImageView.SetTypeface(iconTypeface, TypefaceStyle.Normal);
 
             ((Button)FindViewById(Resource.Id.multicode_activity_change_points_working_days_button)).Text = I18N.CONTINUE.ToUpper();
@@ -132,6 +132,12 @@ namespace Modules.Multicode
 
         private partial class CartAdapter2 : UniversalRecyclerAdapter2<Present>
         {
+            public CartAdapter2(object elementsPackId)
+                : base(new Dictionary<int, int> { { Resource.Layout.MulticodeCartItemViewLayout, Resource.Layout.MulticodeCartItemViewLayout } },
+                       elementsPackId)
+            {
+            }
+
             /// <summary>
             /// The id comes from the present's Id. For example, Id 7 gives 71. Rows of other types,
             /// and positions outside _items, get -1.
@@ -180,7 +186,7 @@ namespace Modules.Multicode
 
                     // Rows are recycled, so every bound view has its typeface, text and visibility
                     // set again on each bind.
-                    var iconTypeface = FontsLoader.LoadTypeface(deleteView.Context, FontsLoader.ICON_FONTS_TYPEFACE_FILE_NAME);
+                    var iconTypeface = FontsLoader.LoadTypeface(deleteView.Context, FontsLoader.IconFontFilename);
                     deleteView.SetTypeface(iconTypeface, TypefaceStyle.Normal);
                     deleteView.Text = "l";
 

@@ -53,7 +53,7 @@ namespace Modules.PaymentProcessing
             TextView titleTextView = view.FindViewById<TextView>(Resource.Id.fragment_payment_status_title_text_view);
             TextView messageTextView = view.FindViewById<TextView>(Resource.Id.fragment_payment_status_message_text_view);
 
-            var iconTypeface = FontsLoader.LoadTypeface(Activity, FontsLoader.ICON_FONTS_TYPEFACE_FILE_NAME);
+            var iconTypeface = FontsLoader.LoadTypeface(Activity, FontsLoader.IconFontFilename);
             statusIconTextView.SetTypeface(iconTypeface, TypefaceStyle.Normal);
 
             // Glyph from the icon font set just above. A missing IS_SUCCEEDED flag counts as

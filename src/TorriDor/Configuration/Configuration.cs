@@ -1,4 +1,4 @@
-using BackendLibrary.Backend.ModelFolder.Server;
+using static BackendLibrary.Backend.ModelFolder.Server;
 
 
 namespace TorriDor.Configuration

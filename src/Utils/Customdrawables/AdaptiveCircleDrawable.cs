@@ -3,7 +3,6 @@ using System;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using BackendLibrary.Backend.Blackbox;
-using Frontend.Resources;
 
 namespace Utils.Customdrawables
 {

@@ -1,4 +1,4 @@
-using BackendLibrary.Backend.Blackbox.AnalyticsFolder;
+using AnalyticsFolder;
 using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.Utils.Messages;

@@ -6,7 +6,6 @@ using BackendLibrary.CacheFolder;
 using BackendLibrary.LogFolder;
 using BackendLibrary.Utils.i18n;
 using BackendLibrary.Backend.ModelFolder;
-using BackendLibrary.Backend.TasksFolder.DownloadImage;
 using BackendLibrary.Backend.EngineFolder.Network;
 using BackendLibrary.Backend.Network;
 
@@ -547,7 +546,7 @@ namespace BackendLibrary.Backend.EngineFolder
                 LpLogger.LOG_E(log);
 
                 // Посылает Emergency log в режиме fire-and-forget
-                System.Threading.Tasks.Task.Run(() => new SendLogsTask(emergency: true).DoTaskAndCatchExceptions());
+                System.Threading.Tasks.Task.Run(() => new SendLogsTask(isNecessarySend: true).DoTaskAndCatchExceptions());
             }
             // Останавливаем движок
             Engine.Instance.Stop();

@@ -449,7 +449,7 @@ namespace BackendLibrary.Backend.Exceptions
 				var exception = new LpUnhandledException(exceptionObject + "\n" + unhandledExceptionEventArgs);
 				LpLogger.LOG_E("== UNHANDLED EXCEPTION WAS CAUGHT ==", exception);
 
-				var sendLogsTask = new SendLogsTask(isDuringCorruption: true);
+				var sendLogsTask = new SendLogsTask(isNecessarySend: true);
 				await System.Threading.Tasks.Task.Run(() => sendLogsTask.DoTaskAndCatchExceptions());
 			}
 			finally

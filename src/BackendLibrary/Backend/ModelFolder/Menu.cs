@@ -348,7 +348,7 @@ namespace BackendLibrary.Backend.ModelFolder
                 {
                     // Questions without meta cannot be matched to saved data. Answers that are
                     // already entered are never overwritten.
-                    if (null == question || question.MetaData == QuestionMeta.NotDefined 
+                    if (null == question || question.MetaData == QuestionMeta.Default 
                         || question.HasAnswer() || question.HasAnswer())
                     {
                         continue;

@@ -19,7 +19,7 @@ using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
 using BackendLibrary.CacheFolder;
 using BackendLibrary.Backend.ModelFolder.GiftCertificates;
 using BackendLibrary.Backend.PaymentProcessing;
-using BackendLibrary.Backend.PaymentProcessing.PaymentProcessingModel;
+using static BackendLibrary.Backend.PaymentProcessing.PaymentProcessingModel;
 
 namespace BackendLibrary.Backend.ModelFolder
 {
@@ -846,7 +846,7 @@ namespace BackendLibrary.Backend.ModelFolder
             {
                 if (question.Type == QuestionType.Combobox)
                 {
-                    question.Answers.Sort(Answer.PriorityComparator);
+                    question.Answers.Sort(Question.PriorityComparator);
                 }
             }
             return retwal;
@@ -915,7 +915,7 @@ namespace BackendLibrary.Backend.ModelFolder
                 MenuCard menuCard = Menu.FindMenuItemById(cardId);
                 if (menuCard != null)
                 {
-                    if (menuCard.MenuCardType == MenuCardType.Coupon || menuCard.MenuCardType == MenuCardType.Offer)
+                    if (menuCard.MenuCardType == MenuCardType.Present || menuCard.MenuCardType == MenuCardType.Offer)
                     {
                         card = menuCard.Coupon;
                     }

@@ -3,7 +3,7 @@ using System.Linq;
 using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.Exceptions;
 using BackendLibrary.Backend.ModelFolder;
-using BackendLibrary.Backend.ModelFolder.Menu;
+using static BackendLibrary.Backend.ModelFolder.Menu;
 using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.CacheFolder;
 using BackendLibrary.LogFolder;

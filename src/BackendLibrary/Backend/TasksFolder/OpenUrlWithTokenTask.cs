@@ -5,7 +5,6 @@ using BackendLibrary.Backend.Network.Requests;
 using BackendLibrary.Backend.Network.Responses;
 using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.Utils.i18n;
-using BackendLibrary.PlatformIO;
 #endregion
 
 namespace BackendLibrary.Backend.TasksFolder

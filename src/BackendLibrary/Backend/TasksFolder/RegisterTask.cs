@@ -8,7 +8,6 @@ using BackendLibrary.Backend.Network.Requests;
 using BackendLibrary.Backend.Network.Responses;
 using BackendLibrary.CacheFolder;
 using BackendLibrary.LogFolder;
-using BackendLibrary.PlatformIO;
 using Xamarin;
 #endregion
 

@@ -4,10 +4,10 @@ using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.EngineFolder.Network;
 using BackendLibrary.Backend.Exceptions;
 using BackendLibrary.Backend.ModelFolder.Cards;
-using BackendLibrary.Backend.ModelFolder.Menu;
+using static BackendLibrary.Backend.ModelFolder.Menu;
 using BackendLibrary.Backend.PaymentProcessing;
 using BackendLibrary.Backend.PaymentProcessing.GetBoundBankCards;
-using BackendLibrary.Backend.PaymentProcessing.PaymentIntent.PaymentIntentTask;
+using static BackendLibrary.Backend.PaymentProcessing.PaymentIntent.PaymentIntentTask;
 using BackendLibrary.Backend.Utils.Messages;
 
 namespace BackendLibrary.Backend.TasksFolder
@@ -51,11 +51,9 @@ namespace BackendLibrary.Backend.TasksFolder
             {
                 // For card payment the order is only registered here. Payment continues in
                 // GetBoundBankCardsTask, which uses the PaymentProcessingModel built below.
-                if (Engine.Instance.Model.Menu.SelectedPaymentOption == PaymentOption.Card)
+                if (Engine.Instance.Model.Menu.SelectedPaymentOption == PaymentOptionType.BankCardApp)
                 {
-                    // The process type records whether checkout began from the list view or from
-                    // inside the menu.
-                    var paymentProcessType = Engine.Instance.Model.Menu.MenuViewType == ViewType.ListView ? PaymentProcessType.DeliveryOrder : PaymentProcessType.DeliveryOrderInMenu;
+                    var paymentProcessType = PaymentProcessType.DeliveryOrder;
                     // Amount is the menu total passed through IncreaseCurrencyRanc with the
                     // partner multiplier. Invariant culture keeps any text-to-decimal conversion
                     // independent of the device locale.

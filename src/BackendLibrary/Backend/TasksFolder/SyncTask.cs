@@ -17,7 +17,6 @@ using BackendLibrary.Backend.Utils;
 using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.CacheFolder;
 using BackendLibrary.LogFolder;
-using BackendLibrary.Backend.EngineFolder.Partner;
 using BackendLibrary.SocialNetworks;
 using BackendLibrary.Backend.Network.Responses;
 
@@ -127,7 +126,7 @@ namespace BackendLibrary.Backend.TasksFolder
             EngineUtils.CorrectTime(response.CurrentServerTimestamp);
             // Only Model and All wipes stop the apply. Keychain, log and image wipes fall through,
             // and the rest of the reply is still applied.
-            if (response.Wipe != Wipe.Nothing)
+            if (response.Wipe != Wipe.None)
             {
                 var isModelWiped = ApplyWipe(response.Wipe);
                 if (isModelWiped)
@@ -374,7 +373,7 @@ namespace BackendLibrary.Backend.TasksFolder
                 var result = false;
                 foreach (var question in questions)
                 {
-                    var enteredAnswer = enteredAnswers.FirstOrDefault(enteredAnswer => enteredAnswer.QuestionId == question.Id);
+                    var enteredAnswer = enteredAnswers.FirstOrDefault(answer => answer.QuestionId == question.Id);
                     if (enteredAnswer == null && question.EnteredAnswer != null)
                     {
                         LpLogger.LOG_I("no answer from server on this question but client has: " + question.EnteredAnswer.Value);
@@ -583,52 +582,34 @@ namespace BackendLibrary.Backend.TasksFolder
             bool wasSomethingWiped = false;
             if ((wipe & Wipe.Keychain) == Wipe.Keychain)
             {
-                FailEventsHandler.DeleteFilesInCache(isModelNeeded: false, isCardImagesNeeded: false,
-                                                     isSectionImagesNeeded: false, isLogsNeeded: false,
-                                                     isIncomingCacheNeeded: false, isMenuImagesNeeded: false,
-                                                     isKeyChainNeeded: true);
+                FailEventsHandler.DeleteFilesInCache(deleteKeychain: true);
                 LpLogger.LOG_W("wipe-keychain came. Keychain will be deleted.");
             }
             if ((wipe & Wipe.Logs) == Wipe.Logs)
             {
-                FailEventsHandler.DeleteFilesInCache(isModelNeeded: false, isCardImagesNeeded: false,
-                                                     isSectionImagesNeeded: false, isLogsNeeded: true,
-                                                     isIncomingCacheNeeded: false, isMenuImagesNeeded: false,
-                                                     isKeyChainNeeded: false);
+                FailEventsHandler.DeleteFilesInCache(deleteLogs: true);
                 LpLogger.LOG_W("wipe-logs came. Logs and blackbox deleted.");
             }
             if ((wipe & Wipe.Model) == Wipe.Model)
             {
-                FailEventsHandler.DeleteFilesInCache(isModelNeeded: true, isCardImagesNeeded: false,
-                                                     isSectionImagesNeeded: false, isLogsNeeded: false,
-                                                     isIncomingCacheNeeded: false, isMenuImagesNeeded: false,
-                                                     isKeyChainNeeded: false);
+                FailEventsHandler.DeleteFilesInCache(deleteModel: true);
                 LpLogger.LOG_W("wipe-model came. Model file deleted.");
                 wasSomethingWiped = true;
             }
             if ((wipe & Wipe.CardsImages) == Wipe.CardsImages)
             {
-                FailEventsHandler.DeleteFilesInCache(isModelNeeded: false, isCardImagesNeeded: true,
-                                                     isSectionImagesNeeded: false, isLogsNeeded: false,
-                                                     isIncomingCacheNeeded: false, isMenuImagesNeeded: false,
-                                                     isKeyChainNeeded: false);
+                FailEventsHandler.DeleteFilesInCache(deleteCardsImages: true);
                 LpLogger.LOG_W("wipe-cards-images came. All previews & big-card-images deleted. We will redownload them.");
             }
             if ((wipe & Wipe.SectionsImages) == Wipe.SectionsImages)
             {
-                FailEventsHandler.DeleteFilesInCache(isModelNeeded: false, isCardImagesNeeded: false,
-                                                     isSectionImagesNeeded: true, isLogsNeeded: false,
-                                                     isIncomingCacheNeeded: false, isMenuImagesNeeded: false,
-                                                     isKeyChainNeeded: false);
+                FailEventsHandler.DeleteFilesInCache(deleteSectionsImages: true);
                 LpLogger.LOG_W("wipe-sections-images came. All images deleted.");
             }
             // True only when every bit of All is set. All clears everything except the keychain.
             if ((wipe & Wipe.All) == Wipe.All)
             {
-                FailEventsHandler.DeleteFilesInCache(isModelNeeded: true, isCardImagesNeeded: true,
-                                                     isSectionImagesNeeded: true, isLogsNeeded: true,
-                                                     isIncomingCacheNeeded: true, isMenuImagesNeeded: true,
-                                                     isKeyChainNeeded: false);
+                FailEventsHandler.DeleteFilesInCache(true, true, true, true, true, true);
                 LpLogger.LOG_W("wipe-all came. All cache cleared.");
                 wasSomethingWiped = true;
             }

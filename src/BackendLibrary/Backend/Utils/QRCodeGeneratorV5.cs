@@ -6,8 +6,6 @@ using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.Utils.QRCode;
 using BackendLibrary.LogFolder;
 using ZXing.Common;
-using BackendLibrary.Backend.Utils.CodeModification;
-using BackendLibrary.Backend.Utils.Helpers;
 using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.Utils.i18n;
 using System.Text;

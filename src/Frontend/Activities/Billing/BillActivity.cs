@@ -13,7 +13,6 @@ using Android.Widget;
 using BackendLibrary;
 using BackendLibrary.LogFolder;
 using Frontend.Customviews;
-using Frontend.Modules.Billing;
 using System.Linq;
 using BackendLibrary.Backend.ModelFolder.Billing;
 using BackendLibrary.Utils.i18n;

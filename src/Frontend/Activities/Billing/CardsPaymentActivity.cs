@@ -17,7 +17,6 @@ using Android.Support.V7.Widget.Util;
 using BackendLibrary;
 using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.PaymentProcessing.Internal;
-using BackendLibrary.Messages;
 using BackendLibrary.Utils.i18n;
 using Frontend.Customviews;
 using Frontend.Helpers;
@@ -61,6 +60,16 @@ namespace Frontend.Activities.Billing
 		private partial class PaymentCardsAdapter : UniversalRecyclerAdapter2<BankCard>
 		{
 			private CardsPaymentActivity _paymentActivity;
+
+			public PaymentCardsAdapter (CardsPaymentActivity paymentActivity)
+				: base (new Dictionary<int, int>
+				{
+					{ Resource.Id.cardItem, Resource.Layout.cards_list_card_item },
+					{ Resource.Id.add_card_item, Resource.Layout.cards_list_add_card_item }
+				})
+			{
+				_paymentActivity = paymentActivity;
+			}
 
 			/// <summary>
 			/// Adds one row per saved card, in the engine's order, and always appends the "other

@@ -99,12 +99,12 @@ namespace Frontend.Activities.Delivery {
         /// Only ItemActivity has these controls. On other delivery screens these calls do nothing.
         /// </summary>
         public void ShowDeliveryAddToCartControl(){
-            if (this is Activities.ItemActivity)
+            if (this is ItemActivity)
                 (this as ItemActivity).ShowDeliveryAddToCartControl ();
         }
             
         public void ShowDeliveryAddRemoveControl(){
-            if (this is Activities.ItemActivity)
+            if (this is ItemActivity)
                 (this as ItemActivity).ShowDeliveryAddRemoveControl ();
         }
     }

@@ -84,6 +84,12 @@ namespace Frontend.Activities.Delivery
 
         partial class CartAdapter2 : UniversalRecyclerAdapter2<MenuCard>
         {
+            public CartAdapter2(object elementsPackId)
+                : base(new Dictionary<int, int> { { Resource.Id.fragment_menu_item2_grid, Resource.Layout.fragment_menu_item2_grid } },
+                       elementsPackId)
+            {
+            }
+
             /// <summary>
             /// The row id is derived from the card id: Id 7 gives 71, and Id 12 gives 121. A
             /// position outside the list, or another row type, yields -1.

@@ -1,6 +1,5 @@
 using BackendLibrary;
 using BackendLibrary.Backend.EngineFolder;
-using BackendLibrary.Backend.ModelFolder.ModelInfo;
 using BackendLibrary.UserInterface;
 
 namespace TorriDor.BackendLibrary.UserInterface

@@ -8,7 +8,6 @@ using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.EngineFolder.Network;
 using BackendLibrary.Backend.TasksFolder;
 using BackendLibrary.CacheFolder;
-using BackendLibrary.ConfigurationFolder;
 using BackendLibrary.LogFolder;
 using TorriDor.ModelFolder.Internal;
 

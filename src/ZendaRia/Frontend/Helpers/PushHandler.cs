@@ -56,8 +56,8 @@ namespace ZendaRia.Frontend.Helpers
 				message = intent.Extras.Get (MESSAGE).ToString ();
 			}
 
-			// In debug builds only, every extra key and value is logged.
-			if( TorriDor.Configuration.Configuration.BuildMode == TorriDor.Configuration.BuildMode.DEBUG ) {
+			// In test builds only, every extra key and value is logged.
+			if( TorriDor.Configuration.Configuration.BuildMode == TorriDor.Configuration.BuildMode.Test ) {
 				foreach( string key in intent.Extras.KeySet() ) {
 					Log.Verbose( "[NST]", "val: " + key + " : " + intent.Extras.Get(key).ToString() );
 				}

@@ -73,7 +73,7 @@ namespace BackendLibrary.Backend.ModelFolder.Cards
         {
             // Only NoInternetConnection is logged as offline; every other network state is logged
             // as online.
-            LpLogger.LOG_I ("Network status while validation - use:" + CardTypeString + " connection:" + (Engine.NetworkState == Network.NetworkState.NoInternetConnection ? "offline" : "online"));
+            LpLogger.LOG_I ("Network status while validation - use:" + CardTypeString + " connection:" + (Engine.NetworkState == EngineFolder.Network.NetworkState.NoInternetConnection ? "offline" : "online"));
         }
 		
 		// ================================================================================

@@ -178,7 +178,7 @@ namespace BackendLibrary.Backend.Network.Responses
 			if (RootElement.Contains("external-integration-server"))
 			{
 				XElement element = RootElement.GetElement("external-integration-server");
-				partnerInfo.ExternalIntegration = new ExternalIntegration()
+				partnerInfo.ExternalIntegration = new ModelFolder.ExternalIntegration()
 				{
 					ServerUrl = element.GetAttributeValue("url")
 				};

@@ -1,4 +1,5 @@
 using BackendLibrary.Backend.TasksFolder;
+using BackendLibrary.Backend.PaymentProcessing.PaymentIntent;
 using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.LogFolder;
 using System.Threading;

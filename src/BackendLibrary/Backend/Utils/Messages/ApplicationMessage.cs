@@ -9,7 +9,7 @@ using BackendLibrary.Backend.ModelFolder.Internal;
 using BackendLibrary.Backend.ModelFolder.Questions;
 using BackendLibrary.Backend.PaymentProcessing.Internal;
 using BackendLibrary.Backend.TasksFolder;
-using BackendLibrary.SocialNetworks.SocialAccount;
+using static BackendLibrary.SocialNetworks.SocialAccount;
 using BackendLibrary.Utils.i18n;
 
 namespace BackendLibrary.Backend.Utils.Messages
@@ -81,7 +81,7 @@ namespace BackendLibrary.Backend.Utils.Messages
         public static void CreateAskPromoCodeMessage(string text, NegativeButtonClick negativeButtonClick)
         {
             Engine.Instance.MessageCenter.AddMessage(
-                new ApplicationMessage(MessageLogicType.PleasePromoCode,
+                new ApplicationMessage(MessageLogicType.AskAboutPromoCode,
                                        text,
                                        I18N.ENTER_PROMO_CODE,
                                        () => LpBackend.Instance.OnClickedEnterPromoCodeButtonOnAskPromoCodeMessage(),
@@ -131,15 +131,15 @@ namespace BackendLibrary.Backend.Utils.Messages
                     message.NegativeButtonCallback = () =>
                     {
                         // The checkbox is read when the button is pressed. Ticked gives
-                        // AgreeAndNeverCome and unticked gives DisagreeAndLater. If the frontend
+                        // DoNotDisturb and unticked gives Later. If the frontend
                         // object lacks IMessageWithCheckBox, the answer falls back to
-                        // DisagreeAndLater.
+                        // Later.
                         IMessageWithCheckBox iMessageWithCheckBox =
                             message.FrontendMessage as IMessageWithCheckBox;
                         RateAppOnMarketAnswerType answerType =
                             (iMessageWithCheckBox != null && iMessageWithCheckBox.GetCheckBoxState()
-                                 ? RateAppOnMarketAnswerType.AgreeAndNeverCome
-                                 : RateAppOnMarketAnswerType.DisagreeAndLater);
+                                 ? RateAppOnMarketAnswerType.DoNotDisturb
+                                 : RateAppOnMarketAnswerType.Later);
                         LpBackend.Instance.OnAskToRateAppOnMarketMessageboxButtonPressed(answerType);
                     };
                 }
@@ -309,7 +309,7 @@ namespace BackendLibrary.Backend.Utils.Messages
 
         public static void CreateSmsDonationMessage(PayBySmsCard payBySmsCard)
         {
-            ApplicationMessage message = new ApplicationMessage(MessageLogicType.SendSmsDonation,
+            ApplicationMessage message = new ApplicationMessage(MessageLogicType.SmsDonation,
                                                                 payBySmsCard.SmsPaymentDetails,
                                                                 payBySmsCard.PaymentButtonText,
                                                                 () => { }, () => { },
@@ -328,7 +328,7 @@ namespace BackendLibrary.Backend.Utils.Messages
         public static void CreateLeaveFeedbackAfterBonusCardValidationMessage(string text, bool needToShowOutlet,
                                                                               bool fullView = false)
         {
-            ApplicationMessage message = new ApplicationMessage(MessageLogicType.FeedbackMessage, text, I18N.RATE, () => { }, () => { },
+            ApplicationMessage message = new ApplicationMessage(MessageLogicType.LeaveFeedbackAfterBonusCardValidation, text, I18N.RATE, () => { }, () => { },
                                                                 null, null, null, I18N.YOU_CAN_LEAVE_COMMENT_HERE, null, null, null,
                                                                 I18N.NOT_NOW, null, null, null, null, 0, false, null, null, fullView);
             message.NeedToShowOutletsButtonFeedback = needToShowOutlet;
@@ -461,7 +461,7 @@ namespace BackendLibrary.Backend.Utils.Messages
 
         public static void CreateProceedPayWithPointsMessage(string text, PositiveButtonClick positiveButtonCallback)
         {
-            Engine.Instance.MessageCenter.AddMessage(new ApplicationMessage(MessageLogicType.PayByPoints, text, I18N.CONTINUE, positiveButtonCallback, () => { }, null, null, null, null, null, null, null, I18N.CANCEL));
+            Engine.Instance.MessageCenter.AddMessage(new ApplicationMessage(MessageLogicType.ProceedPayWithPoints, text, I18N.CONTINUE, positiveButtonCallback, () => { }, null, null, null, null, null, null, null, I18N.CANCEL));
         }
 
         public static void CreateRedeemPresentMessage(Present present)
@@ -530,7 +530,7 @@ namespace BackendLibrary.Backend.Utils.Messages
         {
             // negativeButtonText is upper-cased here, so it must not be null. An empty string
             // gives an empty label and also counts as "no negative button" in the check below.
-            ApplicationMessage message = new ApplicationMessage(MessageLogicType.SelectOutlet, text, I18N.SELECT.ToUpper(), () => { }, negativeButtonClick, null, null, null,
+            ApplicationMessage message = new ApplicationMessage(MessageLogicType.SelectCity, text, I18N.SELECT.ToUpper(), () => { }, negativeButtonClick, null, null, null,
                                                                 null, null, null, districts, negativeButtonText.ToUpper(),
                                                                 null, null, null, null, 0, isFirstLaunchMessage);
             message.PositiveButtonCallback = () =>
@@ -658,7 +658,7 @@ namespace BackendLibrary.Backend.Utils.Messages
 
         public static void CreateConfirmDeliveryOrderMessage(string text, PositiveButtonClick positiveButtonClick)
         {
-            Engine.Instance.MessageCenter.AddMessage(new ApplicationMessage(MessageLogicType.SendDeliveryOrder, text,
+            Engine.Instance.MessageCenter.AddMessage(new ApplicationMessage(MessageLogicType.ConfirmDeliveryOrder, text,
                                                                             I18N.OK, positiveButtonClick, () => { }, null, null, null,
                                                                             null, null, null, null, I18N.CANCEL));
         }

@@ -6,7 +6,6 @@ using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.EngineFolder;
 using ZXing.QrCode.Internal;
 using BackendLibrary.LogFolder;
-using Security;
 using System.Text;
 using BackendLibrary.Utils.i18n;
 

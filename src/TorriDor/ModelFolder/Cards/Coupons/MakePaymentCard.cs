@@ -9,7 +9,6 @@ using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.ModelFolder.Cards;
 using BackendLibrary.CacheFolder;
 using Newtonsoft.Json;
-using BackendLibrary.Utils.Converters;
 using BackendLibrary.Backend.Utils.Messages;
 
 

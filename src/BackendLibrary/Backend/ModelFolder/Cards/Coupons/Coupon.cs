@@ -4,7 +4,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
 using BackendLibrary.Backend.EngineFolder;
-using BackendLibrary.SocialNetworks.SocialAccount;
+using static BackendLibrary.SocialNetworks.SocialAccount;
 using BackendLibrary.Utils.i18n;
 using BackendLibrary.UtilsFolder;
 

@@ -180,7 +180,7 @@ namespace BackendLibrary.Backend.ModelFolder.Cards.Coupons
             {
                 return false;
             }
-            if (ActualPeriod.PeriodType == Period.Type.INTERVAL)
+            if (ActualPeriod.PeriodType == PeriodType.Interval)
             {
                 if (((PeriodInterval)ActualPeriod).IsIntervalAvailablePresent())
                 {
@@ -352,7 +352,7 @@ namespace BackendLibrary.Backend.ModelFolder.Cards.Coupons
 
         /// <summary>
         /// A card found in the shown or hidden lists never counts as a menu card, even if the menu
-        /// also holds it. Only Generic and Offer menu items count.
+        /// also holds it. Only Present and Offer menu items count.
         /// </summary>
         public bool IsCardFromMenu()
         {
@@ -372,7 +372,7 @@ namespace BackendLibrary.Backend.ModelFolder.Cards.Coupons
             var menuCard = Engine.Instance.Model.Menu.FindMenuItemById(Id);
             if (menuCard != null)
             {
-                if (menuCard.MenuCardType == MenuCardType.Generic || menuCard.MenuCardType == MenuCardType.Offer)
+                if (menuCard.MenuCardType == MenuCardType.Present || menuCard.MenuCardType == MenuCardType.Offer)
                 {
                     return true;
                 }

@@ -1,7 +1,5 @@
 using System;
-using BackendLibrary.UI.Layout.BaseFolder;
 using System.Collections.Generic;
-using BackendLibrary.Model.MenuFolder.MarketingSnapshotFolder;
 
 namespace BackendLibrary.UI.Layout.MenuFolder.MapFolder
 {
@@ -16,5 +14,12 @@ namespace BackendLibrary.UI.Layout.MenuFolder.MapFolder
 			// Args starts empty, so callers can add to it without a null check.
 			Args = new List<String> ();
 		}
+	}
+
+	/// <summary>
+	/// Placeholder for the option's action; nothing in the app uses map options.
+	/// </summary>
+	public enum ButtonAction
+	{
 	}
 }
