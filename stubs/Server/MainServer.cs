@@ -46,6 +46,19 @@ static partial class Server
         }
         if (client == null)
             return Error("not-registered");
+        try
+        {
+            return Handle(type, client, request);
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine(type + " failed: " + e);
+            return Error("internal-error");
+        }
+    }
+
+    static XElement Handle(string type, Client client, XElement request)
+    {
         switch (type)
         {
             case "get-i18n":
@@ -309,7 +322,7 @@ static partial class Server
     {
         var coupon = new XElement(card);
         int id = (int)card.Attribute("card-id");
-        if ((string)card.Attribute("type") == "present")
+        if ((string)card.Attribute("type") == "present" && !client.Retired.Contains(id))
         {
             if (!client.PresentCodes.TryGetValue(id, out var code))
                 client.PresentCodes[id] = code = NewCode(client);
@@ -367,7 +380,11 @@ static partial class Server
         if (request.Element("user-changed-subscription-to-push") != null)
             client.SubscribedToPush = (string)request.Element("user-changed-subscription-to-push").Attribute("value") == "true";
         client.DeviceToken = (string)request.Element("device-token") ?? client.DeviceToken;
-        client.Feedback.AddRange(request.Element("feedback-records")?.Elements() ?? Enumerable.Empty<XElement>());
+        foreach (var feedback in request.Element("feedback-records")?.Elements() ?? Enumerable.Empty<XElement>())
+        {
+            client.Feedback.Add(new XElement(feedback));
+            Console.WriteLine("client " + client.PublicId + ": feedback " + (string)feedback.Attribute("type") + ", grade " + (string)feedback.Attribute("grade") + ": " + feedback.Value);
+        }
         client.Posts.AddRange(request.Element("social-networks-posts")?.Elements() ?? Enumerable.Empty<XElement>());
         if (request.Element("open-url-triggered") != null)
             Reward(client, (int)request.Element("open-url-triggered").Attribute("card-id"));

@@ -36,7 +36,7 @@ static partial class Server
         Console.WriteLine("  user data:     " + BaseUrl + "/UserDataServer/send-user-data");
         Console.WriteLine("  payments:      " + BaseUrl + "/PaymentProcessing/API/1.0/<type>");
         Console.WriteLine("  integration:   " + BaseUrl + "/ExternalIntegration/1.0/<type>");
-        Console.WriteLine("  card gateway:  " + BaseUrl + "/best2pay/webapi/Purchase, control: POST .../control/best2pay?paid=true|false");
+        Console.WriteLine("  card gateway:  " + BaseUrl + "/best2pay/webapi/Purchase, control: POST /control/best2pay?paid=true|false");
         while (true)
         {
             var context = listener.GetContext();
@@ -60,7 +60,15 @@ static partial class Server
             byte[] reply;
             lock (Lock)
             {
-                if (request.HttpMethod == "GET")
+                if (path.EndsWith("/control/best2pay"))
+                {
+                    GatewayPays = request.QueryString["paid"] == "true";
+                    foreach (var order in Gateway.Values.Where(order => GatewayPays && !order.Paid))
+                        order.Paid = true;
+                    Console.WriteLine("card gateway: purchases " + (GatewayPays ? "paid" : "unpaid"));
+                    reply = Encoding.UTF8.GetBytes(GatewayPays ? "paid" : "unpaid");
+                }
+                else if (request.HttpMethod == "GET")
                 {
                     reply = path.Contains("/ImageServer/") ? Image(path, request.QueryString) : Encoding.UTF8.GetBytes("true");
                     if (reply == null)
@@ -69,14 +77,6 @@ static partial class Server
                 else if (path.EndsWith("/webapi/Purchase"))
                 {
                     reply = Purchase(HttpUtility.ParseQueryString(Encoding.UTF8.GetString(body)), response);
-                }
-                else if (path.EndsWith("/control/best2pay"))
-                {
-                    GatewayPays = request.QueryString["paid"] == "true";
-                    foreach (var order in Gateway.Values.Where(order => GatewayPays && !order.Paid))
-                        order.Paid = true;
-                    Console.WriteLine("card gateway: purchases " + (GatewayPays ? "paid" : "unpaid"));
-                    reply = Encoding.UTF8.GetBytes(GatewayPays ? "paid" : "unpaid");
                 }
                 else
                 {
@@ -100,8 +100,17 @@ static partial class Server
         }
         catch (Exception e)
         {
-            Console.WriteLine(request.HttpMethod + " " + path + " failed: " + e);
-            response.StatusCode = 500;
+            Console.WriteLine(request.HttpMethod + " " + path + " failed: " + e.Message);
+            try
+            {
+                response.StatusCode = 500;
+                response.Close();
+            }
+            catch (Exception)
+            {
+                // The listener already answered (e.g. 411 for a POST without a length) or the client left.
+            }
+            return;
         }
         response.Close();
     }

@@ -8,6 +8,7 @@ using BackendLibrary.Utils.i18n;
 using Android.Widget;
 using Android.Graphics;
 using Android.Support.V4.Widget;
+using Android.Support.V4.View;
 using BackendLibrary.Utils;
 using Frontend.Helpers;
 using Android.Support.V4.App;

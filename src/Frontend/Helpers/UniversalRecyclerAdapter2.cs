@@ -195,6 +195,11 @@ namespace Frontend.Helpers
                 return view;
             }
 
+            public View FindViewById(int resourceId)
+            {
+                return FindViewById<View>(resourceId);
+            }
+
             public void PutBitmapLoaderTask(ImageView imageView, BitmapLoaderTask task)
             {
                 // Dictionary.Add throws if a task is already registered for this view id, so

@@ -21,6 +21,12 @@ namespace TorriDor.Configuration
         {
             get
             {
+                // The setting LP_SERVER_URL points the app at another server (e.g. a local replacement).
+                var url = System.Environment.GetEnvironmentVariable("LP_SERVER_URL");
+                if (!string.IsNullOrEmpty(url))
+                {
+                    return url;
+                }
                 if (BuildMode == BuildMode.Release)
                 {
                     return RELEASE_SERVER.UrlGet;

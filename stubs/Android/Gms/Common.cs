@@ -78,39 +78,27 @@ namespace Android.Gms.Common.Apis
 
     public partial class GoogleApiClientBuilder : Java.Lang.Object
     {
-        readonly Context _context;
-        readonly List<Api> _apis = new List<Api>();
         readonly List<IGoogleApiClientConnectionCallbacks> _callbacks = new List<IGoogleApiClientConnectionCallbacks>();
-        readonly List<IGoogleApiClientOnConnectionFailedListener> _failedListeners = new List<IGoogleApiClientOnConnectionFailedListener>();
 
-        public GoogleApiClientBuilder(Context context) { _context = context; }
+        public GoogleApiClientBuilder(Context context) { }
 
-        public GoogleApiClientBuilder AddApi(Api api) { _apis.Add(api); return this; }
+        // Every API is there on the device, and a connection never fails.
+        public GoogleApiClientBuilder AddApi(Api api) { return this; }
 
         public GoogleApiClientBuilder AddConnectionCallbacks(IGoogleApiClientConnectionCallbacks listener) { _callbacks.Add(listener); return this; }
 
-        public GoogleApiClientBuilder AddOnConnectionFailedListener(IGoogleApiClientOnConnectionFailedListener listener) { _failedListeners.Add(listener); return this; }
+        public GoogleApiClientBuilder AddOnConnectionFailedListener(IGoogleApiClientOnConnectionFailedListener listener) { return this; }
 
-        public IGoogleApiClient Build() { return new GoogleApiClient(_context, _apis, _callbacks, _failedListeners); }
+        public IGoogleApiClient Build() { return new GoogleApiClient(_callbacks); }
     }
 
     // The client Build() returns: Connect() reports OnConnected from the main looper.
     public partial class GoogleApiClient : Java.Lang.Object, IGoogleApiClient
     {
         readonly List<IGoogleApiClientConnectionCallbacks> _callbacks;
-        readonly List<IGoogleApiClientOnConnectionFailedListener> _failedListeners;
 
-        internal GoogleApiClient(Context context, List<Api> apis, List<IGoogleApiClientConnectionCallbacks> callbacks,
-            List<IGoogleApiClientOnConnectionFailedListener> failedListeners)
-        {
-            Context = context;
-            Apis = apis.AsReadOnly();
-            _callbacks = callbacks;
-            _failedListeners = failedListeners;
-        }
+        internal GoogleApiClient(List<IGoogleApiClientConnectionCallbacks> callbacks) { _callbacks = callbacks; }
 
-        public Context Context { get; private set; }
-        public IList<Api> Apis { get; private set; }
         public bool IsConnected { get; private set; }
         public bool IsConnecting { get; private set; }
 

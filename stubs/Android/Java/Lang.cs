@@ -27,6 +27,15 @@ namespace Java.Lang
         public static explicit operator long(Object value) { return ((Wrapper<long>)value).Value; }
         public static explicit operator bool(Object value) { return ((Wrapper<bool>)value).Value; }
 
+        // A .NET value as a Java object (java.lang.Integer, String, ...); Java objects stay as they are.
+        internal static Object Wrap(object value)
+        {
+            if (value == null) return null;
+            var obj = value as Object;
+            if (obj != null) return obj;
+            return (Object)Activator.CreateInstance(typeof(Wrapper<>).MakeGenericType(value.GetType()), value);
+        }
+
         // The .NET value behind a boxed Java object (or the object itself).
         internal static object Unwrap(Object value) { var w = value as IWrapper; return w != null ? w.Boxed : value; }
     }
@@ -213,16 +222,7 @@ namespace Java.Lang
         internal Process(System.Diagnostics.Process process) { _process = process; }
         public System.IO.Stream InputStream { get { return _process.StandardOutput.BaseStream; } }
     }
-}
 
-namespace Java.Lang.Reflect
-{
-    // Placeholder: the app imports this namespace but uses no type from it.
-    public partial class Method : Java.Lang.Object { }
-}
-
-namespace Java.Lang
-{
     public partial class NoClassDefFoundError : Throwable
     {
         public NoClassDefFoundError(string message) : base(message) { }
@@ -234,17 +234,8 @@ namespace Java.Lang
     }
 }
 
-namespace Java.Lang
+namespace Java.Lang.Reflect
 {
-    public partial class Object
-    {
-        // A .NET value as a Java object (java.lang.Integer, String, ...); Java objects stay as they are.
-        internal static Object Wrap(object value)
-        {
-            if (value == null) return null;
-            var obj = value as Object;
-            if (obj != null) return obj;
-            return (Object)Activator.CreateInstance(typeof(Wrapper<>).MakeGenericType(value.GetType()), value);
-        }
-    }
+    // Placeholder: the app imports this namespace but uses no type from it.
+    public partial class Method : Java.Lang.Object { }
 }

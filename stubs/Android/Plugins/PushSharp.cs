@@ -22,28 +22,32 @@ namespace PushSharp.Client
         // The device has Google services framework, so GCM is there.
         public static void CheckDevice(Context context) { }
 
-        // The app must declare a receiver for GCM's broadcasts.
+        // The app must declare a receiver for GCM's messages.
         public static void CheckManifest(Context context)
         {
-            if (FindReceiverType() == null)
+            var receiver = ActivityThread.AppAssembly == null ? null : ActivityThread.AppAssembly.GetTypes().FirstOrDefault(t =>
+                typeof(BroadcastReceiver).IsAssignableFrom(t) && !t.IsAbstract
+                && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions != null && f.Actions.Contains(ActionReceive)));
+            if (receiver == null)
                 throw new Java.Lang.IllegalStateException("No receiver for " + ActionReceive + " is declared");
         }
 
         public static string GetRegistrationId(Context context) { return _registrationId ?? ""; }
 
+        // GCM answers with a REGISTRATION broadcast carrying the new registration id.
         public static void Register(Context context, params string[] senderIds)
         {
             var intent = new Intent(ActionRegistration);
             intent.PutExtra(ExtraRegistrationId, "gcm-" + Guid.NewGuid().ToString("N"));
-            new Handler(Looper.MainLooper).Post(() =>
+            ActivityThread.Post(() =>
             {
                 _registrationId = intent.GetStringExtra(ExtraRegistrationId);
-                Broadcast(context, intent);
+                ActivityThread.SendBroadcast(intent);
             });
         }
 
-        // Device: a push message arrives. Each member of the JSON object becomes a string extra of the RECEIVE
-        // intent, which the app's receiver hands to its service's OnMessage on the main looper.
+        // Device: a push message arrives. Each member of the JSON object becomes a string extra of GCM's RECEIVE
+        // broadcast, which the app's receiver hands to its service's OnMessage on the main looper.
         public static void ReceiveMessage(string json)
         {
             var intent = new Intent(ActionReceive);
@@ -55,35 +59,7 @@ namespace PushSharp.Client
                     intent.PutExtra(member.Name, value);
                 }
             }
-            var context = Application.Context;
-            new Handler(Looper.MainLooper).Post(() => Broadcast(context, intent));
-        }
-
-        static void Broadcast(Context context, Intent intent)
-        {
-            var receiverType = FindReceiverType();
-            if (receiverType == null)
-                return;
-            var receiver = (BroadcastReceiver)Activator.CreateInstance(receiverType);
-            receiver.OnReceive(context, intent);
-        }
-
-        // The app's receiver: its class derived from PushHandlerBroadcastReceiverBase<TService>.
-        static Type FindReceiverType()
-        {
-            var self = typeof(PushClient).Assembly.GetName().Name;
-            return AppDomain.CurrentDomain.GetAssemblies()
-                .Where(a => !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == self))
-                .SelectMany(a => a.GetTypes())
-                .FirstOrDefault(t => !t.IsAbstract && ReceiverBaseOf(t) != null);
-        }
-
-        internal static Type ReceiverBaseOf(Type type)
-        {
-            for (var t = type.BaseType; t != null; t = t.BaseType)
-                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(PushHandlerBroadcastReceiverBase<>))
-                    return t;
-            return null;
+            ActivityThread.SendBroadcast(intent);
         }
     }
 

@@ -1,6 +1,6 @@
-// Stand-in for the Facebook SDK (Xamarin.Facebook, .Share.Model, .Share.Widget): sharing and liking go to the
-// Facebook app as intents the device records; the like comes back to the activity's OnActivityResult, as the
-// Facebook app returns it, when the device reports it.
+// Stand-in for the Facebook SDK (Xamarin.Facebook, .Share.Model, .Share.Widget): a share goes to the Facebook app
+// as an intent the device records; a like on the LikeView comes back to the activity's OnActivityResult, as
+// Facebook's like screen returns it.
 using System;
 using Android.App;
 using Android.Content;
@@ -95,10 +95,10 @@ namespace Xamarin.Facebook.Share.Widget
         public enum AuxiliaryViewPosition { Bottom, Inline, Top }
         public enum ObjectType { Unknown, OpenGraph, Page }
 
-        public const int RequestCode = 0xface + 3;
+        const int RequestCode = 0xface + 3;
 
-        public LikeView(Context context) : base(context) { Click += (sender, e) => StartLike(); }
-        public LikeView(Context context, IAttributeSet attrs) : base(context, attrs) { Click += (sender, e) => StartLike(); }
+        public LikeView(Context context) : base(context) { Click += (sender, e) => ReportLike(true); }
+        public LikeView(Context context, IAttributeSet attrs) : base(context, attrs) { Click += (sender, e) => ReportLike(true); }
 
         public string ObjectId { get; private set; }
         public ObjectType LikeObjectType { get; private set; }
@@ -111,18 +111,8 @@ namespace Xamarin.Facebook.Share.Widget
         public void SetAuxiliaryViewPosition(AuxiliaryViewPosition auxiliaryViewPosition) { AuxiliaryPosition = auxiliaryViewPosition; }
         public void SetForegroundColor(int foregroundColor) { ForegroundColor = foregroundColor; }
 
-        // A tap opens the Facebook app's like dialog for the object, for a result.
-        void StartLike()
-        {
-            var intent = new Intent(FacebookApp.ActionPlatformActivity);
-            intent.SetPackage(FacebookApp.Package);
-            intent.PutExtra("object_id", ObjectId);
-            intent.PutExtra("object_type", LikeObjectType.ToString());
-            ((Activity)Context).StartActivityForResult(intent, RequestCode);
-        }
-
-        // Device: the Facebook app returns from the like dialog, liked or not. The activity gets the result as
-        // Facebook sends it: RESULT_ARGS with object_is_liked.
+        // Device: the user likes the object (a tap) or leaves Facebook's like screen without it. The activity gets
+        // the result as Facebook returns it: RESULT_ARGS with object_is_liked, in OnActivityResult.
         public void ReportLike(bool liked)
         {
             var args = new Bundle();

@@ -65,9 +65,9 @@ namespace BackendLibrary.Backend.PaymentProcessing
         /// </summary>
         private static async Task<string> DoRequest(bool knownCard, int sector, int orderId, decimal amount, decimal fee, int currency, string signature, string cvc, string pan = "", string name = "", int month = 0, int year = 0, string token = "", int timeoutMs = 90000)
         {
-            // The release host is used only when the stored server URL maps to the release server;
-            // every other value goes to the test host.
-            var url = (Server.GetServerByUrl(Engine.Instance.PersistenceFields.ServerUrl) == Server.RELEASE_SERVER ? HostRelease : HostDebug) + "webapi/Purchase";
+            // The setting LP_BEST2PAY_URL names the gateway's host; unset, the release host is used only
+            // when the stored server URL maps to the release server, and every other value goes to the test host.
+            var url = (System.Environment.GetEnvironmentVariable("LP_BEST2PAY_URL") ?? (Server.GetServerByUrl(Engine.Instance.PersistenceFields.ServerUrl) == Server.RELEASE_SERVER ? HostRelease : HostDebug)) + "webapi/Purchase";
 
             Method method = Method.POST;
             var client = new RestClient

@@ -61,8 +61,29 @@ namespace Android.App
 
         public static Activity TopActivity { get { return _activities.Count == 0 ? null : _activities[_activities.Count - 1]; } }
 
-        // Dialogs being shown, in the order they were shown (the last one is in front).
-        public static IReadOnlyList<Dialog> Dialogs { get { return _dialogs; } }
+        // Dialogs shown over the activity in front, in the order they were shown (the last one is in front).
+        public static IReadOnlyList<Dialog> Dialogs
+        {
+            get
+            {
+                var top = TopActivity;
+                return _dialogs.Where(d => { var owner = OwnerOf(d); return owner == null || owner == top; }).ToList();
+            }
+        }
+
+        // The activity a dialog's window belongs to (null for one made with the application's context).
+        private static Activity OwnerOf(Dialog dialog)
+        {
+            var context = dialog.Context;
+            while (true)
+            {
+                var activity = context as Activity;
+                if (activity != null) return activity;
+                var wrapper = context as ContextWrapper;
+                if (wrapper == null || wrapper.BaseContext == wrapper) return null;
+                context = wrapper.BaseContext;
+            }
+        }
 
         // Intents the app sent out of itself, each with the device's app that took it (in order; the device may clear it).
         public static List<Intent> OutgoingIntents { get { return _outgoing; } }
@@ -127,16 +148,28 @@ namespace Android.App
         {
             OnMainThread(() =>
             {
-                if (_dialogs.Count > 0) _dialogs[_dialogs.Count - 1].OnBackPressed();
+                var dialogs = Dialogs;
+                if (dialogs.Count > 0) dialogs[dialogs.Count - 1].OnBackPressed();
                 else if (TopActivity != null) TopActivity.OnBackPressed();
             });
         }
 
-        // An item of the action bar or the options menu is selected in the activity in front
-        // (Android.Resource.Id.Home for the home/up button).
-        public static void SelectOptionsItem(Android.Views.IMenuItem item)
+        // The options menu of the activity in front (made when it first resumed).
+        public static Android.Views.IMenu OptionsMenu { get { return TopActivity == null ? null : TopActivity.OptionsMenu; } }
+
+        // An item of the options menu, or of the action bar, is selected in the activity in front
+        // (Android.Resource.Id.Home: the home/up button).
+        public static void SelectOptionsItem(int itemId)
         {
-            OnMainThread(() => { if (TopActivity != null) TopActivity.OnOptionsItemSelected(item); });
+            OnMainThread(() =>
+            {
+                var top = TopActivity;
+                if (top == null) return;
+                var item = top.OptionsMenu == null ? null : top.OptionsMenu.FindItem(itemId);
+                if (item == null && itemId == Android.Resource.Id.Home) item = new Android.Views.MenuItem(itemId, "Home");
+                if (item == null) throw new ArgumentException("The options menu has no item " + itemId);
+                top.OnOptionsItemSelected(item);
+            });
         }
 
         // Sends a broadcast to the app: each of its [BroadcastReceiver] classes whose [IntentFilter] names the
@@ -168,6 +201,7 @@ namespace Android.App
             Application = null;
             AppAssembly = null;
             _resources = null;
+            lock (_systemServices) _systemServices.Clear();
             TaskId = 1;
         }
 
@@ -277,6 +311,15 @@ namespace Android.App
             Resume(activity);
         }
 
+        // The activity in front comes back (after the one above it went).
+        private static void ResumeTop()
+        {
+            var next = TopActivity;
+            if (next == null || next.IsFinishing || next.State == Activity.LifeState.Resumed || next.State == Activity.LifeState.New) return;
+            if (next.State == Activity.LifeState.Stopped) Restart(next);
+            Resume(next);
+        }
+
         private static void Restart(Activity activity)
         {
             activity.PerformRestart();
@@ -322,7 +365,7 @@ namespace Android.App
             _activities.Remove(activity);
             if (activity.State != Activity.LifeState.Destroyed) activity.PerformDestroy();
             ReturnResult(activity);
-            foreach (var dialog in _dialogs.Where(d => d.Context == activity).ToList()) _dialogs.Remove(dialog);
+            foreach (var dialog in _dialogs.Where(d => OwnerOf(d) == activity).ToList()) _dialogs.Remove(dialog);
         }
 
         private static void ReturnResult(Activity activity)
@@ -343,14 +386,10 @@ namespace Android.App
                     activity.PerformPause();
                     _activities.Remove(activity);
                     ReturnResult(activity);
-                    var next = TopActivity;
-                    if (next != null && !next.IsFinishing)
-                    {
-                        if (next.State == Activity.LifeState.Stopped) Restart(next);
-                        Resume(next);
-                    }
+                    ResumeTop();
                 }
                 StopAndDestroy(activity);
+                ResumeTop();
             });
         }
 

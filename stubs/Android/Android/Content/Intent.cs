@@ -56,7 +56,6 @@ namespace Android.Content
 
         public string Action { get; set; }
         public Android.Net.Uri Data { get; set; }
-        public string DataString { get { return Data == null ? null : Data.ToString(); } }
         public string Type { get; private set; }
         public string Package { get; private set; }
         public ActivityFlags Flags { get; set; }
@@ -67,7 +66,7 @@ namespace Android.Content
             get
             {
                 if (_component != null) return _component;
-                return ComponentType == null ? null : new ComponentName(Android.App.ActivityThread.PackageName, ComponentType.FullName);
+                return ComponentType == null ? null : new ComponentName(Android.App.ActivityThread.PackageName, Java.Lang.Class.JavaName(ComponentType));
             }
         }
 
@@ -97,7 +96,6 @@ namespace Android.Content
 
         public Intent PutExtra(string name, bool value) { ExtrasMap.PutBoolean(name, value); return this; }
         public Intent PutExtra(string name, int value) { ExtrasMap.PutInt(name, value); return this; }
-        public Intent PutExtra(string name, long value) { ExtrasMap.PutLong(name, value); return this; }
         public Intent PutExtra(string name, double value) { ExtrasMap.PutDouble(name, value); return this; }
         public Intent PutExtra(string name, string value) { ExtrasMap.PutString(name, value); return this; }
         public Intent PutExtra(string name, byte[] value) { ExtrasMap.PutByteArray(name, value); return this; }

@@ -13,19 +13,17 @@ namespace Android.Net
         {
             _text = text;
             var m = Regex.Match(text, @"^([A-Za-z][A-Za-z0-9+.\-]*):(.*)$", RegexOptions.Singleline);
-            if (!m.Success) { Path = text; return; }
+            if (!m.Success) return;
             Scheme = m.Groups[1].Value.ToLowerInvariant();
             string rest = m.Groups[2].Value;
-            SchemeSpecificPart = rest;
             if (rest.StartsWith("//"))
             {
-                var h = Regex.Match(rest, @"^//([^/?#]*)([^?#]*)");
+                var h = Regex.Match(rest, @"^//([^/?#]*)");
                 string authority = h.Groups[1].Value;
                 int at = authority.LastIndexOf('@');
                 string hostPort = at >= 0 ? authority.Substring(at + 1) : authority;
                 int colon = hostPort.LastIndexOf(':');
                 Host = (colon >= 0 ? hostPort.Substring(0, colon) : hostPort).ToLowerInvariant();
-                Path = h.Groups[2].Value;
             }
         }
 
@@ -34,9 +32,7 @@ namespace Android.Net
         public static Uri FromFile(Java.IO.File file) { return new Uri("file://" + file.AbsolutePath); }
 
         public string Scheme { get; private set; }
-        public string SchemeSpecificPart { get; private set; }
         public string Host { get; private set; }
-        public string Path { get; private set; }
 
         public override string ToString() { return _text; }
         public override bool Equals(object obj) { var u = obj as Uri; return u != null && u._text == _text; }
@@ -59,7 +55,7 @@ namespace Android.Net
             get
             {
                 if (!Android.App.ActivityThread.IsOnline) return null;
-                return new NetworkInfo(Android.App.ActivityThread.IsOnWifi ? ConnectivityType.Wifi : ConnectivityType.Mobile, true);
+                return new NetworkInfo(true);
             }
         }
 
@@ -67,15 +63,14 @@ namespace Android.Net
         {
             bool wifi = Android.App.ActivityThread.IsOnWifi;
             bool connected = Android.App.ActivityThread.IsOnline && (networkType == ConnectivityType.Wifi) == wifi;
-            return new NetworkInfo(networkType, connected);
+            return new NetworkInfo(connected);
         }
     }
 
     public partial class NetworkInfo : Java.Lang.Object
     {
-        internal NetworkInfo(ConnectivityType type, bool connected) { Type = type; IsConnected = connected; }
+        internal NetworkInfo(bool connected) { IsConnected = connected; }
 
-        public ConnectivityType Type { get; private set; }
         public bool IsConnected { get; private set; }
         public bool IsConnectedOrConnecting { get { return IsConnected; } }
     }

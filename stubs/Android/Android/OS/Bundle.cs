@@ -12,7 +12,6 @@ namespace Android.OS
         public Bundle(Bundle other) { if (other != null) foreach (var e in other.Map) Map[e.Key] = e.Value; }
 
         public bool IsEmpty { get { return Map.Count == 0; } }
-        public int Size() { return Map.Count; }
 
         public bool ContainsKey(string key) { return Map.ContainsKey(key); }
         public ICollection<string> KeySet() { return new List<string>(Map.Keys); }
@@ -36,7 +35,6 @@ namespace Android.OS
         public int GetInt(string key) { return GetValue(key, 0); }
         public int GetInt(string key, int defaultValue) { return GetValue(key, defaultValue); }
         public long GetLong(string key) { return GetValue(key, 0L); }
-        public long GetLong(string key, long defaultValue) { return GetValue(key, defaultValue); }
         public double GetDouble(string key, double defaultValue) { return GetValue(key, defaultValue); }
         public string GetString(string key) { return GetValue<string>(key, null); }
         public byte[] GetByteArray(string key) { return GetValue<byte[]>(key, null); }

@@ -12,7 +12,7 @@ namespace Android.OS
 
         internal readonly MessageQueue Queue = new MessageQueue();
         private Thread _thread;
-        private bool _quit;
+        private volatile bool _quit;
 
         private Looper() { }
 
@@ -20,8 +20,6 @@ namespace Android.OS
 
         // The looper of the calling thread: the main looper on the main thread, none elsewhere.
         public static Looper MyLooper() { return _main.IsCurrentThread ? _main : null; }
-
-        public Thread Thread { get { return _thread; } }
 
         internal bool IsCurrentThread { get { return _thread == Thread.CurrentThread; } }
 
@@ -32,7 +30,6 @@ namespace Android.OS
             if (!_main.IsCurrentThread)
             {
                 _main._thread = Thread.CurrentThread;
-                _main._quit = false;
             }
             if (!(SynchronizationContext.Current is LooperSynchronizationContext))
                 SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext(_main));
@@ -42,6 +39,7 @@ namespace Android.OS
         public static void Loop()
         {
             PrepareMainLooper();
+            _main._quit = false;
             while (!_main._quit)
             {
                 var work = _main.Queue.Next(Timeout.InfiniteTimeSpan, () => _main._quit);
@@ -70,7 +68,7 @@ namespace Android.OS
             {
                 var left = end - DateTime.UtcNow;
                 if (left <= TimeSpan.Zero) break;
-                var work = Queue.Next(left, () => _quit);
+                var work = Queue.Next(left, () => false);
                 if (work != null) Dispatch(work);
             }
             RunUntilIdle();

@@ -1,4 +1,5 @@
-// Stand-in for Android (Mono.Android's Android.Runtime): handle types that the app's constructors pass on.
+// Stand-in for Android (Mono.Android's Android.Runtime): handle types that the app's constructors pass on, the
+// unhandled-exception event, and JNI (with no JVM behind it).
 using System;
 
 namespace Android.Runtime
@@ -19,10 +20,7 @@ namespace Android.Runtime
     {
         public static T JavaCast<T>(this Java.Lang.Object instance) where T : class { return instance as T; }
     }
-}
 
-namespace Android.Runtime
-{
     public class RaiseThrowableEventArgs : EventArgs
     {
         public RaiseThrowableEventArgs(Exception exception) { Exception = exception; }

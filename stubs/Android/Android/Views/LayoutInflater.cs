@@ -201,14 +201,16 @@ namespace Android.Views
             if (value == null) return ViewGroup.LayoutParams.WrapContent;
             value = ResourceTable.Resolve(value);
             if (value == "match_parent" || value == "fill_parent") return ViewGroup.LayoutParams.MatchParent;
-            if (value == "wrap_content") return ViewGroup.LayoutParams.WrapContent;
-            return (int)(ResourceTable.Dimension(value) + 0.5f);
+            float px;
+            if (value == "wrap_content" || !ResourceTable.TryDimension(value, out px)) return ViewGroup.LayoutParams.WrapContent;
+            return (int)(px + 0.5f);
         }
 
         static int Dimension(XElement element, string attribute, int defaultValue)
         {
             var value = (string)element.Attribute(ResourceTable.AndroidNs + attribute);
-            return value == null ? defaultValue : (int)(ResourceTable.Dimension(ResourceTable.Resolve(value)) + 0.5f);
+            float px;
+            return value != null && ResourceTable.TryDimension(ResourceTable.Resolve(value), out px) ? (int)(px + 0.5f) : defaultValue;
         }
     }
 

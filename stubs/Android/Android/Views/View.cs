@@ -108,7 +108,6 @@ namespace Android.Views
             set { _enabled = value; RefreshDrawableState(); }
         }
         public virtual bool Clickable { get; set; }
-        public virtual bool LongClickable { get; set; }
         public virtual bool Focusable { get; set; }
         public virtual bool Selected { get; set; }
         public virtual int NextFocusForwardId { get; set; }
@@ -147,22 +146,32 @@ namespace Android.Views
 
         public void Layout(int l, int t, int r, int b) { _left = l; _top = t; _right = r; _bottom = b; _y = t; }
 
-        // A measure spec asking for an exact or at-most size gets that size; otherwise the size the
-        // layout params name, if any.
+        // Measuring: an exact spec gives its size; otherwise the size the layout params name, or the view's
+        // content size (a rough one: text at its text size, an image at its bitmap's size, a group around its
+        // children), at most the spec's size when it sets a limit.
         public void Measure(int widthMeasureSpec, int heightMeasureSpec)
         {
             var p = LayoutParameters;
-            _measuredWidth = MeasuredSize(widthMeasureSpec, p == null ? 0 : p.Width);
-            _measuredHeight = MeasuredSize(heightMeasureSpec, p == null ? 0 : p.Height);
+            int contentWidth, contentHeight;
+            ContentSize(out contentWidth, out contentHeight);
+            _measuredWidth = MeasuredSize(widthMeasureSpec, p == null ? ViewGroup.LayoutParams.WrapContent : p.Width, contentWidth);
+            _measuredHeight = MeasuredSize(heightMeasureSpec, p == null ? ViewGroup.LayoutParams.WrapContent : p.Height, contentHeight);
         }
 
-        static int MeasuredSize(int spec, int wanted)
+        static int MeasuredSize(int spec, int wanted, int content)
         {
             var mode = MeasureSpec.GetMode(spec);
             int size = MeasureSpec.GetSize(spec);
             if (mode == MeasureSpecMode.Exactly) return size;
-            int own = wanted > 0 ? wanted : 0;
-            return mode == MeasureSpecMode.AtMost && wanted == ViewGroup.LayoutParams.MatchParent ? size : own;
+            int own = wanted >= 0 ? wanted : wanted == ViewGroup.LayoutParams.MatchParent && mode == MeasureSpecMode.AtMost ? size : content;
+            return mode == MeasureSpecMode.AtMost ? Math.Min(own, size) : own;
+        }
+
+        // The size of what the view shows, padding included.
+        internal virtual void ContentSize(out int width, out int height)
+        {
+            width = PaddingLeft + PaddingRight;
+            height = PaddingTop + PaddingBottom;
         }
 
         public float GetY() { return _y; }
@@ -264,7 +273,6 @@ namespace Android.Views
         // Focus
 
         public bool IsFocused { get; private set; }
-        public bool HasFocus { get { return IsFocused; } }
         public bool RequestFocus()
         {
             if (!IsShown || !Enabled) return false;
@@ -275,6 +283,7 @@ namespace Android.Views
             SetFocused(true);
             return true;
         }
+        public bool RequestFocusFromTouch() { return RequestFocus(); }
         public void ClearFocus() { if (IsFocused) SetFocused(false); }
 
         static View FindFocused(View v)
@@ -330,8 +339,6 @@ namespace Android.Views
             _click = null;
             if (l != null) Clickable = true;
         }
-
-        public bool HasOnClickListeners { get { return _onClickListener != null; } }
 
         public virtual bool PerformClick()
         {
@@ -404,12 +411,11 @@ namespace Android.Views
         public virtual void AddView(View child) { AddView(child, -1); }
         public virtual void AddView(View child, int index) { AddView(child, index, child.LayoutParameters ?? GenerateDefaultLayoutParams()); }
         public virtual void AddView(View child, LayoutParams @params) { AddView(child, -1, @params); }
-        public virtual void AddView(View child, int width, int height) { AddView(child, -1, NewLayoutParams(width, height)); }
         public virtual void AddView(View child, int index, LayoutParams @params)
         {
             if (child.Parent != null)
                 throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call RemoveView() on the child's parent first.");
-            child.LayoutParameters = @params;
+            child.LayoutParameters = Accepts(@params) ? @params : Convert(@params);
             if (index < 0 || index > _children.Count) _children.Add(child); else _children.Insert(index, child);
             child.Parent = this;
             OnViewAdded(child);
@@ -419,7 +425,6 @@ namespace Android.Views
         {
             if (_children.Remove(view)) { view.Parent = null; OnViewRemoved(view); }
         }
-        public virtual void RemoveViewAt(int index) { RemoveView(_children[index]); }
         public virtual void RemoveAllViews()
         {
             foreach (var child in _children.ToArray()) RemoveView(child);
@@ -441,10 +446,49 @@ namespace Android.Views
 
         public virtual bool OnInterceptTouchEvent(MotionEvent ev) { return false; }
 
+        // Around its children (each measured with no limit, margins added): a frame holds them on top of
+        // each other; a linear layout stacks them in a row or a column.
+        internal override void ContentSize(out int width, out int height) { ChildrenSize(false, false, out width, out height); }
+
+        internal void ChildrenSize(bool stackHorizontally, bool stackVertically, out int width, out int height)
+        {
+            base.ContentSize(out width, out height);
+            int w = 0, h = 0;
+            int unspecified = MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+            foreach (var child in _children)
+            {
+                if (child.Visibility == ViewStates.Gone) continue;
+                child.Measure(unspecified, unspecified);
+                var m = child.LayoutParameters as MarginLayoutParams;
+                int cw = child.MeasuredWidth + (m == null ? 0 : m.LeftMargin + m.RightMargin);
+                int ch = child.MeasuredHeight + (m == null ? 0 : m.TopMargin + m.BottomMargin);
+                w = stackHorizontally ? w + cw : Math.Max(w, cw);
+                h = stackVertically ? h + ch : Math.Max(h, ch);
+            }
+            width += w;
+            height += h;
+        }
+
+        public bool ClipToPadding { get; private set; } = true;
+        public virtual void SetClipToPadding(bool clipToPadding) { ClipToPadding = clipToPadding; }
+
         // Default layout params of a child added without any, and of a child a layout file names
         // with this group as its parent.
         protected virtual LayoutParams GenerateDefaultLayoutParams() { return NewLayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent); }
         internal virtual LayoutParams NewLayoutParams(int width, int height) { return new MarginLayoutParams(width, height); }
+
+        // Params of another kind of group are turned into this group's kind (size and margins kept), as
+        // Android's generateLayoutParams does when a child is added.
+        internal virtual bool Accepts(LayoutParams p) { return p != null; }
+        LayoutParams Convert(LayoutParams p)
+        {
+            if (p == null) return GenerateDefaultLayoutParams();
+            var converted = NewLayoutParams(p.Width, p.Height);
+            var from = p as MarginLayoutParams;
+            var to = converted as MarginLayoutParams;
+            if (from != null && to != null) to.SetMargins(from.LeftMargin, from.TopMargin, from.RightMargin, from.BottomMargin);
+            return converted;
+        }
 
         public partial class LayoutParams : Java.Lang.Object
         {

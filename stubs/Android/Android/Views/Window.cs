@@ -23,11 +23,10 @@ namespace Android.Views
         public View FindViewById(int id) { return DecorView.FindViewById(id); }
         public T FindViewById<T>(int id) where T : View { return DecorView.FindViewById<T>(id); }
 
-        public WindowManagerFlags Flags { get; private set; }
+        internal WindowManagerFlags Flags { get; private set; }
         public void AddFlags(WindowManagerFlags flags) { Flags |= flags; }
-        public void ClearFlags(WindowManagerFlags flags) { Flags &= ~flags; }
 
-        public SoftInput SoftInputMode { get; private set; }
+        internal SoftInput SoftInputMode { get; private set; }
         public void SetSoftInputMode(SoftInput mode) { SoftInputMode = mode; }
 
         public void SetBackgroundDrawable(Drawable drawable) { DecorView.Background = drawable; }
@@ -70,6 +69,7 @@ namespace Android.Views
             outMetrics.WidthPixels = WidthPixels;
             outMetrics.HeightPixels = HeightPixels;
             outMetrics.Density = Density;
+            outMetrics.ScaledDensity = Density;
         }
 
         internal sealed class WindowManagerImpl : Java.Lang.Object, IWindowManager

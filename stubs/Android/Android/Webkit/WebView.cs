@@ -87,7 +87,7 @@ namespace Android.Webkit
             Data = data;
             var title = Regex.Match(data ?? "", @"<title[^>]*>(.*?)</title>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             Title = title.Success ? System.Net.WebUtility.HtmlDecode(title.Groups[1].Value.Trim()) : null;
-            Show(baseUrl ?? "about:blank", historyUrl ?? "about:blank");
+            Show(string.IsNullOrEmpty(baseUrl) ? "about:blank" : baseUrl, string.IsNullOrEmpty(historyUrl) ? "about:blank" : historyUrl);
         }
 
         void Show(string url, string historyEntry)

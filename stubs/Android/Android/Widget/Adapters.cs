@@ -96,7 +96,7 @@ namespace Android.Widget
             NotifyDataSetChanged();
         }
 
-        public int DropDownViewResource { get; private set; }
+        internal int DropDownViewResource { get; private set; }
         public void SetDropDownViewResource(int resource) { DropDownViewResource = resource; }
 
         public override View GetView(int position, View convertView, ViewGroup parent)
@@ -224,6 +224,7 @@ namespace Android.Widget
         protected AbsListView(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
         internal override ViewGroup.LayoutParams NewLayoutParams(int width, int height) { return new LayoutParams(width, height); }
+        internal override bool Accepts(ViewGroup.LayoutParams p) { return p is LayoutParams; }
 
         internal override void ReadAttributes(IAttributeSet attrs)
         {

@@ -25,11 +25,11 @@ namespace Android.Widget
         protected FrameLayout(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
         internal override ViewGroup.LayoutParams NewLayoutParams(int width, int height) { return new LayoutParams(width, height); }
+        internal override bool Accepts(ViewGroup.LayoutParams p) { return p is LayoutParams; }
 
         public new partial class LayoutParams : MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }
-            public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height) { Gravity = gravity; }
             public GravityFlags Gravity { get; set; }
         }
     }
@@ -49,16 +49,20 @@ namespace Android.Widget
         }
 
         public Orientation Orientation { get; set; }
+
+        internal override void ContentSize(out int width, out int height)
+        {
+            ChildrenSize(Orientation == Orientation.Horizontal, Orientation == Orientation.Vertical, out width, out height);
+        }
         public GravityFlags Gravity { get; private set; }
         public void SetGravity(GravityFlags gravity) { Gravity = gravity; }
 
         internal override ViewGroup.LayoutParams NewLayoutParams(int width, int height) { return new LayoutParams(width, height); }
+        internal override bool Accepts(ViewGroup.LayoutParams p) { return p is LayoutParams; }
 
         public new partial class LayoutParams : MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }
-            public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
-            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
             public GravityFlags Gravity { get; set; }
             public float Weight { get; set; }
         }
@@ -76,18 +80,17 @@ namespace Android.Widget
         public void SetGravity(GravityFlags gravity) { Gravity = gravity; }
 
         internal override ViewGroup.LayoutParams NewLayoutParams(int width, int height) { return new LayoutParams(width, height); }
+        internal override bool Accepts(ViewGroup.LayoutParams p) { return p is LayoutParams; }
 
         public new partial class LayoutParams : MarginLayoutParams
         {
             readonly int[] _rules = new int[16];
 
             public LayoutParams(int width, int height) : base(width, height) { }
-            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
 
             // A rule with no anchor is on (-1, Android's TRUE) or off (0).
             public void AddRule(LayoutRules verb) { _rules[(int)verb] = -1; }
             public void AddRule(LayoutRules verb, int anchor) { _rules[(int)verb] = anchor; }
-            public void RemoveRule(LayoutRules verb) { _rules[(int)verb] = 0; }
             public int[] GetRules() { return (int[])_rules.Clone(); }
         }
     }

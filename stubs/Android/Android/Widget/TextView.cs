@@ -4,6 +4,7 @@
 // `type`) goes in at the cursor like a keyboard, one character at a time.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Graphics;
 using Android.Text;
@@ -71,8 +72,18 @@ namespace Android.Widget
 
         public int Length() { return _text.Length; }
 
-        // Replaces text[start, end) with `text` through the input filters and raises the change events.
-        internal void Replace(int start, int end, string text)
+        // Roughly: a character is 0.55 text sizes wide, a line 1.2 text sizes high.
+        internal override void ContentSize(out int width, out int height)
+        {
+            base.ContentSize(out width, out height);
+            var lines = (_text.Length > 0 ? _text : Hint ?? "").Split('\n');
+            width += (int)(lines.Max(l => l.Length) * _textSizePx * 0.55f + 0.5f);
+            height += (int)(lines.Length * _textSizePx * 1.2f + 0.5f);
+        }
+
+        // Replaces text[start, end) with `text` through the input filters and raises the change events;
+        // returns the length put in.
+        internal int Replace(int start, int end, string text)
         {
             text = Filter(text, start, end);
             var args = new TextChangedEventArgs(new Java.Lang.String(_text), start, end - start, text.Length);
@@ -81,6 +92,7 @@ namespace Android.Widget
             TextChanged?.Invoke(this, new TextChangedEventArgs(new Java.Lang.String(_text), start, end - start, text.Length));
             if (_selEnd > _text.Length || _selStart > _text.Length)
                 SetSelectionCore(Math.Min(_selStart, _text.Length), Math.Min(_selEnd, _text.Length));
+            return text.Length;
         }
 
         string Filter(string text, int start, int end)
@@ -97,7 +109,6 @@ namespace Android.Widget
         }
 
         public void SetFilters(IInputFilter[] filters) { _filters = filters ?? new IInputFilter[0]; }
-        public IInputFilter[] GetFilters() { return _filters; }
 
         // Selection (the cursor)
 
@@ -123,7 +134,7 @@ namespace Android.Widget
         public void SetTextColor(Color color) { CurrentTextColor = color.ToArgb(); }
         public int CurrentHintTextColor { get; private set; } = Color.Gray.ToArgb();
         public void SetHintTextColor(Color color) { CurrentHintTextColor = color.ToArgb(); }
-        public int LinkTextColor { get; private set; }
+        internal int LinkTextColor { get; private set; }
         public void SetLinkTextColor(Color color) { LinkTextColor = color.ToArgb(); }
         public bool LinksClickable { get; set; } = true;
 
@@ -138,9 +149,9 @@ namespace Android.Widget
         public void SetMaxLines(int maxLines) { MaxLines = maxLines; }
         public void SetMinLines(int minLines) { MinLines = minLines; }
         public void SetSingleLine(bool singleLine) { MaxLines = singleLine ? 1 : int.MaxValue; MinLines = singleLine ? 1 : 0; }
-        public bool AllCaps { get; private set; }
+        internal bool AllCaps { get; private set; }
         public void SetAllCaps(bool allCaps) { AllCaps = allCaps; }
-        public int TextAppearance { get; private set; }
+        internal int TextAppearance { get; private set; }
         public void SetTextAppearance(Context context, int resId) { TextAppearance = resId; }
 
         // The text size in pixels; set in scaled points, as Android's setTextSize(float).
@@ -155,7 +166,7 @@ namespace Android.Widget
         }
 
         public Typeface Typeface { get; private set; } = Typeface.Default;
-        public TypefaceStyle TypefaceStyle { get; private set; }
+        internal TypefaceStyle TypefaceStyle { get; private set; }
         public virtual void SetTypeface(Typeface tf, TypefaceStyle style) { Typeface = tf; TypefaceStyle = style; }
     }
 
@@ -168,21 +179,21 @@ namespace Android.Widget
 
         public void SetSelection(int index) { SetSelectionCore(index, index); }
         public void SetSelection(int start, int stop) { SetSelectionCore(start, stop); }
-        public void SelectAll() { SetSelectionCore(0, Length()); }
 
-        // Typing: each character replaces the selection and the cursor moves past it, as a keyboard's
-        // input does. A field without a key listener takes no typing; a digits listener only its digits.
+        // Typing, as a user does: a tap at the end of the field (it takes the focus and the cursor goes to
+        // the end), then each character replaces the selection and the cursor moves past it. A field
+        // without a key listener takes no typing; a digits listener only its digits.
         internal void Type(string text)
         {
+            RequestFocus();
+            SetSelectionCore(Length(), Length());
             foreach (char c in text)
             {
                 if (KeyListener == null) return;
                 var digits = KeyListener as DigitsKeyListener;
                 if (digits != null && digits.Accepted.IndexOf(c) < 0) continue;
                 int start = Math.Min(SelectionStart, SelectionEnd), end = Math.Max(SelectionStart, SelectionEnd);
-                int before = Length();
-                Replace(start, end, c.ToString());
-                int at = start + (Length() - (before - (end - start)));
+                int at = Math.Min(start + Replace(start, end, c.ToString()), Length());
                 SetSelectionCore(at, at);
             }
         }

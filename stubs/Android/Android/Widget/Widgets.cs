@@ -18,6 +18,13 @@ namespace Android.Widget
         public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         protected ImageView(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
+        internal override void ContentSize(out int width, out int height)
+        {
+            base.ContentSize(out width, out height);
+            var bitmap = Drawable as BitmapDrawable;
+            if (bitmap != null && bitmap.Bitmap != null) { width += bitmap.Bitmap.Width; height += bitmap.Bitmap.Height; }
+        }
+
         // The image shown: the last drawable, bitmap or resource set.
         public Drawable Drawable { get; private set; }
 

@@ -105,11 +105,9 @@ namespace Android.Content.PM
     {
         internal PackageInfo(string packageName)
         {
-            PackageName = packageName;
             Signatures = new[] { new Signature(System.Text.Encoding.UTF8.GetBytes("CN=" + packageName)) };
         }
 
-        public string PackageName { get; set; }
         public Signature[] Signatures { get; set; }
     }
 

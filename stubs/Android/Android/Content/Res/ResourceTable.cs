@@ -200,9 +200,15 @@ namespace Android.Content.Res
             }
         }
 
-        // A value's text, following references (@color/x, @string/x...) to other values.
+        // A value's text, following references (@color/x, @string/x...) to other values, and theme attributes
+        // (?attr/x) to the app's style items or AppCompat's defaults.
         internal static string Resolve(string raw)
         {
+            if (raw != null && raw.StartsWith("?"))
+            {
+                var attr = raw.Substring(raw.LastIndexOfAny(new[] { '/', ':', '?' }) + 1);
+                raw = ThemeAttribute(attr);
+            }
             for (int depth = 0; raw != null && raw.StartsWith("@") && !raw.StartsWith("@+") && depth < 10; depth++)
             {
                 var r = raw.Substring(1);
@@ -217,6 +223,24 @@ namespace Android.Content.Res
                 raw = type == "string" ? StringText(value) : value.Value.Trim();
             }
             return raw;
+        }
+
+        // A theme attribute: the item the app's styles set, else AppCompat's default; null when none.
+        internal static string ThemeAttribute(string name)
+        {
+            var item = StyleItem(name) ?? StyleItem("android:" + name);
+            if (item != null) return item;
+            return name == "actionBarSize" ? "56dp" : null;
+        }
+
+        static string StyleItem(string itemName)
+        {
+            var values = Path.Combine(Folder, "values");
+            if (!Directory.Exists(values)) return null;
+            foreach (var file in Directory.GetFiles(values, "*.xml"))
+                foreach (var item in XDocument.Load(file).Root.Elements("style").Elements("item"))
+                    if ((string)item.Attribute("name") == itemName) return item.Value.Trim();
+            return null;
         }
 
         static string FrameworkColor(string name)
@@ -256,7 +280,15 @@ namespace Android.Content.Res
             return sb.ToString().Trim(' ');
         }
 
-        // A dimension ("16dp", "14sp", "2px"...) in pixels of the stand-in's phone (density 3).
+        // A dimension ("16dp", "14sp", "2px"...) in pixels of the stand-in's phone (density 3); false when the
+        // text is none.
+        internal static bool TryDimension(string text, out float px)
+        {
+            px = 0;
+            try { px = Dimension(text); return true; }
+            catch (FormatException) { return false; }
+        }
+
         internal static float Dimension(string text)
         {
             text = (text ?? "").Trim();

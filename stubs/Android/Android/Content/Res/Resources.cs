@@ -158,31 +158,18 @@ namespace Android.Content.Res
             readonly Resources _resources;
             internal Theme(Resources resources) { _resources = resources; }
 
-            // Theme attributes: an item the app's styles set, else the AppCompat default (actionBarSize: 56dp).
+            // A dimension attribute of the theme: an item the app's styles set, else AppCompat's default
+            // (actionBarSize: 56dp).
             public bool ResolveAttribute(int resid, TypedValue outValue, bool resolveRefs)
             {
                 string type, name;
                 bool framework;
                 if (!ResourceTable.TryName(resid, out type, out name, out framework) || type != "attr") return false;
-                var set = StyleItem(name) ?? StyleItem("android:" + name);
-                if (set == null && name == "actionBarSize") set = "56dp";
-                if (set == null) return false;
-                set = ResourceTable.Resolve(set);
+                var value = ResourceTable.Resolve(ResourceTable.ThemeAttribute(name));
                 float px;
-                try { px = ResourceTable.Dimension(set); }
-                catch (FormatException) { return false; }
+                if (value == null || !ResourceTable.TryDimension(value, out px)) return false;
                 outValue.Data = TypedValue.ComplexFromDimension(px, ComplexUnitType.Px);
                 return true;
-            }
-
-            static string StyleItem(string itemName)
-            {
-                var values = System.IO.Path.Combine(ResourceTable.Folder, "values");
-                if (!Directory.Exists(values)) return null;
-                foreach (var file in Directory.GetFiles(values, "*.xml"))
-                    foreach (var item in XDocument.Load(file).Root.Elements("style").Elements("item"))
-                        if ((string)item.Attribute("name") == itemName) return item.Value.Trim();
-                return null;
             }
         }
 

@@ -166,14 +166,13 @@ namespace Android.Support.V4.App
 
         private void MoveToState(Fragment f, int target)
         {
-            var child = f.ChildManagerOrNull;
             if (f.State == Fragment.Initializing && target >= Fragment.Created)
             {
                 f.Activity = Host;
                 f.OnAttach(f.Activity);
                 f.OnCreate(null);
                 f.State = Fragment.Created;
-                if ((child = f.ChildManagerOrNull) != null) child.DispatchState(Fragment.Created);
+                DispatchChild(f, Fragment.Created);
             }
             if (f.State == Fragment.Created && target >= Fragment.ActivityCreated)
             {
@@ -186,36 +185,36 @@ namespace Android.Support.V4.App
                 }
                 f.OnActivityCreated(null);
                 f.State = Fragment.ActivityCreated;
-                if ((child = f.ChildManagerOrNull) != null) child.DispatchState(Fragment.ActivityCreated);
+                DispatchChild(f, Fragment.ActivityCreated);
             }
             if (f.State == Fragment.ActivityCreated && target >= Fragment.Started)
             {
                 f.OnStart();
                 f.State = Fragment.Started;
-                if (child != null) child.DispatchState(Fragment.Started);
+                DispatchChild(f, Fragment.Started);
             }
             if (f.State == Fragment.Started && target >= Fragment.Resumed)
             {
                 f.OnResume();
                 f.State = Fragment.Resumed;
-                if (child != null) child.DispatchState(Fragment.Resumed);
+                DispatchChild(f, Fragment.Resumed);
             }
 
             if (f.State == Fragment.Resumed && target < Fragment.Resumed)
             {
-                if (child != null) child.DispatchState(Fragment.Started);
+                DispatchChild(f, Fragment.Started);
                 f.OnPause();
                 f.State = Fragment.Started;
             }
             if (f.State == Fragment.Started && target < Fragment.Started)
             {
-                if (child != null) child.DispatchState(Fragment.ActivityCreated);
+                DispatchChild(f, Fragment.ActivityCreated);
                 f.OnStop();
                 f.State = Fragment.ActivityCreated;
             }
             if (f.State == Fragment.ActivityCreated && target < Fragment.ActivityCreated)
             {
-                if (child != null) child.DispatchState(Fragment.Created);
+                DispatchChild(f, Fragment.Created);
                 f.OnDestroyView();
                 var parent = f.View == null ? null : f.View.Parent as ViewGroup;
                 if (parent != null) parent.RemoveView(f.View);
@@ -224,12 +223,17 @@ namespace Android.Support.V4.App
             }
             if (f.State == Fragment.Created && target < Fragment.Created)
             {
-                if (child != null) child.DispatchState(Fragment.Initializing);
+                DispatchChild(f, Fragment.Initializing);
                 f.OnDestroy();
                 f.OnDetach();
                 f.Activity = null;
                 f.State = Fragment.Initializing;
             }
+        }
+
+        private static void DispatchChild(Fragment f, int state)
+        {
+            if (f.ChildManagerOrNull != null) f.ChildManagerOrNull.DispatchState(state);
         }
 
         private ViewGroup FindContainer(int id)

@@ -1,5 +1,6 @@
-// Stand-in for the Android Support library v4 (Android.Support.V4.Util.LruCache): a cache of at most MaxSize, the
-// entries' sizes given by SizeOf (1 each unless overridden); putting past the limit evicts the least recently used.
+// Stand-in for the Android Support library v4 (Android.Support.V4.Util.LruCache): a cache of at most the size it
+// is made with, the entries' sizes given by SizeOf (1 each unless overridden); putting past the limit evicts the
+// least recently used.
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,7 @@
 // Stand-in for the Android Support library v4 (Android.Support.V4.Widget.DrawerLayout): a view group whose first
 // child is the content and whose other children are drawers at an edge (their layout_gravity). It keeps which
-// drawers are open and tells its listener and DrawerOpened handlers when one opens or closes; nothing slides.
+// drawers are open (a closed drawer is not shown) and tells its listener and DrawerOpened handlers when one opens
+// or closes; nothing slides.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -70,6 +71,13 @@ namespace Android.Support.V4.Widget
             return lp == null ? 0 : Edge(lp.Gravity);
         }
 
+        public override void OnViewAdded(View child)
+        {
+            base.OnViewAdded(child);
+            int edge = EdgeOf(child);
+            if (edge != 0 && !_open.Contains(edge)) child.Visibility = Android.Views.ViewStates.Invisible;
+        }
+
         private View FindDrawer(int edge)
         {
             for (int i = 0; i < ChildCount; i++)
@@ -80,7 +88,8 @@ namespace Android.Support.V4.Widget
         private void SetOpen(int edge, bool open)
         {
             if (open ? !_open.Add(edge) : !_open.Remove(edge)) return;
-            var drawer = FindDrawer(edge);
+            var drawer = edge == 0 ? null : FindDrawer(edge);
+            if (drawer != null) drawer.Visibility = open ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Invisible;
             if (open)
             {
                 if (_listener != null) _listener.OnDrawerOpened(drawer);

@@ -1,0 +1,194 @@
+// The device: the part of the Android host (a stand-in, not the app) that starts the app as the launcher does
+// and shows it as text. After each change it prints the activity in front, the dialogs, each visible view that
+// has an id (`id-name  Type  text`), list items with their index, and new toasts and outgoing intents. It takes
+// the commands `tap ID`, `type ID TEXT`, `item LIST-ID INDEX`, `back`, `screen`, `wait SECONDS`, `push JSON`,
+// `geofence ZONE-ID`, `quit`. Tests drive the same class in-process.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Android.App;
+using Android.Content;
+using Android.Support.V7.Widget;
+using Android.Views;
+using Android.Webkit;
+using Android.Widget;
+
+namespace Device
+{
+    public sealed class Device
+    {
+        static readonly Dictionary<int, string> IdNames = typeof(Frontend.Resource.Id).GetFields(BindingFlags.Public | BindingFlags.Static)
+            .Where(f => f.IsLiteral).GroupBy(f => (int)f.GetRawConstantValue()).ToDictionary(g => g.Key, g => g.First().Name);
+
+        readonly TextWriter _out;
+        int _toasts, _intents;
+        string _shown;
+
+        public Device(TextWriter output) { _out = output; }
+
+        // Starts the app: its Application, then its launcher activity, and runs it until it is quiet.
+        public void Start()
+        {
+            ActivityThread.Launch(typeof(Frontend.LpApplication).Assembly);
+            Settle();
+        }
+
+        // Runs the main thread until the screen has not changed for a second (at most the given time).
+        public void Settle(double maxSeconds = 20)
+        {
+            var end = DateTime.UtcNow.AddSeconds(maxSeconds);
+            string last = null;
+            var stable = 0;
+            while (DateTime.UtcNow < end && stable < 5)
+            {
+                ActivityThread.RunFor(TimeSpan.FromMilliseconds(200));
+                var now = Screen();
+                stable = now == last ? stable + 1 : 0;
+                last = now;
+            }
+            Print(false);
+        }
+
+        // Runs the main thread until the condition holds (or the time is up); true when it holds.
+        public bool WaitFor(Func<bool> condition, double seconds = 20)
+        {
+            var held = ActivityThread.RunUntil(condition, TimeSpan.FromSeconds(seconds));
+            Print(false);
+            return held;
+        }
+
+        // Carries out one command line; false for `quit`.
+        public bool Execute(string line)
+        {
+            var parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return true;
+            switch (parts[0])
+            {
+                case "quit": return false;
+                case "screen": Print(true); return true;
+                case "wait": ActivityThread.RunFor(TimeSpan.FromSeconds(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture))); Print(false); return true;
+                case "tap": Tap(parts[1]); break;
+                case "type": ((TextView)Find(parts[1])).Text = parts.Length > 2 ? parts[2] : ""; break;
+                case "item": Item(parts[1], int.Parse(parts[2])); break;
+                case "back": ActivityThread.PressBack(); break;
+                case "push": PushSharp.Client.PushClient.ReceiveMessage(line.Trim().Substring(4).Trim()); break;
+                case "geofence": Geofence.Plugin.CrossGeofence.ReportEntered(parts[1]); break;
+                default: _out.WriteLine("? commands: tap ID, type ID TEXT, item LIST-ID INDEX, back, screen, wait SECONDS, push JSON, geofence ZONE-ID, quit"); return true;
+            }
+            Settle();
+            return true;
+        }
+
+        // The view with the given id name, in the dialog in front, else in the activity in front.
+        public View Find(string idName)
+        {
+            var id = IdNames.FirstOrDefault(p => p.Value == idName).Key;
+            foreach (var root in Roots().Reverse())
+            {
+                var view = root.FindViewById(id);
+                if (view != null) return view;
+            }
+            throw new ArgumentException("No view " + idName + " on the screen");
+        }
+
+        void Tap(string name)
+        {
+            var dialog = ActivityThread.Dialogs.LastOrDefault() as AlertDialog;
+            DialogButtonType button;
+            if (dialog != null && Enum.TryParse(name, true, out button) && dialog.Buttons.ContainsKey(button))
+            {
+                dialog.PerformButton(button);
+                return;
+            }
+            Find(name).PerformClick();
+        }
+
+        void Item(string listName, int index)
+        {
+            var list = (ViewGroup)Find(listName);
+            var item = list.GetChildAt(index);
+            if (list is AdapterView adapterView) adapterView.PerformItemClick(item, index, index);
+            else item.PerformClick();
+        }
+
+        IEnumerable<View> Roots()
+        {
+            var top = ActivityThread.TopActivity;
+            if (top != null) yield return top.Window.DecorView;
+            foreach (var dialog in ActivityThread.Dialogs.ToList()) yield return dialog.Window.DecorView;
+        }
+
+        // The screen as text: the activity in front, its views, then each dialog with its views.
+        public string Screen()
+        {
+            var text = new StringBuilder();
+            var top = ActivityThread.TopActivity;
+            text.AppendLine("== " + (top == null ? "(no activity)" : top.GetType().Name));
+            if (top != null) Describe(top.Window.DecorView, text, "");
+            foreach (var dialog in ActivityThread.Dialogs.ToList())
+            {
+                var alert = dialog as AlertDialog;
+                text.AppendLine("-- dialog " + dialog.GetType().Name + (alert != null && alert.Message != null ? "  " + alert.Message : ""));
+                if (alert != null)
+                    foreach (var button in alert.Buttons) text.AppendLine("  " + button.Key.ToString().ToLowerInvariant() + "  Button  " + button.Value);
+                Describe(dialog.Window.DecorView, text, "  ");
+            }
+            return text.ToString();
+        }
+
+        void Describe(View view, StringBuilder text, string indent)
+        {
+            if (view == null || view.Visibility != ViewStates.Visible) return;
+            string name;
+            if (view.Id != View.NoId && IdNames.TryGetValue(view.Id, out name))
+                text.AppendLine(indent + name + "  " + view.GetType().Name + "  " + TextOf(view));
+            var group = view as ViewGroup;
+            if (group == null) return;
+            var isList = view is AdapterView || view is RecyclerView;
+            for (var i = 0; i < group.ChildCount; i++)
+            {
+                var child = group.GetChildAt(i);
+                if (isList) text.AppendLine(indent + "  [" + i + "] " + string.Join(" | ", Texts(child)));
+                Describe(child, text, isList ? indent + "    " : indent);
+            }
+        }
+
+        static string TextOf(View view)
+        {
+            var check = view as CompoundButton;
+            if (check != null) return (check.Checked ? "[x] " : "[ ] ") + check.Text;
+            var textView = view as TextView;
+            if (textView != null) return string.IsNullOrEmpty(textView.Text) && !string.IsNullOrEmpty(textView.Hint) ? "(" + textView.Hint + ")" : textView.Text;
+            var web = view as WebView;
+            if (web != null) return web.Url;
+            return "";
+        }
+
+        static IEnumerable<string> Texts(View view)
+        {
+            if (view == null || view.Visibility != ViewStates.Visible) yield break;
+            var textView = view as TextView;
+            if (textView != null && !string.IsNullOrEmpty(textView.Text)) yield return textView.Text;
+            var group = view as ViewGroup;
+            if (group == null) yield break;
+            for (var i = 0; i < group.ChildCount; i++)
+                foreach (var text in Texts(group.GetChildAt(i))) yield return text;
+        }
+
+        // Prints the screen when it changed (or always), then the toasts and intents that came since.
+        void Print(bool always)
+        {
+            var screen = Screen();
+            if (always || screen != _shown) _out.Write(screen);
+            _shown = screen;
+            var toasts = ActivityThread.Toasts;
+            for (; _toasts < toasts.Count; _toasts++) _out.WriteLine("toast: " + toasts[_toasts]);
+            var intents = ActivityThread.OutgoingIntents;
+            for (; _intents < intents.Count; _intents++) _out.WriteLine("intent: " + intents[_intents]);
+            _out.Flush();
+        }
+    }
+}

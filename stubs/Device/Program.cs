@@ -1,0 +1,18 @@
+// The device's console: starts the app, then reads commands from standard input (piped or typed).
+using System;
+
+namespace Device
+{
+    public static class Program
+    {
+        public static void Main()
+        {
+            var device = new Device(Console.Out);
+            device.Start();
+            string line;
+            while ((line = Console.ReadLine()) != null && device.Execute(line))
+            {
+            }
+        }
+    }
+}
