@@ -65,16 +65,17 @@ namespace Device
         {
             var parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0) return true;
+            var rest = line.Trim().Substring(parts[0].Length).Trim();
             switch (parts[0])
             {
                 case "quit": return false;
                 case "screen": Print(true); return true;
                 case "wait": ActivityThread.RunFor(TimeSpan.FromSeconds(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture))); Print(false); return true;
-                case "tap": Tap(parts[1]); break;
+                case "tap": Tap(rest); break;
                 case "type": ((TextView)Find(parts[1])).Text = parts.Length > 2 ? parts[2] : ""; break;
                 case "item": Item(parts[1], int.Parse(parts[2])); break;
                 case "back": ActivityThread.PressBack(); break;
-                case "push": PushSharp.Client.PushClient.ReceiveMessage(line.Trim().Substring(4).Trim()); break;
+                case "push": PushSharp.Client.PushClient.ReceiveMessage(rest); break;
                 case "geofence": Geofence.Plugin.CrossGeofence.ReportEntered(parts[1]); break;
                 default: _out.WriteLine("? commands: tap ID, type ID TEXT, item LIST-ID INDEX, back, screen, wait SECONDS, push JSON, geofence ZONE-ID, quit"); return true;
             }
@@ -82,16 +83,28 @@ namespace Device
             return true;
         }
 
-        // The view with the given id name, in the dialog in front, else in the activity in front.
-        public View Find(string idName)
+        // The view with the given id name, or the clickable text with that text ("OK"), in the dialog in front,
+        // else in the activity in front.
+        public View Find(string name)
         {
-            var id = IdNames.FirstOrDefault(p => p.Value == idName).Key;
+            var id = IdNames.FirstOrDefault(p => p.Value == name).Key;
+            var text = name.Trim('"');
             foreach (var root in Roots().Reverse())
             {
-                var view = root.FindViewById(id);
+                var view = IdNames.ContainsKey(id) ? root.FindViewById(id) : null;
+                if (view != null && view.IsShown) return view;
+                view = Views(root).FirstOrDefault(v => v.IsShown && v.Clickable && v is TextView && string.Equals(((TextView)v).Text, text, StringComparison.OrdinalIgnoreCase));
                 if (view != null) return view;
             }
-            throw new ArgumentException("No view " + idName + " on the screen");
+            throw new ArgumentException("No view " + name + " on the screen");
+        }
+
+        static IEnumerable<View> Views(View view)
+        {
+            yield return view;
+            var group = view as ViewGroup;
+            for (var i = 0; group != null && i < group.ChildCount; i++)
+                foreach (var child in Views(group.GetChildAt(i))) yield return child;
         }
 
         void Tap(string name)
@@ -103,7 +116,9 @@ namespace Device
                 dialog.PerformButton(button);
                 return;
             }
-            Find(name).PerformClick();
+            var view = Find(name);
+            if (view.Enabled) view.PerformClick();
+            else _out.WriteLine(name + " is disabled");
         }
 
         void Item(string listName, int index)
@@ -143,8 +158,11 @@ namespace Device
         {
             if (view == null || view.Visibility != ViewStates.Visible) return;
             string name;
-            if (view.Id != View.NoId && IdNames.TryGetValue(view.Id, out name))
-                text.AppendLine(indent + name + "  " + view.GetType().Name + "  " + TextOf(view));
+            var textView = view as TextView;
+            if (!(view.Id != View.NoId && IdNames.TryGetValue(view.Id, out name)))
+                name = view.Clickable && textView != null && !string.IsNullOrEmpty(textView.Text) ? "\"" + textView.Text + "\"" : null;
+            if (name != null)
+                text.AppendLine(indent + name + "  " + view.GetType().Name + "  " + TextOf(view) + (view.Enabled ? "" : "  (disabled)"));
             var group = view as ViewGroup;
             if (group == null) return;
             var isList = view is AdapterView || view is RecyclerView;

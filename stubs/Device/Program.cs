@@ -10,8 +10,16 @@ namespace Device
             var device = new Device(Console.Out);
             device.Start();
             string line;
-            while ((line = Console.ReadLine()) != null && device.Execute(line))
+            while ((line = Console.ReadLine()) != null)
             {
+                try
+                {
+                    if (!device.Execute(line)) break;
+                }
+                catch (ArgumentException e)
+                {
+                    Console.WriteLine("! " + e.Message);
+                }
             }
         }
     }

@@ -1,0 +1,152 @@
+// Test helper: the replacement server as a process of its own, and the device with the app on a thread of its
+// own (the app's main thread), started once for the whole run; tests hand the device their work with Run.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Program.Tests
+{
+    public sealed class Phone : IDisposable
+    {
+        readonly BlockingCollection<Action> _work = new BlockingCollection<Action>();
+        readonly StringBuilder _serverLog = new StringBuilder();
+        readonly Process _server;
+
+        public Device.Device Device { get; private set; }
+        public StringWriter Output { get; } = new StringWriter();
+        public string ServerUrl { get; }
+
+        public Phone()
+        {
+            var port = FreePort();
+            ServerUrl = "http://127.0.0.1:" + port;
+            var bin = AppContext.BaseDirectory;
+            _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(bin, "Server.dll") + "\" " + port + " \"" + Path.Combine(bin, "partner.xml") + "\"")
+            {
+                RedirectStandardOutput = true,
+                UseShellExecute = false,
+            });
+            _server.OutputDataReceived += (sender, e) => { lock (_serverLog) _serverLog.AppendLine(e.Data); };
+            _server.BeginOutputReadLine();
+            WaitForServer();
+
+            // A phone of its own: the app keeps its files under this home, and reaches the replacement server.
+            var home = Path.Combine(Path.GetTempPath(), "program-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("HOME", home);
+            Environment.SetEnvironmentVariable("LP_SERVER_URL", ServerUrl + "/IPLPhoneServer");
+            Environment.SetEnvironmentVariable("LP_BEST2PAY_URL", ServerUrl + "/best2pay/");
+
+            new Thread(() => { foreach (var work in _work.GetConsumingEnumerable()) work(); }) { IsBackground = true, Name = "main" }.Start();
+            Run(() =>
+            {
+                Device = new Device.Device(Output);
+                Device.Start();
+            });
+        }
+
+        // What the server printed (SMS codes it "sends", card gateway changes).
+        public string ServerLog { get { lock (_serverLog) return _serverLog.ToString(); } }
+
+        // Runs work on the app's main thread and waits for it.
+        public T Run<T>(Func<T> work)
+        {
+            var result = default(T);
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                _work.Add(() =>
+                {
+                    try { result = work(); }
+                    catch (Exception e) { error = e; }
+                    done.Set();
+                });
+                done.Wait();
+            }
+            if (error != null) throw new Exception("On the device: " + error.Message, error);
+            return result;
+        }
+
+        public void Run(Action work) { Run(() => { work(); return 0; }); }
+
+        // Carries out device commands (`tap ID`, `type ID TEXT`, ...) and returns the screen after them.
+        public string Do(params string[] commands)
+        {
+            return Run(() =>
+            {
+                foreach (var command in commands) Device.Execute(command);
+                return Device.Screen();
+            });
+        }
+
+        // Runs the app until the screen shows the text (or the time is up) and returns the screen.
+        public string WaitFor(string text, double seconds = 20)
+        {
+            return Run(() =>
+            {
+                Device.WaitFor(() => Device.Screen().Contains(text), seconds);
+                return Device.Screen();
+            });
+        }
+
+        public string Screen { get { return Run(() => Device.Screen()); } }
+
+        // Brings the app to its main screen: through the first start's language and city pickers where they
+        // are up, else back from whatever screen is in front. Returns the main screen.
+        public string Home()
+        {
+            var screen = Run(() =>
+            {
+                Device.WaitFor(() => Device.Screen().Contains("MainScreenList") || Device.Screen().Contains("Choose your language"));
+                return Device.Screen();
+            });
+            if (screen.Contains("Choose your language"))
+            {
+                Do("item dialogFragmentChoiceListView 1", "tap CONTINUE");
+                WaitFor("Choose your city");
+                Do("item dialogFragmentChoiceListView 1", "tap CONTINUE");
+            }
+            for (var i = 0; i < 6 && !Screen.StartsWith("== MainScreenActivity"); i++) Do("back");
+            return WaitFor("MainScreenList");
+        }
+
+        // Sends a control request to the replacement server (e.g. "control/best2pay?paid=true").
+        public string Control(string path)
+        {
+            using (var client = new WebClient()) return client.UploadString(ServerUrl + "/" + path, "");
+        }
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        void WaitForServer()
+        {
+            for (var i = 0; i < 100 && !ServerLog.Contains(ServerUrl); i++) Thread.Sleep(100);
+        }
+
+        public void Dispose()
+        {
+            _work.CompleteAdding();
+            if (!_server.HasExited) _server.Kill();
+        }
+    }
+
+    [CollectionDefinition("phone")]
+    public sealed class PhoneCollection : ICollectionFixture<Phone>
+    {
+    }
+}
