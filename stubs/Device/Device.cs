@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -34,6 +35,22 @@ namespace Device
         {
             ActivityThread.Launch(typeof(Frontend.LpApplication).Assembly);
             Settle();
+        }
+
+        // Installs the app anew, as "clear data" and a new start do: its activities close, its files (home folder
+        // and isolated storage) are gone, and it starts again from the launcher in this same process.
+        public void Reinstall()
+        {
+            foreach (var activity in ActivityThread.Activities.Reverse().ToList()) activity.Finish();
+            ActivityThread.RunUntilIdle();
+            ActivityThread.Reset();
+            var home = Path.Combine(Path.GetTempPath(), "device-home-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("HOME", home);
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+                foreach (var name in store.GetFileNames("*")) store.DeleteFile(name);
+            _toasts = _intents = 0;
+            Start();
         }
 
         // Runs the main thread until the screen has not changed for a second (at most the given time).

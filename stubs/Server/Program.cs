@@ -60,7 +60,14 @@ static partial class Server
             byte[] reply;
             lock (Lock)
             {
-                if (path.EndsWith("/control/best2pay"))
+                if (path.EndsWith("/control/data"))
+                {
+                    // A test's own change of the partner's data: one attribute of one top-level element.
+                    var query = request.QueryString;
+                    Data.Element(query["element"]).SetAttributeValue(query["attribute"], query["value"]);
+                    reply = Encoding.UTF8.GetBytes("ok");
+                }
+                else if (path.EndsWith("/control/best2pay"))
                 {
                     GatewayPays = request.QueryString["paid"] == "true";
                     foreach (var order in Gateway.Values.Where(order => GatewayPays && !order.Paid))

@@ -118,6 +118,16 @@ namespace Program.Tests
             return WaitFor("MainScreenList");
         }
 
+        // Installs the app anew (its files gone) and starts it; Home() then goes through the first start again.
+        public string Reinstall()
+        {
+            return Run(() =>
+            {
+                Device.Reinstall();
+                return Device.Screen();
+            });
+        }
+
         // Sends a control request to the replacement server (e.g. "control/best2pay?paid=true").
         public string Control(string path)
         {
