@@ -66,6 +66,11 @@ namespace BackendLibrary {
 		}
 
 		public static string GetServerAddress() {
+			// The setting LP_SERVER_URL points this request at the same server as the others.
+			var url = System.Environment.GetEnvironmentVariable ("LP_SERVER_URL");
+			if (!string.IsNullOrEmpty (url)) {
+				return Server.GetServerByUrl (url).UrlPost;
+			}
 			if (new LpPlatformConfiguration ().IsDebugConfiguration) {
 				return Server.TEST_SERVER.UrlPost;
 			} else {

@@ -236,7 +236,7 @@ namespace Frontend
 				mainScreenActivityv.ScrollToTop();
 			}
 
-			ShowHintFragment(41);
+			ShowHintFragment((int)HintType.MainScreenFirstPresent);
 		}
 
 		public void ShowBonusCardHintOnMainScreen(Hint hint) 
@@ -248,7 +248,7 @@ namespace Frontend
 				mainScreenActivityv.ScrollToTop(); 
 			}
 
-			ShowHintFragment(40);
+			ShowHintFragment((int)HintType.MainScreenBonusCard);
 		}
 
 		public void ShowPointsHintOnPresentScreen(int cardId, Hint hint) 
@@ -281,13 +281,13 @@ namespace Frontend
 
 			bundle.PutInt("HINT_PRESENT_ID", cardId);
 
-			HintGeneralFragment hintFragment = HintGeneralFragment.NewInstance(45, bundle);
+			HintGeneralFragment hintFragment = HintGeneralFragment.NewInstance((int)HintType.PresentScreenHowToGetPresent, bundle);
 			hintFragment.ShowFragment();
 		}
 
 		public void ShowValidateBonusCardHintOnSumInputScreen(Hint hint) 
 		{
-			ShowHintFragment(42);
+			ShowHintFragment((int)HintType.SumScreenHowToUseBonusCard);
 		}
 
 		public void ShowExitPresentValidationHintOnMainScreen(Hint hint) 
@@ -299,7 +299,7 @@ namespace Frontend
 			if (mainScreenActivity != null) 
 			{
 				mainScreenActivity.ScrollToTop();
-				ShowHintFragment(43);
+				ShowHintFragment((int)HintType.MainScreenDoNotForgetBonusCard);
 			}
 		}
 

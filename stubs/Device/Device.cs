@@ -1,8 +1,10 @@
 // The device: the part of the Android host (a stand-in, not the app) that starts the app as the launcher does
 // and shows it as text. After each change it prints the activity in front, the dialogs, each visible view that
-// has an id (`id-name  Type  text`), list items with their index, and new toasts and outgoing intents. It takes
-// the commands `tap ID`, `type ID TEXT`, `item LIST-ID INDEX`, `back`, `screen`, `wait SECONDS`, `push JSON`,
-// `geofence ZONE-ID`, `quit`. Tests drive the same class in-process.
+// has an id (`id-name  Type  text`), list items with their index, and new toasts, outgoing intents and
+// notifications. It takes the commands `tap ID`, `type ID TEXT`, `item LIST-ID INDEX`, `back`, `screen`,
+// `wait SECONDS`, `push JSON`, `geofence ZONE-ID`, `home` (the Home key), `launch` (the app's icon: back from the
+// background), `notification ID` (opens it), `navigate URL [HTML]` (the page in the web view on the screen goes to
+// URL), `quit`. Tests drive the same class in-process.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,6 +14,7 @@ using System.Reflection;
 using System.Text;
 using Android.App;
 using Android.Content;
+using Android.Support.V4.View;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Webkit;
@@ -26,6 +29,7 @@ namespace Device
 
         readonly TextWriter _out;
         int _toasts, _intents;
+        readonly HashSet<Notification> _notifications = new HashSet<Notification>();
         string _shown;
 
         public Device(TextWriter output) { _out = output; }
@@ -93,8 +97,12 @@ namespace Device
                 case "item": Item(parts[1], int.Parse(parts[2])); break;
                 case "back": ActivityThread.PressBack(); break;
                 case "push": PushSharp.Client.PushClient.ReceiveMessage(rest); break;
-                case "geofence": Geofence.Plugin.CrossGeofence.ReportEntered(parts[1]); break;
-                default: _out.WriteLine("? commands: tap ID, type ID TEXT, item LIST-ID INDEX, back, screen, wait SECONDS, push JSON, geofence ZONE-ID, quit"); return true;
+                case "geofence": if (!Geofence.Plugin.CrossGeofence.ReportEntered(parts[1])) _out.WriteLine("! No monitored zone " + parts[1]); break;
+                case "home": ActivityThread.PressHome(); break;
+                case "launch": ActivityThread.BringToFront(); break;
+                case "notification": lock (ActivityThread.Notifications) ActivityThread.Notifications[int.Parse(parts[1])].ContentIntent.Send(); break;
+                case "navigate": ((WebView)Roots().Reverse().SelectMany(Views).First(v => v is WebView && v.IsShown)).Navigate(parts[1], parts.Length > 2 ? parts[2] : null); break;
+                default: _out.WriteLine("? commands: tap ID, type ID TEXT, item LIST-ID INDEX, back, screen, wait SECONDS, push JSON, geofence ZONE-ID, home, launch, notification ID, navigate URL [HTML], quit"); return true;
             }
             Settle();
             return true;
@@ -108,8 +116,8 @@ namespace Device
             var text = name.Trim('"');
             foreach (var root in Roots().Reverse())
             {
-                var view = IdNames.ContainsKey(id) ? root.FindViewById(id) : null;
-                if (view != null && view.IsShown) return view;
+                var view = IdNames.ContainsKey(id) ? Views(root).FirstOrDefault(v => v.Id == id && v.IsShown) : null;
+                if (view != null) return view;
                 view = Views(root).FirstOrDefault(v => v.IsShown && v.Clickable && v is TextView && string.Equals(((TextView)v).Text, text, StringComparison.OrdinalIgnoreCase));
                 if (view != null) return view;
             }
@@ -121,7 +129,8 @@ namespace Device
             yield return view;
             var group = view as ViewGroup;
             for (var i = 0; group != null && i < group.ChildCount; i++)
-                foreach (var child in Views(group.GetChildAt(i))) yield return child;
+                if (!(view is ViewPager pager) || pager.IsCurrentPage(group.GetChildAt(i)))
+                    foreach (var child in Views(group.GetChildAt(i))) yield return child;
         }
 
         void Tap(string name)
@@ -133,7 +142,18 @@ namespace Device
                 dialog.PerformButton(button);
                 return;
             }
+            // The action bar's home/up button (`tap up`: it opens the drawer where there is one), or an item of the
+            // options menu in the action bar.
+            var menu = ActivityThread.OptionsMenu;
+            var id = IdNames.FirstOrDefault(p => p.Value == name).Key;
+            if (name == "up" || (menu != null && IdNames.ContainsKey(id) && menu.FindItem(id) != null && menu.FindItem(id).IsVisible))
+            {
+                ActivityThread.SelectOptionsItem(name == "up" ? Android.Resource.Id.Home : id);
+                return;
+            }
             var view = Find(name);
+            // A tap on a view that takes no clicks goes to the nearest one around it that does, as a touch would.
+            for (var parent = view; parent != null && !view.Clickable; parent = parent.Parent as View) if (parent.Clickable) view = parent;
             if (view.Enabled) view.PerformClick();
             else _out.WriteLine(name + " is disabled");
         }
@@ -143,7 +163,7 @@ namespace Device
             var list = (ViewGroup)Find(listName);
             var item = list.GetChildAt(index);
             if (list is AdapterView adapterView) adapterView.PerformItemClick(item, index, index);
-            else item.PerformClick();
+            else (Views(item).FirstOrDefault(v => v.IsShown && v.Clickable) ?? item).PerformClick();
         }
 
         IEnumerable<View> Roots()
@@ -160,6 +180,10 @@ namespace Device
             var top = ActivityThread.TopActivity;
             text.AppendLine("== " + (top == null ? "(no activity)" : top.GetType().Name));
             if (top != null) Describe(top.Window.DecorView, text, "");
+            var menu = ActivityThread.OptionsMenu;
+            if (menu != null)
+                foreach (var item in IdNames.Where(p => menu.FindItem(p.Key) != null && menu.FindItem(p.Key).IsVisible))
+                    text.AppendLine("menu " + item.Value + "  " + menu.FindItem(item.Key));
             foreach (var dialog in ActivityThread.Dialogs.ToList())
             {
                 var alert = dialog as AlertDialog;
@@ -186,6 +210,7 @@ namespace Device
             for (var i = 0; i < group.ChildCount; i++)
             {
                 var child = group.GetChildAt(i);
+                if (view is ViewPager pager && !pager.IsCurrentPage(child)) continue;
                 if (isList) text.AppendLine(indent + "  [" + i + "] " + string.Join(" | ", Texts(child)));
                 Describe(child, text, isList ? indent + "    " : indent);
             }
@@ -223,6 +248,9 @@ namespace Device
             for (; _toasts < toasts.Count; _toasts++) _out.WriteLine("toast: " + toasts[_toasts]);
             var intents = ActivityThread.OutgoingIntents;
             for (; _intents < intents.Count; _intents++) _out.WriteLine("intent: " + intents[_intents]);
+            lock (ActivityThread.Notifications)
+                foreach (var n in ActivityThread.Notifications.Where(n => _notifications.Add(n.Value)))
+                    _out.WriteLine("notification " + n.Key + ": " + n.Value.Extras.GetString(Notification.ExtraTitle) + ": " + n.Value.Extras.GetString(Notification.ExtraText));
             _out.Flush();
         }
     }

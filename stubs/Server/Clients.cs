@@ -13,7 +13,8 @@ class Code
 
     public bool Matches(XElement use)
     {
-        return (string)use.Attribute("client-coupon-id") == ClientCouponId.ToString() && (string)use.Attribute("server-id") == ServerId.ToString();
+        // With the teaspoon-integration feature the app sends client-coupon-id 0: the server id alone names the code.
+        return ((string)use.Attribute("client-coupon-id") == "0" || (string)use.Attribute("client-coupon-id") == ClientCouponId.ToString()) && (string)use.Attribute("server-id") == ServerId.ToString();
     }
 }
 
@@ -51,6 +52,8 @@ class Client
     public readonly List<XElement> Posts = new List<XElement>();
     public string DeviceToken;
     public bool SubscribedToPush = true;
+    /// <summary>The client's answer to "rate the app in the market" (agree, do-not-disturb), null until then.</summary>
+    public string RateAppAnswer;
     public int? PromoCode;
     public int InviteCode;
     public long InviteCodeExpiration;
@@ -68,6 +71,8 @@ class Client
     public decimal Donations;
     public readonly List<string> Pushes = new List<string>();
     public readonly List<int> Geofences = new List<int>();
+    /// <summary>The log entries the app sent.</summary>
+    public readonly List<XElement> Logs = new List<XElement>();
 
     public string Answer(int questionId)
     {

@@ -42,6 +42,8 @@ static partial class Server
         if (type == "log")
         {
             Console.WriteLine("log: " + request.Descendants("log").Count() + " entries from client " + client?.PublicId);
+            // Kept with the client (POST /control/logs lists them).
+            client?.Logs.AddRange(request.Descendants("log"));
             return Reply(type, new XAttribute("accepted", "true"));
         }
         if (client == null)
@@ -379,6 +381,9 @@ static partial class Server
             SaveAnswers(client, request.Element("user-entered-personal-info"));
         if (request.Element("user-changed-subscription-to-push") != null)
             client.SubscribedToPush = (string)request.Element("user-changed-subscription-to-push").Attribute("value") == "true";
+        var rateApp = (string)request.Element("user-changed-feedback-to-market-about-app-status")?.Attribute("value");
+        if (rateApp != null && rateApp != client.RateAppAnswer)
+            Console.WriteLine("client " + client.PublicId + ": rate the app in the market: " + (client.RateAppAnswer = rateApp));
         client.DeviceToken = (string)request.Element("device-token") ?? client.DeviceToken;
         foreach (var feedback in request.Element("feedback-records")?.Elements() ?? Enumerable.Empty<XElement>())
         {
@@ -390,7 +395,10 @@ static partial class Server
             Reward(client, (int)request.Element("open-url-triggered").Attribute("card-id"));
         var likes = request.Element("social-networks-likes")?.Elements("like").ToList() ?? new List<XElement>();
         foreach (var like in likes)
+        {
             Reward(client, (int)like.Attribute("card-id"));
+            Console.WriteLine("client " + client.PublicId + ": like " + (string)like.Attribute("network") + " " + (string)like.Attribute("card-id") + ", points " + client.Points);
+        }
         var uses = new XElement("uses");
         foreach (var use in request.Element("uses")?.Elements("use").Where(use => use.Attribute("type") != null) ?? Enumerable.Empty<XElement>())
         {
@@ -430,7 +438,8 @@ static partial class Server
         var confirmation = Data.Element("phone-confirmation");
         reply.Add(new XElement("phone-confirmation", new XAttribute("required", (string)confirmation.Attribute("required")),
             new XAttribute("confirmed", client.PhoneConfirmed ? "true" : "false"), new XElement("text-why-confirm", confirmation.Value)));
-        reply.Add(Tag("subscription-to-push", client.SubscribedToPush), Tag("user-validated-present", client.ValidatedPresent),
+        reply.Add(Tag("subscription-to-push", client.SubscribedToPush), Tag("show-leave-comment-in-app-store-messagebox", client.RateAppAnswer == null),
+            Tag("user-validated-present", client.ValidatedPresent),
             Tag("user-validated-bonuscard", client.ValidatedBonusCard));
         var promo = new XElement(Data.Element("enter-promo-code"));
         promo.SetAttributeValue("enabled", (string)promo.Attribute("enabled") == "true" && client.PromoCode == null ? "true" : "false");

@@ -37,6 +37,7 @@ static partial class Server
         Console.WriteLine("  payments:      " + BaseUrl + "/PaymentProcessing/API/1.0/<type>");
         Console.WriteLine("  integration:   " + BaseUrl + "/ExternalIntegration/1.0/<type>");
         Console.WriteLine("  card gateway:  " + BaseUrl + "/best2pay/webapi/Purchase, control: POST /control/best2pay?paid=true|false");
+        Console.WriteLine("  social APIs:   " + BaseUrl + "/vk/method/groups.isMember, " + BaseUrl + "/instagram/v1/users/<id>/relationship, control: POST /control/social?network=vk|instagram&group=ID&member=true|false");
         while (true)
         {
             var context = listener.GetContext();
@@ -67,6 +68,21 @@ static partial class Server
                     Data.Element(query["element"]).SetAttributeValue(query["attribute"], query["value"]);
                     reply = Encoding.UTF8.GetBytes("ok");
                 }
+                else if (path.EndsWith("/control/logs"))
+                {
+                    // The log entries the app sent, one a line ("level: text").
+                    reply = Encoding.UTF8.GetBytes(string.Join("\n", Clients.Values.SelectMany(client => client.Logs)
+                        .Select(log => (string)log.Attribute("level") + ": " + log.Value)));
+                }
+                else if (path.EndsWith("/control/feature"))
+                {
+                    // The partner switches one feature of its programme on or off; the app learns it at its next sync.
+                    var features = Data.Element("features");
+                    features.Elements().Where(feature => (string)feature.Attribute("name") == request.QueryString["name"]).Remove();
+                    if (request.QueryString["on"] == "true")
+                        features.Add(new XElement("feature", new XAttribute("name", request.QueryString["name"])));
+                    reply = Encoding.UTF8.GetBytes("ok");
+                }
                 else if (path.EndsWith("/control/best2pay"))
                 {
                     GatewayPays = request.QueryString["paid"] == "true";
@@ -74,6 +90,16 @@ static partial class Server
                         order.Paid = true;
                     Console.WriteLine("card gateway: purchases " + (GatewayPays ? "paid" : "unpaid"));
                     reply = Encoding.UTF8.GetBytes(GatewayPays ? "paid" : "unpaid");
+                }
+                else if (path.EndsWith("/control/social"))
+                {
+                    reply = Encoding.UTF8.GetBytes(SocialControl(request.QueryString));
+                }
+                else if (path.Contains("/vk/method/") || path.Contains("/instagram/v1/"))
+                {
+                    reply = Social(path, request.QueryString);
+                    if (reply == null)
+                        response.StatusCode = 404;
                 }
                 else if (request.HttpMethod == "GET")
                 {

@@ -79,7 +79,7 @@ namespace BackendLibrary.SocialNetworks
                         break;
                     case SocialNetworkType.Vkontakte:
                         var vk = JObject.Parse(client.DownloadString(
-                            "https://api.vk.com/method/users.get?fields=bdate,photo_max&v=5.131&access_token=" +
+                            Vkontakte.VkontakteAuth.ApiUri + "method/users.get?fields=bdate,photo_max&v=5.131&access_token=" +
                             Uri.EscapeDataString(account.AccessToken)));
                         var user = vk.SelectToken("response[0]");
                         if (user == null)

@@ -229,7 +229,7 @@ namespace Frontend.Activities
 		{
 			base.OnActivityResult (requestCode, resultCode, data);
 			//if we recieved an event from presecnt activity close view
-			if(data != null && data.GetIntExtra("ResutlCodeExtra",(int)Result.Ok) == (int)Result.Ok){
+			if(data != null && data.GetIntExtra("ResutlCodeExtra",(int)Result.Ok) == LpFrontend.ResutlCodeNavigateBackTwoScreens){
 				this.Finish();
 			}
 		}

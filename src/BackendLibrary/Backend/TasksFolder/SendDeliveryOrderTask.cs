@@ -54,13 +54,14 @@ namespace BackendLibrary.Backend.TasksFolder
                 if (Engine.Instance.Model.Menu.SelectedPaymentOption == PaymentOptionType.BankCardApp)
                 {
                     var paymentProcessType = PaymentProcessType.DeliveryOrder;
-                    // Amount is the menu total passed through IncreaseCurrencyRanc with the
-                    // partner multiplier. Invariant culture keeps any text-to-decimal conversion
-                    // independent of the device locale.
+                    // Amount is the order total (a pick-up pays no delivery price) passed through
+                    // IncreaseCurrencyRanc with the partner multiplier. Invariant culture keeps any
+                    // text-to-decimal conversion independent of the device locale.
                     Engine.Instance.PaymentProcessingModel = new PaymentProcessingModel(paymentProcessType)
                     {
                         Amount = Convert.ToDecimal(
-                            PurchaseAmount.IncreaseCurrencyRanc(Engine.Instance.Model.Menu.TotalPrice(), Engine.Instance.Model.PartnerInfo.Multiplier),
+                            PurchaseAmount.IncreaseCurrencyRanc(Engine.Instance.Model.Menu.Type == DeliveryType.PickUp
+                                ? Engine.Instance.Model.Menu.SubtotalPrice() : Engine.Instance.Model.Menu.TotalPrice(), Engine.Instance.Model.PartnerInfo.Multiplier),
                             CultureInfo.InvariantCulture),
                         DeliveryOrderId = response.OrderId
                     };

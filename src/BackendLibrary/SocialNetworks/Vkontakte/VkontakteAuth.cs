@@ -13,6 +13,12 @@ namespace BackendLibrary.SocialNetworks.Vkontakte
         public const string Permissions = "wall,groups,email,offline";
         public const string RedirectUri = "https://oauth.vk.com/blank.html";
 
+        // The setting LP_VK_API_URL points the API calls at another server (e.g. a local replacement).
+        public static string ApiUri
+        {
+            get { return System.Environment.GetEnvironmentVariable("LP_VK_API_URL") ?? "https://api.vk.com/"; }
+        }
+
         public static string AuthorizeUri()
         {
             return $"https://oauth.vk.com/authorize?client_id={AppKey}&redirect_uri={RedirectUri}&response_type=token&display=mobile&v=5.131&scope={Permissions}";

@@ -54,7 +54,7 @@ namespace BackendLibrary.SocialNetworks.Vkontakte
                     LpLogger.LOG_E("Cant check vkontakte group membership", e);
                 }
             };
-            wc.DownloadStringAsync(new Uri("https://api.vk.com/method/groups.isMember?v=5.131&group_id=" +
+            wc.DownloadStringAsync(new Uri(VkontakteAuth.ApiUri + "method/groups.isMember?v=5.131&group_id=" +
                                            Uri.EscapeDataString(groupId) + "&access_token=" +
                                            Uri.EscapeDataString(account.AccessToken)));
         }

@@ -106,6 +106,8 @@ namespace Android.App
         public static void Launch(Assembly app)
         {
             Looper.PrepareMainLooper();
+            // The app's files folder (Personal) is there on a phone; the app keeps databases in it.
+            System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal, System.Environment.SpecialFolderOption.Create);
             AppAssembly = app;
             if (PackageName == null) PackageName = ReadPackageName(app);
 
@@ -153,6 +155,23 @@ namespace Android.App
                 else if (TopActivity != null) TopActivity.OnBackPressed();
             });
         }
+
+        // The Home key: the activity in front pauses and stops, and the app stays in the background.
+        public static void PressHome()
+        {
+            OnMainThread(() =>
+            {
+                var top = TopActivity;
+                if (top == null || top.State != Activity.LifeState.Resumed) return;
+                top.PerformUserLeaveHint();
+                top.PerformPause();
+                top.PerformSaveInstanceState(new Bundle());
+                top.PerformStop();
+            });
+        }
+
+        // The app's icon in the launcher, with the app in the background: it comes back where it was.
+        public static void BringToFront() { OnMainThread(ResumeTop); }
 
         // The options menu of the activity in front (made when it first resumed).
         public static Android.Views.IMenu OptionsMenu { get { return TopActivity == null ? null : TopActivity.OptionsMenu; } }
@@ -477,6 +496,8 @@ namespace Android.App
                 i => i.Action == Intent.ActionView && Scheme(i) == "market"),
             new SystemApp("com.android.settings", "com.android.settings.Settings",
                 i => i.Action == Android.Provider.Settings.ActionSettings || i.Action == Android.Provider.Settings.ActionWirelessSettings),
+            // Google services framework (GCM's home): installed, no activity of its own.
+            new SystemApp("com.google.android.gsf", null, i => false),
         };
 
         internal static bool IsSystemPackage(string packageName) { return SystemApps.Any(a => a.Package == packageName); }

@@ -192,6 +192,10 @@ namespace Android.Views
             var linear = lp as Android.Widget.LinearLayout.LayoutParams;
             var weight = (string)element.Attribute(ResourceTable.AndroidNs + "layout_weight");
             if (linear != null && weight != null) linear.Weight = float.Parse(ResourceTable.Resolve(weight), CultureInfo.InvariantCulture);
+            // A drawer's edge: start/left 3, end/right 5 (left-to-right text).
+            var drawer = lp as Android.Support.V4.Widget.DrawerLayout.LayoutParams;
+            var gravity = (string)element.Attribute(ResourceTable.AndroidNs + "layout_gravity");
+            if (drawer != null && gravity != null) drawer.Gravity = gravity == "start" || gravity == "left" ? 0x800003 : gravity == "end" || gravity == "right" ? 0x800005 : 0;
             return lp;
         }
 

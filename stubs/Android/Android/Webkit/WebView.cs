@@ -58,7 +58,7 @@ namespace Android.Webkit
         public string OriginalUrl { get; private set; }
         public string Title { get; private set; }
 
-        // The HTML of the last LoadDataWithBaseURL, and the javascript: URLs run, in order.
+        // The page's HTML (of the last LoadDataWithBaseURL, or as the device tells it), and the javascript: URLs run, in order.
         internal string Data { get; private set; }
         internal readonly List<string> Scripts = new List<string>();
 
@@ -75,6 +75,9 @@ namespace Android.Webkit
             if (url != null && url.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase))
             {
                 Scripts.Add(url);
+                // A script that hands the page's document to an object of the app (window.NAME.println(...)) gets it.
+                foreach (var pair in JavascriptInterfaces)
+                    if (Data != null && url.Contains("window." + pair.Key + ".println(") && pair.Value is IPrinter printer) printer.Println(Data);
                 return;
             }
             Data = null;
@@ -98,11 +101,13 @@ namespace Android.Webkit
             Post(() => { if (_client != null && Url == url) _client.OnPageFinished(this, url); });
         }
 
-        // The page navigates to `url` (a link tapped, a redirect): the client may take it over; if not, it loads.
-        internal void Navigate(string url)
+        // Device: the page navigates to `url` (a link tapped, a redirect): the client may take it over; if not, it
+        // loads, with `html` as the new page's document when the device is told it.
+        public void Navigate(string url, string html = null)
         {
             if (_client != null && _client.ShouldOverrideUrlLoading(this, url)) return;
             LoadUrl(url);
+            Data = html;
         }
 
         public bool CanGoBack() { return _history.Count > 1; }

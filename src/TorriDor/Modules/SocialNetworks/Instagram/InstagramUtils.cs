@@ -25,7 +25,8 @@ namespace TorriDor.Modules.SocialNetworks.Instagram
 
 		public static string CheckFollowUri (string pageId)
 		{
-		    return "https://api.instagram.com/v1/users/" + pageId + "/relationship?access_token=" +
+		    // The setting LP_INSTAGRAM_API_URL points the check at another server (e.g. a local replacement).
+		    return (Environment.GetEnvironmentVariable("LP_INSTAGRAM_API_URL") ?? "https://api.instagram.com/") + "v1/users/" + pageId + "/relationship?access_token=" +
 		           Engine.Instance.Model.InstagramAccessToken;
 		}
 

@@ -132,7 +132,7 @@ namespace Android.Support.V4.View
         public void AddOnPageChangeListener(IOnPageChangeListener listener) { _listeners.Add(listener); }
 
         // The page the pager shows, among the pages it holds (the device prints that one).
-        internal bool IsCurrentPage(View child)
+        public bool IsCurrentPage(View child)
         {
             foreach (var page in _pages)
                 if (page.Position == _currentItem && _adapter.IsViewFromObject(child, page.Object)) return true;

@@ -1,0 +1,36 @@
+// The social networks' APIs the app asks whether the user joined the partner's group or follows its page
+// (VKontakte groups.isMember, Instagram's relationship): plain stand-ins that answer "not joined" unless a test
+// says the user joined (POST /control/social?network=vk|instagram&group=ID&member=true|false).
+using System.Collections.Specialized;
+using System.Text;
+
+namespace PartnerServer;
+
+static partial class Server
+{
+    /// <summary>"network/group" the user joined or follows.</summary>
+    static readonly HashSet<string> SocialMembers = new HashSet<string>();
+
+    static string SocialControl(NameValueCollection query)
+    {
+        string key = query["network"] + "/" + query["group"];
+        if (query["member"] == "true")
+            SocialMembers.Add(key);
+        else
+            SocialMembers.Remove(key);
+        Console.WriteLine("social network: " + key + (SocialMembers.Contains(key) ? " joined" : " left"));
+        return SocialMembers.Contains(key) ? "member" : "not a member";
+    }
+
+    static byte[] Social(string path, NameValueCollection query)
+    {
+        if (path.EndsWith("/method/groups.isMember"))
+            return Encoding.UTF8.GetBytes("{\"response\":" + (SocialMembers.Contains("vk/" + query["group_id"]) ? 1 : 0) + "}");
+        if (path.EndsWith("/relationship"))
+        {
+            string page = path.Split('/')[^2];
+            return Encoding.UTF8.GetBytes("{\"data\":{\"outgoing_status\":\"" + (SocialMembers.Contains("instagram/" + page) ? "follows" : "none") + "\"}}");
+        }
+        return null;
+    }
+}
