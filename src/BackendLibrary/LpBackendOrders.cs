@@ -104,6 +104,7 @@ namespace BackendLibrary
                 // goes on to the slideshow or the next loading step instead of jumping to the main
                 // screen.
                 if (CurrentScreenType == ApplicationScreenType.Default
+                    || CurrentScreenType == ApplicationScreenType.LoadingScreen
                     || CurrentScreenType == ApplicationScreenType.SmsAuthorizationScreen
                     || CurrentScreenType == ApplicationScreenType.ExternalRegistrationStartScreen
                     || CurrentScreenType == ApplicationScreenType.ExternalRegistrationFormScreen)

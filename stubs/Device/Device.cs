@@ -1,10 +1,13 @@
 // The device: the part of the Android host (a stand-in, not the app) that starts the app as the launcher does
-// and shows it as text. After each change it prints the activity in front, the dialogs, each visible view that
+// and shows it as text. After each change it prints the activity in front (its action bar's title and menu items
+// with the views they show), the dialogs, each visible view that
 // has an id (`id-name  Type  text`), list items with their index, and new toasts, outgoing intents and
-// notifications. It takes the commands `tap ID`, `type ID TEXT`, `item LIST-ID INDEX`, `back`, `screen`,
+// notifications. It takes the commands `tap ID`, `type ID TEXT`, `keys ID TEXT` (types it key by key at the end
+// of the field, as on the keyboard), `item LIST-ID INDEX`, `back`, `screen`,
 // `wait SECONDS`, `push JSON`, `geofence ZONE-ID`, `home` (the Home key), `launch` (the app's icon: back from the
 // background), `notification ID` (opens it), `navigate URL [HTML]` (the page in the web view on the screen goes to
-// URL), `quit`. Tests drive the same class in-process.
+// URL), `marker TITLE` (taps the map's marker; the screen lists a map's markers), `location LAT LON` (the
+// device's location fix), `swipe PAGER-ID [back]` (to the pager's next page, or back), `quit`. Tests drive the same class in-process.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -43,16 +46,23 @@ namespace Device
 
         // Installs the app anew, as "clear data" and a new start do: its activities close, its files (home folder
         // and isolated storage) are gone, and it starts again from the launcher in this same process.
-        public void Reinstall()
+        public void Reinstall() { Restart(true); }
+
+        // Starts the app again in this same process, as after its process was killed: its activities close and it
+        // starts from the launcher, with its files kept (or gone, for a reinstall).
+        public void Restart(bool clearData = false)
         {
             foreach (var activity in ActivityThread.Activities.Reverse().ToList()) activity.Finish();
             ActivityThread.RunUntilIdle();
             ActivityThread.Reset();
-            var home = Path.Combine(Path.GetTempPath(), "device-home-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("HOME", home);
-            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
-                foreach (var name in store.GetFileNames("*")) store.DeleteFile(name);
+            if (clearData)
+            {
+                var home = Path.Combine(Path.GetTempPath(), "device-home-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(home);
+                Environment.SetEnvironmentVariable("HOME", home);
+                using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+                    foreach (var name in store.GetFileNames("*")) store.DeleteFile(name);
+            }
             _toasts = _intents = 0;
             Start();
         }
@@ -94,6 +104,7 @@ namespace Device
                 case "wait": ActivityThread.RunFor(TimeSpan.FromSeconds(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture))); Print(false); return true;
                 case "tap": Tap(rest); break;
                 case "type": ((TextView)Find(parts[1])).Text = parts.Length > 2 ? parts[2] : ""; break;
+                case "keys": ((EditText)Find(parts[1])).Type(parts.Length > 2 ? parts[2] : ""); break;
                 case "item": Item(parts[1], int.Parse(parts[2])); break;
                 case "back": ActivityThread.PressBack(); break;
                 case "push": PushSharp.Client.PushClient.ReceiveMessage(rest); break;
@@ -101,8 +112,11 @@ namespace Device
                 case "home": ActivityThread.PressHome(); break;
                 case "launch": ActivityThread.BringToFront(); break;
                 case "notification": lock (ActivityThread.Notifications) ActivityThread.Notifications[int.Parse(parts[1])].ContentIntent.Send(); break;
+                case "location": Android.Gms.Location.LocationServices.LastLocation = new Android.Locations.Location("gps") { Latitude = double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), Longitude = double.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture) }; break;
+                case "swipe": ((ViewPager)Find(parts[1])).CurrentItem += parts.Length > 2 && parts[2] == "back" ? -1 : 1; break;
+                case "marker": foreach (var map in Maps()) foreach (var marker in map.Markers.Where(m => m.Title == rest).ToList()) map.PerformMarkerClick(marker); break;
                 case "navigate": ((WebView)Roots().Reverse().SelectMany(Views).First(v => v is WebView && v.IsShown)).Navigate(parts[1], parts.Length > 2 ? parts[2] : null); break;
-                default: _out.WriteLine("? commands: tap ID, type ID TEXT, item LIST-ID INDEX, back, screen, wait SECONDS, push JSON, geofence ZONE-ID, home, launch, notification ID, navigate URL [HTML], quit"); return true;
+                default: _out.WriteLine("? commands: tap ID, type ID TEXT, keys ID TEXT, item LIST-ID INDEX, back, screen, wait SECONDS, push JSON, geofence ZONE-ID, home, launch, notification ID, navigate URL [HTML], marker TITLE, location LAT LON, swipe PAGER-ID [back], quit"); return true;
             }
             Settle();
             return true;
@@ -121,15 +135,21 @@ namespace Device
                 view = Views(root).FirstOrDefault(v => v.IsShown && v.Clickable && v is TextView && string.Equals(((TextView)v).Text, text, StringComparison.OrdinalIgnoreCase));
                 if (view != null) return view;
             }
+            // Else a text that takes no clicks itself (a tap on it goes to the view around it that does).
+            var shown = Roots().Reverse().SelectMany(Views).FirstOrDefault(v => v.IsShown && v is TextView && string.Equals(((TextView)v).Text, text, StringComparison.OrdinalIgnoreCase));
+            if (shown != null) return shown;
             throw new ArgumentException("No view " + name + " on the screen");
         }
+
+        // A pager shows its current page; without clipping to its padding, the neighbours it holds show there too.
+        static bool Shows(ViewPager pager, View page) { return !pager.ClipToPadding || pager.IsCurrentPage(page); }
 
         static IEnumerable<View> Views(View view)
         {
             yield return view;
             var group = view as ViewGroup;
             for (var i = 0; group != null && i < group.ChildCount; i++)
-                if (!(view is ViewPager pager) || pager.IsCurrentPage(group.GetChildAt(i)))
+                if (!(view is ViewPager pager) || Shows(pager, group.GetChildAt(i)))
                     foreach (var child in Views(group.GetChildAt(i))) yield return child;
         }
 
@@ -162,6 +182,7 @@ namespace Device
         {
             var list = (ViewGroup)Find(listName);
             var item = list.GetChildAt(index);
+            if (item == null) throw new ArgumentException("No item " + index + " in " + listName);
             if (list is AdapterView adapterView) adapterView.PerformItemClick(item, index, index);
             else (Views(item).FirstOrDefault(v => v.IsShown && v.Clickable) ?? item).PerformClick();
         }
@@ -170,7 +191,22 @@ namespace Device
         {
             var top = ActivityThread.TopActivity;
             if (top != null) yield return top.Window.DecorView;
+            foreach (var view in ActionViews()) yield return view;
             foreach (var dialog in ActivityThread.Dialogs.ToList()) yield return dialog.Window.DecorView;
+        }
+
+        // The views the visible items of the options menu show in the action bar in their place.
+        static IEnumerable<View> ActionViews()
+        {
+            var menu = ActivityThread.OptionsMenu;
+            return menu == null ? Enumerable.Empty<View>() : IdNames.Keys.Select(menu.FindItem).Where(i => i != null && i.IsVisible && i.ActionView != null).Select(i => i.ActionView);
+        }
+
+        // The maps of the activity in front.
+        static IEnumerable<Android.Gms.Maps.GoogleMap> Maps()
+        {
+            var activity = ActivityThread.TopActivity as Android.Support.V4.App.FragmentActivity;
+            return activity == null ? Enumerable.Empty<Android.Gms.Maps.GoogleMap>() : activity.SupportFragmentManager.Fragments.OfType<Android.Gms.Maps.SupportMapFragment>().Select(f => f.Map);
         }
 
         // The screen as text: the activity in front, its views, then each dialog with its views.
@@ -179,11 +215,17 @@ namespace Device
             var text = new StringBuilder();
             var top = ActivityThread.TopActivity;
             text.AppendLine("== " + (top == null ? "(no activity)" : top.GetType().Name));
+            var bar = (top as Android.Support.V7.App.AppCompatActivity)?.SupportActionBar;
+            if (bar != null && bar.IsShowing && !string.IsNullOrEmpty(bar.Title)) text.AppendLine("title  " + bar.Title);
             if (top != null) Describe(top.Window.DecorView, text, "");
+            foreach (var marker in Maps().SelectMany(map => map.Markers)) text.AppendLine("marker " + marker.Title + (marker.IsInfoWindowShown ? "  (info window)" : ""));
             var menu = ActivityThread.OptionsMenu;
             if (menu != null)
                 foreach (var item in IdNames.Where(p => menu.FindItem(p.Key) != null && menu.FindItem(p.Key).IsVisible))
+                {
                     text.AppendLine("menu " + item.Value + "  " + menu.FindItem(item.Key));
+                    Describe(menu.FindItem(item.Key).ActionView, text, "  ");
+                }
             foreach (var dialog in ActivityThread.Dialogs.ToList())
             {
                 var alert = dialog as AlertDialog;
@@ -210,7 +252,7 @@ namespace Device
             for (var i = 0; i < group.ChildCount; i++)
             {
                 var child = group.GetChildAt(i);
-                if (view is ViewPager pager && !pager.IsCurrentPage(child)) continue;
+                if (view is ViewPager pager && !Shows(pager, child)) continue;
                 if (isList) text.AppendLine(indent + "  [" + i + "] " + string.Join(" | ", Texts(child)));
                 Describe(child, text, isList ? indent + "    " : indent);
             }
@@ -224,6 +266,8 @@ namespace Device
             if (textView != null) return string.IsNullOrEmpty(textView.Text) && !string.IsNullOrEmpty(textView.Hint) ? "(" + textView.Hint + ")" : textView.Text;
             var web = view as WebView;
             if (web != null) return web.Url;
+            var field = view as Android.Support.Design.Widget.TextInputLayout;
+            if (field != null) return string.Join(" ", Views(field).OfType<TextView>().Where(t => !(t is EditText) && t.IsShown).Select(t => t.Text));
             return "";
         }
 

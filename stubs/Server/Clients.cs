@@ -85,6 +85,8 @@ class BankCard
     public int Id;
     public string Mask;
     public string Token;
+    /// <summary>The issuer asks for the CVV and 3-D Secure at each payment with the saved card.</summary>
+    public bool Need3Ds;
 }
 
 class Order

@@ -37,7 +37,7 @@ static partial class Server
         if (build < (int)update.Attribute("min-build"))
             return Error("force-update", new XElement("update", update.Attribute("version"), update.Attribute("build"), update.Attribute("url")));
         if (type == "register")
-            return Register();
+            return Register(request);
         Clients.TryGetValue((string)request.Attribute("client-id") ?? "", out var client);
         if (type == "log")
         {
@@ -159,19 +159,22 @@ static partial class Server
         }
     }
 
-    static XElement Register()
+    static XElement Register(XElement request)
     {
-        var client = new Client
+        // An app that wiped its data (a change of city or language) names the client it was: it stays that client.
+        Clients.TryGetValue((string)request.Element("device-ids")?.Attribute("last-client-id-ok-da") ?? "", out var client);
+        client ??= new Client
         {
             Id = Guid.NewGuid().ToString("N"),
             PublicId = 100001 + Clients.Count,
             FirstInstallTimestamp = Now(),
             LanguageId = (int)Data.Element("languages").Attribute("default")
         };
+        bool first = !Clients.ContainsKey(client.Id);
         Clients[client.Id] = client;
-        Console.WriteLine("registered client " + client.PublicId + " (" + client.Id + ")");
+        Console.WriteLine((first ? "registered client " : "registered again client ") + client.PublicId + " (" + client.Id + ")");
         return Reply("register", new XAttribute("accepted", "true"), new XAttribute("public-id", client.PublicId),
-            new XAttribute("client-id", client.Id), new XAttribute("first-install", "true"),
+            new XAttribute("client-id", client.Id), new XAttribute("first-install", first ? "true" : "false"),
             new XAttribute("first-install-timestamp", client.FirstInstallTimestamp),
             (string)Data.Element("languages").Attribute("ask") == "true" ? new XElement("multi-language") : null,
             (string)Data.Element("cities").Attribute("ask") == "true" ? new XElement("multi-city") : null);

@@ -73,7 +73,7 @@ static partial class Server
             case "get-bound-bank-cards":
                 return new XElement("bound-bank-cards", client.BankCards.Select(card => new XElement("bank-card",
                     new XAttribute("bank-card-id", card.Id), new XAttribute("card-mask", card.Mask), new XAttribute("token", card.Token),
-                    new XAttribute("token-status", "NO_NEED_3DS"))));
+                    new XAttribute("token-status", card.Need3Ds ? "NEED_3DS" : "NO_NEED_3DS"))));
             case "forget-bank-card":
                 int id = (int?)request.Element("bank-card")?.Attribute("bank-card-id") ?? 0;
                 bool removed = client.BankCards.RemoveAll(card => card.Id == id) > 0;
@@ -135,7 +135,8 @@ static partial class Server
             client.BankCards.Add(new BankCard
             {
                 Id = ++LastBankCardId, Mask = order.Pan.Substring(0, 6) + "******" + order.Pan.Substring(order.Pan.Length - 4),
-                Token = Guid.NewGuid().ToString("N")
+                Token = Guid.NewGuid().ToString("N"),
+                Need3Ds = ((string)Rules.Attribute("need-3ds-card-prefixes") ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries).Any(order.Pan.StartsWith)
             });
         Console.WriteLine("client " + client.PublicId + ": payment " + payment.Id + " succeeded");
     }

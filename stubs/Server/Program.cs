@@ -8,6 +8,7 @@ using System.Net;
 using System.Text;
 using System.Web;
 using System.Xml.Linq;
+using System.Xml.XPath;
 using BackendLibrary.Backend.Utils;
 
 namespace PartnerServer;
@@ -63,9 +64,9 @@ static partial class Server
             {
                 if (path.EndsWith("/control/data"))
                 {
-                    // A test's own change of the partner's data: one attribute of one top-level element.
+                    // A test's own change of the partner's data: one attribute of one element (a top-level name, or a path).
                     var query = request.QueryString;
-                    Data.Element(query["element"]).SetAttributeValue(query["attribute"], query["value"]);
+                    Data.XPathSelectElement(query["element"]).SetAttributeValue(query["attribute"], query["value"]);
                     reply = Encoding.UTF8.GetBytes("ok");
                 }
                 else if (path.EndsWith("/control/logs"))
@@ -83,6 +84,14 @@ static partial class Server
                         features.Add(new XElement("feature", new XAttribute("name", request.QueryString["name"])));
                     reply = Encoding.UTF8.GetBytes("ok");
                 }
+                else if (path.EndsWith("/control/message"))
+                {
+                    // The partner sends its clients a message (its type, attributes and text); each gets it at its next sync.
+                    var query = request.QueryString;
+                    foreach (var client in Clients.Values)
+                        client.Messages.Add(new XElement("message", query.AllKeys.Where(key => key != "text").Select(key => new XAttribute(key, query[key])), query["text"]));
+                    reply = Encoding.UTF8.GetBytes("ok");
+                }
                 else if (path.EndsWith("/control/best2pay"))
                 {
                     GatewayPays = request.QueryString["paid"] == "true";
@@ -97,7 +106,7 @@ static partial class Server
                 }
                 else if (path.Contains("/vk/method/") || path.Contains("/instagram/v1/"))
                 {
-                    reply = Social(path, request.QueryString);
+                    reply = Social(path, request.HttpMethod == "POST" ? HttpUtility.ParseQueryString(Encoding.UTF8.GetString(body)) : request.QueryString);
                     if (reply == null)
                         response.StatusCode = 404;
                 }

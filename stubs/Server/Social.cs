@@ -1,6 +1,7 @@
 // The social networks' APIs the app asks whether the user joined the partner's group or follows its page
 // (VKontakte groups.isMember, Instagram's relationship): plain stand-ins that answer "not joined" unless a test
-// says the user joined (POST /control/social?network=vk|instagram&group=ID&member=true|false).
+// says the user joined (POST /control/social?network=vk|instagram&group=ID&member=true|false). VKontakte's
+// wall.post (an invite posted on the user's wall) is printed and answered as posted.
 using System.Collections.Specialized;
 using System.Text;
 
@@ -26,6 +27,11 @@ static partial class Server
     {
         if (path.EndsWith("/method/groups.isMember"))
             return Encoding.UTF8.GetBytes("{\"response\":" + (SocialMembers.Contains("vk/" + query["group_id"]) ? 1 : 0) + "}");
+        if (path.EndsWith("/method/wall.post"))
+        {
+            Console.WriteLine("vk wall post: " + query["message"] + " " + query["attachments"]);
+            return Encoding.UTF8.GetBytes("{\"response\":{\"post_id\":1}}");
+        }
         if (path.EndsWith("/relationship"))
         {
             string page = path.Split('/')[^2];

@@ -44,6 +44,9 @@ namespace Program.Tests
             Environment.SetEnvironmentVariable("HOME", home);
             Environment.SetEnvironmentVariable("LP_SERVER_URL", ServerUrl + "/IPLPhoneServer");
             Environment.SetEnvironmentVariable("LP_BEST2PAY_URL", ServerUrl + "/best2pay/");
+            Environment.SetEnvironmentVariable("LP_ANALYTICS_URL", ServerUrl + "/IPLPhoneServer/ca/v1/");
+            Environment.SetEnvironmentVariable("LP_VK_API_URL", ServerUrl + "/vk/");
+            Environment.SetEnvironmentVariable("LP_INSTAGRAM_API_URL", ServerUrl + "/instagram/");
 
             new Thread(() => { foreach (var work in _work.GetConsumingEnumerable()) work(); }) { IsBackground = true, Name = "main" }.Start();
             Run(() =>
@@ -101,11 +104,12 @@ namespace Program.Tests
 
         // Brings the app to its main screen: through the first start's language and city pickers where they
         // are up, else back from whatever screen is in front. Returns the main screen.
-        public string Home()
+        public string Home(bool restartIfStuck = true)
         {
             var screen = Run(() =>
             {
-                Device.WaitFor(() => Device.Screen().Contains("MainScreenList") || Device.Screen().Contains("Choose your language"));
+                // Past the loading screen: the first start's picker, or a screen of the app.
+                Device.WaitFor(() => Device.Screen().Contains("Choose your language") || !Device.Screen().StartsWith("== StartActivity"));
                 return Device.Screen();
             });
             if (screen.Contains("Choose your language"))
@@ -113,8 +117,16 @@ namespace Program.Tests
                 Do("item dialogFragmentChoiceListView 1", "tap CONTINUE");
                 WaitFor("Choose your city");
                 Do("item dialogFragmentChoiceListView 1", "tap CONTINUE");
+                WaitFor("MainScreenList");
             }
-            for (var i = 0; i < 6 && !Screen.StartsWith("== MainScreenActivity"); i++) Do("back");
+            // Back from other screens and from dialogs left open (Back on the bare main screen would close the app).
+            for (var i = 0; i < 8 && (!Screen.StartsWith("== MainScreenActivity") || Screen.Contains("\n-- dialog")); i++) Do("back");
+            if (!Screen.StartsWith("== MainScreenActivity") && restartIfStuck)
+            {
+                // A screen Back does not leave: the app starts again, with its files kept.
+                Run(() => Device.Restart());
+                return Home(false);
+            }
             return WaitFor("MainScreenList");
         }
 

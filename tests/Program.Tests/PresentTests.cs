@@ -28,8 +28,12 @@ namespace Program.Tests
         string Main()
         {
             var screen = _phone.Home();
-            for (var i = 0; i < 5 && screen.Contains("-- dialog"); i++)
-                screen = _phone.Do(screen.Contains("dialogFragmentSharePointsValue") ? "tap dialogFragmentSharePointsValue" : "tap CONTINUE");
+            for (var i = 0; i < 5; i++)
+            {
+                if (screen.Contains("dialogFragmentSharePointsValue")) screen = _phone.Do("tap dialogFragmentSharePointsValue");
+                else if (screen.Contains("-- dialog") && screen.Contains("\"CONTINUE\"")) screen = _phone.Do("tap CONTINUE");
+                else break;
+            }
             return screen;
         }
 
@@ -40,14 +44,14 @@ namespace Program.Tests
             return _phone.Do("item MainScreenList " + index);
         }
 
-        // Buys for 2000 with the bonus card at the cash desk until the points cover the price.
+        // Buys for 4000 with the bonus card at the cash desk until the points cover the price.
         void EarnPoints(int price)
         {
             while (Points < price)
             {
                 var before = Points;
                 Open("Bonus card");
-                var screen = _phone.Do("tap btn2", "tap btn0", "tap btn0", "tap btn0", "tap btnOneContinueButton");
+                var screen = _phone.Do("tap btn4", "tap btn0", "tap btn0", "tap btn0", "tap btnOneContinueButton");
                 if (screen.Contains("click_to_continue")) _phone.Do("tap click_to_continue");
                 _phone.Do("tap btnOneContinueButton");
                 WaitUntil(() => LpBackend.Instance.Points > before, "the purchase brought points");
@@ -83,15 +87,16 @@ namespace Program.Tests
             Main();
             var before = Points;
             var uses = ServerSays("present 203");
-            Assert.True(before < 1000, "fewer points than the cake costs");
+            Assert.True(before < 100000, "fewer points than the coffee machine costs");
 
-            Open("Piece of cake");
+            Open("Coffee machine");
             var screen = _phone.Do("tap btnRight");
 
-            Assert.Contains("Not enough points. This present costs 1000 points.", screen);
+            Assert.Contains("Not enough points. This present costs 100000 points.", screen);
             Assert.StartsWith("== CardActivity", _phone.Do("tap OK"));
             Assert.Equal(before, Points);
             Assert.Equal(uses, ServerSays("present 203"));
+            _phone.Do("back");
         }
 
         [Fact]
@@ -140,11 +145,11 @@ namespace Program.Tests
             var storeIntents = StoreIntents();
 
             Open("Croissant");
-            _phone.Do("tap btnRight", "tap CONTINUE", "tap btnRight");
-            var screen = _phone.Do("tap OK");
-            screen = _phone.WaitFor("Please leave comment in app store");
+            _phone.Do("tap btnRight", "tap CONTINUE", "tap btnRight", "tap OK");
+            var screen = _phone.WaitFor("Please leave comment in app store");
 
             Assert.StartsWith("== MainScreenActivity", screen);
+            Assert.Contains("Please leave comment in app store", screen);
             _phone.Do("tap Leave comment in app store");
             Assert.Equal(storeIntents + 1, StoreIntents());
             WaitUntil(() => ServerSays("rate the app in the market: agree") > answers, "the sync carried the answer");

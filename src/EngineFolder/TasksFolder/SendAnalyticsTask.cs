@@ -19,15 +19,15 @@ namespace EngineFolder.TasksFolder
 
         /// <summary>
         /// The release backend maps to the release analytics host; any other server maps to the
-        /// test host.
+        /// test host. The setting LP_ANALYTICS_URL names another analytics address.
         /// </summary>
         private string ServerUrl
         {
             get
             {
-                return Server.GetServerByUrl(Engine.Instance.PersistenceFields.ServerUrl) == Server.RELEASE_SERVER
+                return System.Environment.GetEnvironmentVariable("LP_ANALYTICS_URL") ?? (Server.GetServerByUrl(Engine.Instance.PersistenceFields.ServerUrl) == Server.RELEASE_SERVER
                     ? "http://release.analytics-server.example/IPLPhoneServer/ca/v1/"
-                    : "http://test.analytics-server.example/IPLPhoneServerTest/ca/v1/";
+                    : "http://test.analytics-server.example/IPLPhoneServerTest/ca/v1/");
             }
         }
 

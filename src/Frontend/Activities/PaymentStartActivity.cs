@@ -194,6 +194,7 @@ namespace Frontend.Activities
                 if (LpBackend.Instance.PaymentProcessingModel == null || LpBackend.Instance.PaymentProcessingModel.BankCards == null || LpBackend.Instance.PaymentProcessingModel.BankCards.Count == 0)
 				{
                     FindViewById(Resource.Id.payment_cards_header).Visibility = ViewStates.Gone;
+                    _viewPager.Adapter = new CardsPagerAdapter(this, new List<BankCard> { new BankCard(-1, null, null, false, false) });
                 }
 				else
 				{

@@ -11,7 +11,7 @@ namespace BackendLibrary.Backend.TasksFolder
         private readonly LPImage _image;
         private readonly bool _keepInRam;
         private readonly Action _successContinuationAction;
-        public DownloadImageFromInetTask(LPImage image, bool keepInRAM = false, Action successContinuationAction = null)
+        public DownloadImageFromInetTask(LPImage image, bool keepInRAM = true, Action successContinuationAction = null)
             : base("DownloadImageFromInetTask for image " + image, false)
         {
             _image = image;

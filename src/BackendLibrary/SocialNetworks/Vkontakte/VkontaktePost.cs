@@ -28,7 +28,7 @@ namespace BackendLibrary.SocialNetworks.Vkontakte
                 LpBackend.Instance.AddSocialPost(new SocialPost("vk", message.Message));
                 ApplicationMessage.CreateOkMessage(MessageLogicType.InviteFriendWallPostSuccess, I18N.INVITE_FRIEND_MESSAGE_POSTED_OK);
             };
-            wc.UploadValuesAsync(new Uri("https://api.vk.com/method/wall.post"), new NameValueCollection
+            wc.UploadValuesAsync(new Uri(VkontakteAuth.ApiUri + "method/wall.post"), new NameValueCollection
             {
                 { "message", message.Message },
                 { "attachments", message.Link },

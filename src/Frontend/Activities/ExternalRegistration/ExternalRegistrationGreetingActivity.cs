@@ -96,7 +96,7 @@ namespace Frontend.Activities.ExternalRegistration
         protected override void OnEditTextError(string error, TextFieldErrorType type)
         {
             // Only the phone error type has a field on this screen. Other error types are ignored.
-            if (type == TextFieldErrorType.ExternalRegistrationFormScreenPhoneError) {
+            if (type == TextFieldErrorType.ExternalRegistrationStartScreenPhoneError) {
                 _phoneInputWrapper.SetErrorEnabled (true);
                 _phoneInputWrapper.SetError (error);
             }

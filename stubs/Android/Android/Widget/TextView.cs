@@ -138,7 +138,22 @@ namespace Android.Widget
         public void SetLinkTextColor(Color color) { LinkTextColor = color.ToArgb(); }
         public bool LinksClickable { get; set; } = true;
 
-        public IMovementMethod MovementMethod { get; set; }
+        // A movement method makes the text take taps (as setMovementMethod does); with LinkMovementMethod a tap
+        // reaches the text's clickable span (the device taps the first one).
+        IMovementMethod _movementMethod;
+        public IMovementMethod MovementMethod
+        {
+            get { return _movementMethod; }
+            set { _movementMethod = value; if (value != null) Clickable = true; }
+        }
+
+        public override bool PerformClick()
+        {
+            var link = MovementMethod is LinkMovementMethod ? Spans.Select(s => s.Item3).OfType<ClickableSpan>().FirstOrDefault() : null;
+            if (link == null) return base.PerformClick();
+            link.OnClick(this);
+            return true;
+        }
         public ITransformationMethod TransformationMethod { get; set; }
         public virtual IKeyListener KeyListener { get; set; }
         public InputTypes InputType { get; set; } = InputTypes.ClassText;

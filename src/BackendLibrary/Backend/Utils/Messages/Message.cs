@@ -102,9 +102,15 @@ namespace BackendLibrary.Backend.Utils.Messages
 			}
 		}
 
+		private static long _lastGeneratedId;
+
+		/// <summary>
+		/// The current local time in milliseconds, or the next number when messages come within one
+		/// millisecond (a sync brings several), so that each id names one message.
+		/// </summary>
 		public long GenerateId
 		{
-			get { return LpDateTime.DateTimeTotalMillis(LpDateTime.Now); }
+			get { lock (typeof(Message)) return _lastGeneratedId = Math.Max(_lastGeneratedId + 1, LpDateTime.DateTimeTotalMillis(LpDateTime.Now)); }
 		}
 
 		public void OkButtonClicked()

@@ -1,0 +1,120 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Android.App;
+using Android.Widget;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Jobs: an offer (its screen, its call and its link), the make-call and open-URL cards, the partner's outlets
+    // on the map, and the About screen: what leaves the app is an intent to the dialer or the browser, or a web view.
+    [Collection("phone")]
+    public class OfferAndContactTests
+    {
+        readonly Phone _phone;
+
+        public OfferAndContactTests(Phone phone) { _phone = phone; }
+
+        // From the main screen: taps the card with that text.
+        string OpenCard(string text)
+        {
+            var screen = _phone.Home();
+            var index = Regex.Match(screen, @"\[(\d+)\] " + Regex.Escape(text) + @"( \||\r?$)", RegexOptions.Multiline).Groups[1].Value;
+            return _phone.Do("item MainScreenList " + index);
+        }
+
+        // The intents that left the app while the commands ran.
+        string IntentsOf(params string[] commands)
+        {
+            var before = _phone.Run(() => ActivityThread.OutgoingIntents.Count);
+            _phone.Do(commands);
+            return _phone.Run(() => string.Join("\n", ActivityThread.OutgoingIntents.Skip(before)));
+        }
+
+        [Fact]
+        public void AnOfferShowsTheServersTextsAndImageAndItsCallButtonDials()
+        {
+            var screen = OpenCard("Autumn menu");
+
+            Assert.StartsWith("== CardActivity", screen);
+            Assert.Contains("card_title_label  TextView  Autumn menu", screen);
+            Assert.Contains("Pumpkin latte is back", screen);
+            Assert.True(_phone.Run(() => _phone.Device.WaitFor(() => ((ImageView)_phone.Device.Find("navigation_card_back_image")).Drawable != null)), "the offer's image");
+            Assert.Contains("btnRight  Button  BOOK A TABLE", screen);
+            Assert.Contains("act=android.intent.action.DIAL dat=tel:+74950000001", IntentsOf("tap btnRight"));
+        }
+
+        [Fact]
+        public void AnOffersPersonalLinkOpensWithATokenFromTheServer()
+        {
+            Assert.Contains("btnRight  Button  OPEN THE CLUB", OpenCard("Coffee club"));
+
+            _phone.Do("tap btnRight");
+            var screen = _phone.WaitFor("webViewDialogFragment_webView");
+
+            Assert.Contains("get-personal-url-token -> 200", _phone.ServerLog);
+            Assert.Matches(@"webViewDialogFragment_webView  WebView  https://club\.dk-coffee\.example/\?token=[0-9a-f]{32}\r?\n", screen);
+            _phone.Do("back");
+        }
+
+        [Fact]
+        public void AMakeCallCardDialsItsOnlyNumberOrListsSeveralToChooseFrom()
+        {
+            _phone.Home();
+            Assert.Contains("dat=tel:+74950000010", IntentsOf("item MainScreenList " + Regex.Match(_phone.Screen, @"\[(\d+)\] Delivery hotline").Groups[1].Value));
+
+            var screen = OpenCard("Call us");
+            Assert.StartsWith("== MultiBrandListActivity", screen);
+            Assert.Contains("multibrand_action  TextView  +74950000003", screen);
+            Assert.Contains("act=android.intent.action.DIAL dat=tel:+74950000001", IntentsOf("tap Riverside"));
+        }
+
+        [Fact]
+        public void AnOpenUrlCardWithSeveralLinksListsThemAndOpensTheChosenOne()
+        {
+            var screen = OpenCard("Read about coffee");
+
+            Assert.StartsWith("== MultiBrandListActivity", screen);
+            Assert.Contains("multibrand_preview  TextView  Our blog", screen);
+            Assert.Contains("act=android.intent.action.VIEW cat=[android.intent.category.BROWSABLE] dat=https://dk-coffee.example/roastery", IntentsOf("tap Our roastery"));
+        }
+
+        [Fact]
+        public void ReachingATriggerCardsPageIsSyncedAndRewardedByTheServer()
+        {
+            Assert.Contains("webViewDialogFragment_webView  WebView  https://dk-coffee.example", OpenCard("Our site"));
+
+            _phone.Do("navigate https://dk-coffee.example/thanks");
+
+            Assert.Contains("You got 5 points. Thank you!", _phone.WaitFor("You got 5 points"));
+            _phone.Do("back");
+        }
+
+        [Fact]
+        public void TheMapShowsOneMarkerPerOutletAndAnOutletsPhoneAndDirections()
+        {
+            var screen = OpenCard("Our coffee houses");
+
+            Assert.StartsWith("== MapWithMarkersActivity", screen);
+            Assert.Equal(new[] { "DK Coffee Riverside", "DK Coffee Market" }, Regex.Matches(screen, @"^marker (.*?)\r?$", RegexOptions.Multiline).Select(m => m.Groups[1].Value));
+            screen = _phone.Do("marker DK Coffee Market");
+            Assert.Contains("address1  TextView  3 Market Square", screen);
+            Assert.Contains("dat=tel:+74950000002", IntentsOf("tap +7 495 000-00-02"));
+            Assert.Contains("dat=http://maps.google.com/maps?saddr=55.75,37.6&daddr=55.76,37.63", IntentsOf("location 55.75 37.6", "tap btnRight"));
+        }
+
+        [Fact]
+        public void AboutUsShowsThePartnerAndCallsAndOpensItsLinks()
+        {
+            _phone.Home();
+            var screen = _phone.Do("tap up", "item left_drawer 1");
+
+            Assert.StartsWith("== InfoScreenActivity", screen);
+            Assert.Contains("tv_get_app_name  TextView  DK Coffee", screen);
+            Assert.True(_phone.Run(() => _phone.Device.WaitFor(() => ((ImageView)_phone.Device.Find("partner_logo")).Drawable != null)), "the partner's logo");
+            Assert.Contains("dat=tel:+74950000001", IntentsOf("tap +7 495 000-00-01"));
+            Assert.Contains("dat=https://dk-coffee.example", IntentsOf("tap dk-coffee.example"));
+            Assert.Contains("dat=https://facebook.com/dkcoffee", IntentsOf("tap DK Coffee on Facebook"));
+        }
+    }
+}
