@@ -6,8 +6,8 @@
 // of the field, as on the keyboard), `item LIST-ID INDEX`, `back`, `screen`,
 // `wait SECONDS`, `push JSON`, `geofence ZONE-ID`, `home` (the Home key), `launch` (the app's icon: back from the
 // background), `notification ID` (opens it), `navigate URL [HTML]` (the page in the web view on the screen goes to
-// URL), `marker TITLE` (taps the map's marker; the screen lists a map's markers), `location LAT LON` (the
-// device's location fix), `swipe PAGER-ID [back]` (to the pager's next page, or back), `quit`. Tests drive the same class in-process.
+// URL), `marker TITLE` (taps the map's marker; the screen lists a map's markers), `location [LAT LON]` (the
+// device's location fix, or none), `swipe PAGER-ID [back]` (to the pager's next page, or back), `quit`. Tests drive the same class in-process.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -112,11 +112,11 @@ namespace Device
                 case "home": ActivityThread.PressHome(); break;
                 case "launch": ActivityThread.BringToFront(); break;
                 case "notification": lock (ActivityThread.Notifications) ActivityThread.Notifications[int.Parse(parts[1])].ContentIntent.Send(); break;
-                case "location": Android.Gms.Location.LocationServices.LastLocation = new Android.Locations.Location("gps") { Latitude = double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), Longitude = double.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture) }; break;
+                case "location": Android.Gms.Location.LocationServices.LastLocation = parts.Length < 3 ? null : new Android.Locations.Location("gps") { Latitude = double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), Longitude = double.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture) }; break;
                 case "swipe": ((ViewPager)Find(parts[1])).CurrentItem += parts.Length > 2 && parts[2] == "back" ? -1 : 1; break;
                 case "marker": foreach (var map in Maps()) foreach (var marker in map.Markers.Where(m => m.Title == rest).ToList()) map.PerformMarkerClick(marker); break;
                 case "navigate": ((WebView)Roots().Reverse().SelectMany(Views).First(v => v is WebView && v.IsShown)).Navigate(parts[1], parts.Length > 2 ? parts[2] : null); break;
-                default: _out.WriteLine("? commands: tap ID, type ID TEXT, keys ID TEXT, item LIST-ID INDEX, back, screen, wait SECONDS, push JSON, geofence ZONE-ID, home, launch, notification ID, navigate URL [HTML], marker TITLE, location LAT LON, swipe PAGER-ID [back], quit"); return true;
+                default: _out.WriteLine("? commands: tap ID, type ID TEXT, keys ID TEXT, item LIST-ID INDEX, back, screen, wait SECONDS, push JSON, geofence ZONE-ID, home, launch, notification ID, navigate URL [HTML], marker TITLE, location [LAT LON], swipe PAGER-ID [back], quit"); return true;
             }
             Settle();
             return true;

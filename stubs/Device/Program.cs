@@ -21,6 +21,8 @@ namespace Device
                     Console.WriteLine("! " + e.Message);
                 }
             }
+            // The app's worker threads would keep the process alive: the device is switched off.
+            Environment.Exit(0);
         }
     }
 }

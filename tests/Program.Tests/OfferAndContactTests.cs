@@ -15,13 +15,14 @@ namespace Program.Tests
 
         public OfferAndContactTests(Phone phone) { _phone = phone; }
 
-        // From the main screen: taps the card with that text.
-        string OpenCard(string text)
+        // Back on the main screen: the command that taps the card with that text.
+        string Card(string text)
         {
             var screen = _phone.Home();
-            var index = Regex.Match(screen, @"\[(\d+)\] " + Regex.Escape(text) + @"( \||\r?$)", RegexOptions.Multiline).Groups[1].Value;
-            return _phone.Do("item MainScreenList " + index);
+            return "item MainScreenList " + Regex.Match(screen, @"\[(\d+)\] " + Regex.Escape(text) + @"( \||\r?$)", RegexOptions.Multiline).Groups[1].Value;
         }
+
+        string OpenCard(string text) { return _phone.Do(Card(text)); }
 
         // The intents that left the app while the commands ran.
         string IntentsOf(params string[] commands)
@@ -60,8 +61,7 @@ namespace Program.Tests
         [Fact]
         public void AMakeCallCardDialsItsOnlyNumberOrListsSeveralToChooseFrom()
         {
-            _phone.Home();
-            Assert.Contains("dat=tel:+74950000010", IntentsOf("item MainScreenList " + Regex.Match(_phone.Screen, @"\[(\d+)\] Delivery hotline").Groups[1].Value));
+            Assert.Contains("dat=tel:+74950000010", IntentsOf(Card("Delivery hotline")));
 
             var screen = OpenCard("Call us");
             Assert.StartsWith("== MultiBrandListActivity", screen);
@@ -100,7 +100,11 @@ namespace Program.Tests
             screen = _phone.Do("marker DK Coffee Market");
             Assert.Contains("address1  TextView  3 Market Square", screen);
             Assert.Contains("dat=tel:+74950000002", IntentsOf("tap +7 495 000-00-02"));
-            Assert.Contains("dat=http://maps.google.com/maps?saddr=55.75,37.6&daddr=55.76,37.63", IntentsOf("location 55.75 37.6", "tap btnRight"));
+
+            // Directions need the phone's location: without a fix the app says so.
+            Assert.Contains("Cant determine location check settings", _phone.Do("tap btnRight"));
+            _phone.Do("tap OK");
+            Assert.Contains("dat=http://maps.google.com/maps?saddr=55.75,37.6&daddr=55.76,37.63", IntentsOf("location 55.75 37.6", "tap btnRight", "location"));
         }
 
         [Fact]
