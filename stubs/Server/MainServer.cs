@@ -383,7 +383,10 @@ static partial class Server
         if (request.Element("user-entered-personal-info") != null)
             SaveAnswers(client, request.Element("user-entered-personal-info"));
         if (request.Element("user-changed-subscription-to-push") != null)
+        {
             client.SubscribedToPush = (string)request.Element("user-changed-subscription-to-push").Attribute("value") == "true";
+            Console.WriteLine("client " + client.PublicId + ": push subscription " + (client.SubscribedToPush ? "on" : "off"));
+        }
         var rateApp = (string)request.Element("user-changed-feedback-to-market-about-app-status")?.Attribute("value");
         if (rateApp != null && rateApp != client.RateAppAnswer)
             Console.WriteLine("client " + client.PublicId + ": rate the app in the market: " + (client.RateAppAnswer = rateApp));
@@ -391,7 +394,8 @@ static partial class Server
         foreach (var feedback in request.Element("feedback-records")?.Elements() ?? Enumerable.Empty<XElement>())
         {
             client.Feedback.Add(new XElement(feedback));
-            Console.WriteLine("client " + client.PublicId + ": feedback " + (string)feedback.Attribute("type") + ", grade " + (string)feedback.Attribute("grade") + ": " + feedback.Value);
+            Console.WriteLine("client " + client.PublicId + ": feedback " + (string)feedback.Attribute("type") + ", grade " + (string)feedback.Attribute("grade") +
+                              ", outlet " + (string)feedback.Attribute("sales-outlet-id") + ": " + feedback.Value);
         }
         client.Posts.AddRange(request.Element("social-networks-posts")?.Elements() ?? Enumerable.Empty<XElement>());
         if (request.Element("open-url-triggered") != null)

@@ -19,6 +19,8 @@ static partial class Server
     static XElement Data;
     static string BaseUrl;
     static HashSet<string> ImageNames;
+    static bool OutageDrop;
+    static string OutageError;
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
     static void Main(string[] args)
@@ -30,6 +32,8 @@ static partial class Server
         BaseUrl = "http://127.0.0.1:" + port;
         var listener = new HttpListener();
         listener.Prefixes.Add(BaseUrl + "/");
+        // The same servers under the name localhost (another server's address for the app's debug screen).
+        listener.Prefixes.Add("http://localhost:" + port + "/");
         listener.Start();
         Console.WriteLine("Partner's servers (replacement) for partner " + Data.Attribute("id").Value + " at " + BaseUrl);
         Console.WriteLine("  main server:   " + BaseUrl + "/IPLPhoneServer (GET .../PhoneServer/ping, POST .../PhoneServerSec/v2/<type>)");
@@ -84,6 +88,20 @@ static partial class Server
                         features.Add(new XElement("feature", new XAttribute("name", request.QueryString["name"])));
                     reply = Encoding.UTF8.GetBytes("ok");
                 }
+                else if (path.EndsWith("/control/outage"))
+                {
+                    // The main server fails until a call without arguments: it drops the connection (drop=true) or answers
+                    // an error reply (error=internal-error).
+                    OutageDrop = request.QueryString["drop"] == "true";
+                    OutageError = request.QueryString["error"];
+                    Console.WriteLine("main server: " + (OutageDrop || OutageError != null ? "outage " + OutageError : "back"));
+                    reply = Encoding.UTF8.GetBytes("ok");
+                }
+                else if (OutageDrop && path.Contains("/IPLPhoneServer/"))
+                {
+                    response.Abort();
+                    return;
+                }
                 else if (path.EndsWith("/control/message"))
                 {
                     // The partner sends its clients a message (its type, attributes and text); each gets it at its next sync.
@@ -131,7 +149,7 @@ static partial class Server
                         reply = Encrypted(Analytics(Crypto.Decrypt(body)));
                     else
                     {
-                        var answer = MainServer(type, body);
+                        var answer = OutageError != null && type != "log" ? Error(OutageError) : MainServer(type, body);
                         // The app reads the log reply without decrypting it.
                         reply = type == "log" ? Encoding.UTF8.GetBytes(answer.ToString(SaveOptions.DisableFormatting)) : Encrypted(answer);
                     }

@@ -15,14 +15,6 @@ namespace Program.Tests
 
         public BackgroundTests(Phone phone) { _phone = phone; }
 
-        int ServerSays(string text) { return Regex.Matches(_phone.ServerLog, Regex.Escape(text)).Count; }
-
-        // Runs the app until the condition holds (checked on the app's main thread).
-        void WaitUntil(Func<bool> condition, string what)
-        {
-            Assert.True(_phone.Run(() => _phone.Device.WaitFor(condition)), what);
-        }
-
         // The main screen with the hints on it answered.
         string Main()
         {
@@ -35,12 +27,12 @@ namespace Program.Tests
         public void APushInTheBackgroundIsShownReportedAndOpensTheMainScreen()
         {
             Main();
-            var received = ServerSays("/push-received -> 200");
+            var received = _phone.ServerSays("/push-received -> 200");
             try
             {
                 _phone.Do("home", "push {\"message\":\"Two coffees for one today\",\"type\":\"text\",\"push-id\":\"4711\"}");
                 var id = _phone.Run(() => ActivityThread.Notifications.Single(n => n.Value.Extras.GetString(Notification.ExtraText) == "Two coffees for one today").Key);
-                WaitUntil(() => ServerSays("/push-received -> 200") > received, "push-received reached the server");
+                _phone.WaitUntil(() => _phone.ServerSays("/push-received -> 200") > received, "push-received reached the server");
 
                 var screen = _phone.Do("notification " + id);
 
@@ -58,11 +50,11 @@ namespace Program.Tests
         public void APushWithTheAppOpenPostsNoNotificationAndSyncsAtOnce()
         {
             Main();
-            var syncs = ServerSays("/sync -> 200");
+            var syncs = _phone.ServerSays("/sync -> 200");
 
             _phone.Do("push {\"message\":\"Happy hour now\",\"type\":\"text\",\"push-id\":\"4712\"}");
 
-            WaitUntil(() => ServerSays("/sync -> 200") > syncs, "the app synced");
+            _phone.WaitUntil(() => _phone.ServerSays("/sync -> 200") > syncs, "the app synced");
             Assert.Empty(_phone.Run(() => ActivityThread.Notifications.ToList()));
         }
 
@@ -70,10 +62,10 @@ namespace Program.Tests
         public void EnteringAZoneReachesTheServerAndBringsTheZonesMessage()
         {
             Main();
-            var triggered = ServerSays("/geofence-triggered -> 200");
+            var triggered = _phone.ServerSays("/geofence-triggered -> 200");
 
             _phone.Do("geofence 1");
-            WaitUntil(() => ServerSays("/geofence-triggered -> 200") > triggered, "geofence-triggered reached the server");
+            _phone.WaitUntil(() => _phone.ServerSays("/geofence-triggered -> 200") > triggered, "geofence-triggered reached the server");
             _phone.Do("home", "launch");
 
             var screen = _phone.WaitFor("You are near DK Coffee Riverside");
@@ -86,7 +78,7 @@ namespace Program.Tests
         public void AnalyticsOfTheLastStartAreSentAtTheNextStart()
         {
             Main();
-            var sent = ServerSays("client analytics: ");
+            var sent = _phone.ServerSays("client analytics: ");
 
             // The app's process ends and starts again; its files stay.
             _phone.Run(() =>
@@ -98,7 +90,7 @@ namespace Program.Tests
             });
             Main();
 
-            WaitUntil(() => ServerSays("client analytics: ") > sent, "the sessions reached the analytics server");
+            _phone.WaitUntil(() => _phone.ServerSays("client analytics: ") > sent, "the sessions reached the analytics server");
         }
 
         [Fact]
@@ -108,7 +100,7 @@ namespace Program.Tests
             var marker = Guid.NewGuid().ToString("N");
 
             _phone.Run(() => LpLogger.LOG_W("Warning " + marker));
-            WaitUntil(() => LpLogger.GetLogs().Any(log => log.Data == "Warning " + marker), "the warning is stored");
+            _phone.WaitUntil(() => LpLogger.GetLogs().Any(log => log.Data == "Warning " + marker), "the warning is stored");
             // An error sends the logs at once; coming back from the background sends them too.
             _phone.Run(() => LpLogger.LOG_E("Error " + marker));
             _phone.Do("home", "launch");

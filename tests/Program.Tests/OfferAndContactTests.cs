@@ -24,14 +24,6 @@ namespace Program.Tests
 
         string OpenCard(string text) { return _phone.Do(Card(text)); }
 
-        // The intents that left the app while the commands ran.
-        string IntentsOf(params string[] commands)
-        {
-            var before = _phone.Run(() => ActivityThread.OutgoingIntents.Count);
-            _phone.Do(commands);
-            return _phone.Run(() => string.Join("\n", ActivityThread.OutgoingIntents.Skip(before)));
-        }
-
         [Fact]
         public void AnOfferShowsTheServersTextsAndImageAndItsCallButtonDials()
         {
@@ -42,7 +34,7 @@ namespace Program.Tests
             Assert.Contains("Pumpkin latte is back", screen);
             Assert.True(_phone.Run(() => _phone.Device.WaitFor(() => ((ImageView)_phone.Device.Find("navigation_card_back_image")).Drawable != null)), "the offer's image");
             Assert.Contains("btnRight  Button  BOOK A TABLE", screen);
-            Assert.Contains("act=android.intent.action.DIAL dat=tel:+74950000001", IntentsOf("tap btnRight"));
+            Assert.Contains("act=android.intent.action.DIAL dat=tel:+74950000001", _phone.IntentsOf("tap btnRight"));
         }
 
         [Fact]
@@ -61,12 +53,12 @@ namespace Program.Tests
         [Fact]
         public void AMakeCallCardDialsItsOnlyNumberOrListsSeveralToChooseFrom()
         {
-            Assert.Contains("dat=tel:+74950000010", IntentsOf(Card("Delivery hotline")));
+            Assert.Contains("dat=tel:+74950000010", _phone.IntentsOf(Card("Delivery hotline")));
 
             var screen = OpenCard("Call us");
             Assert.StartsWith("== MultiBrandListActivity", screen);
             Assert.Contains("multibrand_action  TextView  +74950000003", screen);
-            Assert.Contains("act=android.intent.action.DIAL dat=tel:+74950000001", IntentsOf("tap Riverside"));
+            Assert.Contains("act=android.intent.action.DIAL dat=tel:+74950000001", _phone.IntentsOf("tap Riverside"));
         }
 
         [Fact]
@@ -76,7 +68,7 @@ namespace Program.Tests
 
             Assert.StartsWith("== MultiBrandListActivity", screen);
             Assert.Contains("multibrand_preview  TextView  Our blog", screen);
-            Assert.Contains("act=android.intent.action.VIEW cat=[android.intent.category.BROWSABLE] dat=https://dk-coffee.example/roastery", IntentsOf("tap Our roastery"));
+            Assert.Contains("act=android.intent.action.VIEW cat=[android.intent.category.BROWSABLE] dat=https://dk-coffee.example/roastery", _phone.IntentsOf("tap Our roastery"));
         }
 
         [Fact]
@@ -99,12 +91,12 @@ namespace Program.Tests
             Assert.Equal(new[] { "DK Coffee Riverside", "DK Coffee Market" }, Regex.Matches(screen, @"^marker (.*?)\r?$", RegexOptions.Multiline).Select(m => m.Groups[1].Value));
             screen = _phone.Do("marker DK Coffee Market");
             Assert.Contains("address1  TextView  3 Market Square", screen);
-            Assert.Contains("dat=tel:+74950000002", IntentsOf("tap +7 495 000-00-02"));
+            Assert.Contains("dat=tel:+74950000002", _phone.IntentsOf("tap +7 495 000-00-02"));
 
             // Directions need the phone's location: without a fix the app says so.
             Assert.Contains("Cant determine location check settings", _phone.Do("tap btnRight"));
             _phone.Do("tap OK");
-            Assert.Contains("dat=http://maps.google.com/maps?saddr=55.75,37.6&daddr=55.76,37.63", IntentsOf("location 55.75 37.6", "tap btnRight", "location"));
+            Assert.Contains("dat=http://maps.google.com/maps?saddr=55.75,37.6&daddr=55.76,37.63", _phone.IntentsOf("location 55.75 37.6", "tap btnRight", "location"));
         }
 
         [Fact]
@@ -116,9 +108,9 @@ namespace Program.Tests
             Assert.StartsWith("== InfoScreenActivity", screen);
             Assert.Contains("tv_get_app_name  TextView  DK Coffee", screen);
             Assert.True(_phone.Run(() => _phone.Device.WaitFor(() => ((ImageView)_phone.Device.Find("partner_logo")).Drawable != null)), "the partner's logo");
-            Assert.Contains("dat=tel:+74950000001", IntentsOf("tap +7 495 000-00-01"));
-            Assert.Contains("dat=https://dk-coffee.example", IntentsOf("tap dk-coffee.example"));
-            Assert.Contains("dat=https://facebook.com/dkcoffee", IntentsOf("tap DK Coffee on Facebook"));
+            Assert.Contains("dat=tel:+74950000001", _phone.IntentsOf("tap +7 495 000-00-01"));
+            Assert.Contains("dat=https://dk-coffee.example", _phone.IntentsOf("tap dk-coffee.example"));
+            Assert.Contains("dat=https://facebook.com/dkcoffee", _phone.IntentsOf("tap DK Coffee on Facebook"));
         }
     }
 }

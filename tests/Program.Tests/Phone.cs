@@ -4,9 +4,11 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -101,6 +103,23 @@ namespace Program.Tests
         }
 
         public string Screen { get { return Run(() => Device.Screen()); } }
+
+        // How many times the server printed the text.
+        public int ServerSays(string text) { return Regex.Matches(ServerLog, Regex.Escape(text)).Count; }
+
+        // Runs the app until the condition holds (checked on the app's main thread).
+        public void WaitUntil(Func<bool> condition, string what)
+        {
+            Assert.True(Run(() => Device.WaitFor(condition)), what);
+        }
+
+        // The intents that left the app while the commands ran.
+        public string IntentsOf(params string[] commands)
+        {
+            var before = Run(() => Android.App.ActivityThread.OutgoingIntents.Count);
+            Do(commands);
+            return Run(() => string.Join("\n", Android.App.ActivityThread.OutgoingIntents.Skip(before)));
+        }
 
         // Brings the app to its main screen: through the first start's language and city pickers where they
         // are up, else back from whatever screen is in front. Returns the main screen.

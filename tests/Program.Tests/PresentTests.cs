@@ -16,14 +16,6 @@ namespace Program.Tests
 
         int Points { get { return _phone.Run(() => LpBackend.Instance.Points); } }
 
-        int ServerSays(string text) { return Regex.Matches(_phone.ServerLog, Regex.Escape(text)).Count; }
-
-        // Runs the app until the condition holds (checked on the app's main thread).
-        void WaitUntil(Func<bool> condition, string what)
-        {
-            Assert.True(_phone.Run(() => _phone.Device.WaitFor(condition)), what);
-        }
-
         // The main screen with the hints and points messages on it answered.
         string Main()
         {
@@ -54,7 +46,7 @@ namespace Program.Tests
                 var screen = _phone.Do("tap btn4", "tap btn0", "tap btn0", "tap btn0", "tap btnOneContinueButton");
                 if (screen.Contains("click_to_continue")) _phone.Do("tap click_to_continue");
                 _phone.Do("tap btnOneContinueButton");
-                WaitUntil(() => LpBackend.Instance.Points > before, "the purchase brought points");
+                _phone.WaitUntil(() => LpBackend.Instance.Points > before, "the purchase brought points");
             }
             Main();
         }
@@ -64,7 +56,7 @@ namespace Program.Tests
         {
             EarnPoints(50);
             var before = Points;
-            var uses = ServerSays("present 202 accepted");
+            var uses = _phone.ServerSays("present 202 accepted");
 
             Open("Croissant");
             Assert.Contains("Get this present for 50 points?", _phone.Do("tap btnRight"));
@@ -74,9 +66,9 @@ namespace Program.Tests
             Assert.Contains("preview_text_view  TextView  Croissant", screen);
             Assert.Contains("qrcode_container", screen);
             Assert.Equal(before - 50, Points);
-            WaitUntil(() => ServerSays("present 202 accepted") > uses, "the sync carried the use");
+            _phone.WaitUntil(() => _phone.ServerSays("present 202 accepted") > uses, "the sync carried the use");
             var server = int.Parse(Regex.Match(_phone.ServerLog, @"present 202 accepted, points (\d+)\s*$", RegexOptions.Multiline | RegexOptions.RightToLeft).Groups[1].Value);
-            WaitUntil(() => LpBackend.Instance.Points == server, "the app's points agree with the server's");
+            _phone.WaitUntil(() => LpBackend.Instance.Points == server, "the app's points agree with the server's");
             Assert.Contains("Confirm close validation screen", _phone.Do("tap btnRight"));
             Assert.StartsWith("== MainScreenActivity", _phone.Do("tap OK"));
         }
@@ -86,7 +78,7 @@ namespace Program.Tests
         {
             Main();
             var before = Points;
-            var uses = ServerSays("present 203");
+            var uses = _phone.ServerSays("present 203");
             Assert.True(before < 100000, "fewer points than the coffee machine costs");
 
             Open("Coffee machine");
@@ -95,7 +87,7 @@ namespace Program.Tests
             Assert.Contains("Not enough points. This present costs 100000 points.", screen);
             Assert.StartsWith("== CardActivity", _phone.Do("tap OK"));
             Assert.Equal(before, Points);
-            Assert.Equal(uses, ServerSays("present 203"));
+            Assert.Equal(uses, _phone.ServerSays("present 203"));
             _phone.Do("back");
         }
 
@@ -108,8 +100,8 @@ namespace Program.Tests
             {
                 Sync(true);
                 var before = Points;
-                var presents = ServerSays("present 202 accepted");
-                var bonus = ServerSays("bonuscard 101 accepted");
+                var presents = _phone.ServerSays("present 202 accepted");
+                var bonus = _phone.ServerSays("bonuscard 101 accepted");
 
                 Open("Croissant");
                 Assert.Contains("lp_count_part  TextView  1", _phone.Do("tap btnRight"));
@@ -123,7 +115,7 @@ namespace Program.Tests
                 screen = _phone.Do("tap multicode_activity_change_points_working_days_button");
                 Assert.StartsWith("== SpecialCardValidationActivity", screen);
                 Assert.Equal(before - 50, Points);
-                WaitUntil(() => ServerSays("present 202 accepted") > presents && ServerSays("bonuscard 101 accepted") > bonus, "the sync carried each use");
+                _phone.WaitUntil(() => _phone.ServerSays("present 202 accepted") > presents && _phone.ServerSays("bonuscard 101 accepted") > bonus, "the sync carried each use");
                 if (screen.Contains("click_to_continue")) _phone.Do("tap click_to_continue");
                 _phone.Do("tap btnOneContinueButton");
                 Assert.StartsWith("== MainScreenActivity", _phone.Do("tap OK"));
@@ -141,7 +133,7 @@ namespace Program.Tests
             EarnPoints(50);
             // Installed two hours ago: the question waits an hour after the install.
             _phone.Run(() => Engine.Instance.Model.FirstInstallTimestamp -= 2 * 60 * 60 * 1000);
-            var answers = ServerSays("rate the app in the market: agree");
+            var answers = _phone.ServerSays("rate the app in the market: agree");
             var storeIntents = StoreIntents();
 
             Open("Croissant");
@@ -152,7 +144,7 @@ namespace Program.Tests
             Assert.Contains("Please leave comment in app store", screen);
             _phone.Do("tap Leave comment in app store");
             Assert.Equal(storeIntents + 1, StoreIntents());
-            WaitUntil(() => ServerSays("rate the app in the market: agree") > answers, "the sync carried the answer");
+            _phone.WaitUntil(() => _phone.ServerSays("rate the app in the market: agree") > answers, "the sync carried the answer");
         }
 
         int StoreIntents()
@@ -164,7 +156,7 @@ namespace Program.Tests
         void Sync(bool teaspoon)
         {
             _phone.Run(() => Engine.ScheduleSyncImmediately());
-            WaitUntil(() => LpBackend.Instance.IsFeatureActive("teaspoon-integration") == teaspoon, "the app took the partner's feature");
+            _phone.WaitUntil(() => LpBackend.Instance.IsFeatureActive("teaspoon-integration") == teaspoon, "the app took the partner's feature");
         }
     }
 }

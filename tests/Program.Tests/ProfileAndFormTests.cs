@@ -27,13 +27,6 @@ namespace Program.Tests
 
         static string Unique(string text) { return text + Guid.NewGuid().ToString("N").Substring(0, 6); }
 
-        void WaitUntil(Func<bool> condition, string what)
-        {
-            Assert.True(_phone.Run(() => _phone.Device.WaitFor(condition)), what);
-        }
-
-        int ServerSays(string text) { return Regex.Matches(_phone.ServerLog, Regex.Escape(text)).Count; }
-
         // The main screen with the hints and points messages on it answered.
         string Main()
         {
@@ -65,7 +58,7 @@ namespace Program.Tests
         void Sync(Func<bool> taken)
         {
             _phone.Run(() => Engine.ScheduleSyncImmediately());
-            WaitUntil(taken, "the app took the partner's change");
+            _phone.WaitUntil(taken, "the app took the partner's change");
         }
 
         // Types the answer to the form's question.
@@ -94,9 +87,9 @@ namespace Program.Tests
             Answer("Name", name);
             Answer("Phone", "+79161230000");
             if (email != null) Answer("E-mail", email);
-            var sent = ServerSays("/send-user-data ");
+            var sent = _phone.ServerSays("/send-user-data ");
             var screen = _phone.Do("tap btnOneContinueButton");
-            WaitUntil(() => ServerSays("/send-user-data ") > sent, "the answers went to the server");
+            _phone.WaitUntil(() => _phone.ServerSays("/send-user-data ") > sent, "the answers went to the server");
             return screen;
         }
 
@@ -112,14 +105,14 @@ namespace Program.Tests
             var name = Unique("Anna");
             Assert.StartsWith("== MainScreenActivity", SaveProfile(name));
             // The phone forgets the name; the next start's sync brings it back from the server.
-            var syncs = ServerSays("/sync ");
+            var syncs = _phone.ServerSays("/sync ");
             _phone.Run(() =>
             {
                 LpBackend.Instance.GetPersonalInfoQuestions(WhenShow.Default).First(q => q.Text == "Name").EnteredAnswer = null;
                 Engine.ScheduleSaveModelImmediately();
             });
             Restart();
-            WaitUntil(() => ServerSays("/sync ") > syncs, "the next start syncs");
+            _phone.WaitUntil(() => _phone.ServerSays("/sync ") > syncs, "the next start syncs");
             Assert.Contains("StyledEditText  " + name, Settings("ChangePersonalInfoButtonContainer"));
         }
 
@@ -131,13 +124,13 @@ namespace Program.Tests
             Assert.Contains(Correct, _phone.Do("tap btnOneContinueButton"));
             _phone.Do("tap OK");
 
-            var forms = ServerSays(": form 412 submitted");
+            var forms = _phone.ServerSays(": form 412 submitted");
             Answer("Your name", "Ivan");
             Answer("Your phone", "+79161234567");
             _phone.Do("tap btnOneContinueButton");
             var screen = _phone.WaitFor("Thank you! Your answers have been sent.");
-            Assert.Contains("Thank you! Your answers have been sent.", screen);
-            Assert.Equal(forms + 1, ServerSays(": form 412 submitted"));
+            Assert.True(screen.Contains("Thank you! Your answers have been sent."), screen);
+            Assert.Equal(forms + 1, _phone.ServerSays(": form 412 submitted"));
             Assert.StartsWith("== MainScreenActivity", _phone.Do("tap OK"));
         }
 
@@ -149,9 +142,9 @@ namespace Program.Tests
         // Enters the phone on the phone dialog and waits for the code the server "sends"; returns the code dialog.
         string GetCode(string phone)
         {
-            var sms = ServerSays("SMS to " + phone);
+            var sms = _phone.ServerSays("SMS to " + phone);
             _phone.Do("type input " + phone, "tap CONTINUE");
-            WaitUntil(() => ServerSays("SMS to " + phone) > sms, "the server sent a code");
+            _phone.WaitUntil(() => _phone.ServerSays("SMS to " + phone) > sms, "the server sent a code");
             return _phone.WaitFor("Enter the code from the SMS");
         }
 
@@ -196,7 +189,7 @@ namespace Program.Tests
                 var screen = _phone.Do("tap btn4", "tap btn0", "tap btn0", "tap btn0", "tap btnOneContinueButton");
                 if (screen.Contains("click_to_continue")) _phone.Do("tap click_to_continue");
                 _phone.Do("tap btnOneContinueButton");
-                WaitUntil(() => LpBackend.Instance.Points > 0, "the purchase brought points");
+                _phone.WaitUntil(() => LpBackend.Instance.Points > 0, "the purchase brought points");
             }
             var old = Points;
             var email = Unique("anna") + "@example.com";
@@ -211,7 +204,7 @@ namespace Program.Tests
             Assert.Contains(old + " points have been moved to this phone.", message);
             // The new total comes with the next sync, as the app comes back to the front.
             _phone.Do("tap OK", "home", "launch");
-            WaitUntil(() => LpBackend.Instance.Points == old, "the moved points are on this phone");
+            _phone.WaitUntil(() => LpBackend.Instance.Points == old, "the moved points are on this phone");
         }
     }
 }

@@ -27,13 +27,6 @@ namespace Program.Tests
 
         int Points { get { return _phone.Run(() => LpBackend.Instance.Points); } }
 
-        int ServerSays(string text) { return Regex.Matches(_phone.ServerLog, Regex.Escape(text)).Count; }
-
-        void WaitUntil(Func<bool> condition, string what)
-        {
-            Assert.True(_phone.Run(() => _phone.Device.WaitFor(condition)), what);
-        }
-
         // The invite screen with the user's code (from the main screen's card).
         string InviteScreen()
         {
@@ -124,10 +117,10 @@ namespace Program.Tests
             if (screen.Contains("webViewDialogFragment_webView"))
                 screen = _phone.Do("navigate https://oauth.vk.com/blank.html#access_token=vk-token&user_id=42");
             Assert.Contains("dialogFragmentInviteShareEditText  EditText  Join DK Coffee with my promo code " + code + "!", screen);
-            var posts = ServerSays("vk wall post: ");
+            var posts = _phone.ServerSays("vk wall post: ");
             _phone.Do("tap POST");
             Assert.Contains("Invite friend message posted ok", _phone.WaitFor("posted ok"));
-            Assert.Equal(posts + 1, ServerSays("vk wall post: Join DK Coffee with my promo code " + code + "! https://dk-coffee.example/app?from=app"));
+            Assert.Equal(posts + 1, _phone.ServerSays("vk wall post: Join DK Coffee with my promo code " + code + "! https://dk-coffee.example/app?from=app"));
             _phone.Do("tap OK");
         }
 
@@ -143,9 +136,9 @@ namespace Program.Tests
             {
                 // The friend: a new install asks for a promo code after its first load.
                 Assert.Contains("Do you have a promo code?", FirstStart());
-                var checks = ServerSays("check-promo-code -> ");
+                var checks = _phone.ServerSays("check-promo-code -> ");
                 Assert.Contains("Wrong code", _phone.Do("tap ENTER PROMO CODE", "tap OK"));
-                Assert.Equal(checks, ServerSays("check-promo-code -> "));
+                Assert.Equal(checks, _phone.ServerSays("check-promo-code -> "));
                 _phone.Do("tap TRY AGAIN", "type dialogFragmentEdittextEditText 9999", "tap ENTER PROMO CODE");
                 Assert.Contains("There is no such promo code. Check it and try again.", _phone.WaitFor("no such promo code"));
                 var friendPoints = Points;
@@ -154,7 +147,7 @@ namespace Program.Tests
                 // Accepted: the friend's bonus comes with the sync, and the slideshow follows, Next on its last page.
                 var screen = _phone.WaitFor("== SlideshowActivity");
                 Assert.Contains("promo code " + code + " accepted", _phone.ServerLog);
-                WaitUntil(() => LpBackend.Instance.Points == friendPoints + 30, "the friend got the partner's bonus");
+                _phone.WaitUntil(() => LpBackend.Instance.Points == friendPoints + 30, "the friend got the partner's bonus");
                 Assert.Contains("NEXT  (disabled)", screen);
                 screen = _phone.Do("swipe slideshow_pager", "swipe slideshow_pager", "swipe slideshow_pager", "swipe slideshow_pager", "swipe slideshow_pager");
                 Assert.DoesNotContain("NEXT  (disabled)", screen);
@@ -173,7 +166,7 @@ namespace Program.Tests
             }
 
             // The inviter's next sync brings the reward, and says so.
-            WaitUntil(() => LpBackend.Instance.Points == inviterPoints + 50, "the inviter got the partner's reward");
+            _phone.WaitUntil(() => LpBackend.Instance.Points == inviterPoints + 50, "the inviter got the partner's reward");
             Assert.Contains("Your friend joined with your promo code. You got 50 points.", _phone.WaitFor("Your friend joined"));
             _phone.Home();
         }

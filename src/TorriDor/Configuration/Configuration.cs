@@ -5,7 +5,8 @@ namespace TorriDor.Configuration
 {
     public static class Configuration
     {
-        public static BuildMode BuildMode { get { return BuildMode.Release; } }
+        // The setting LP_BUILD_MODE=Test runs this build in the Test build mode (the debug screen, the test server).
+        public static BuildMode BuildMode { get { return System.Environment.GetEnvironmentVariable("LP_BUILD_MODE") == "Test" ? BuildMode.Test : BuildMode.Release; } }
 
         public static int PartnerId { get { return 1303; } }
 

@@ -111,8 +111,8 @@ namespace BackendLibrary.Backend.TasksFolder
         {
             try
             {
-                // 30 second timeout.
-                var serverResponseBytes = (byte[])AbstractSimpleServerRequester.SendGetForOtherSite("http://www.apple.com/library/test/success.html", "ServerRequester", 30000).Result;
+                // 30 second timeout. The setting LP_CONNECTION_CHECK_URL names another check page.
+                var serverResponseBytes = (byte[])AbstractSimpleServerRequester.SendGetForOtherSite(System.Environment.GetEnvironmentVariable("LP_CONNECTION_CHECK_URL") ?? "http://www.apple.com/library/test/success.html", "ServerRequester", 30000).Result;
                 LpLogger.LOG_W("Smart-Ping: apple response bytes: " + serverResponseBytes);
                 if (serverResponseBytes == null)
                 {

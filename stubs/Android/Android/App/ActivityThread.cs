@@ -116,6 +116,11 @@ namespace Android.App
             Application = appType == null ? new Application() : CreateApplication(appType);
             Application.OnCreate();
 
+            StartLauncher();
+        }
+
+        private static void StartLauncher()
+        {
             var launcher = AppTypes().FirstOrDefault(t => { var a = t.GetCustomAttribute<ActivityAttribute>(); return a != null && a.MainLauncher; });
             if (launcher == null) throw new InvalidOperationException("The app has no [Activity(MainLauncher = true)]");
             var intent = new Intent(Application, launcher).SetAction(Intent.ActionMain).AddCategory(Intent.CategoryLauncher).AddFlags(ActivityFlags.NewTask);
@@ -170,8 +175,9 @@ namespace Android.App
             });
         }
 
-        // The app's icon in the launcher, with the app in the background: it comes back where it was.
-        public static void BringToFront() { OnMainThread(ResumeTop); }
+        // The app's icon in the launcher, with the app in the background: it comes back where it was, or its
+        // launcher activity starts when none of its activities is left.
+        public static void BringToFront() { OnMainThread(() => { if (TopActivity == null) StartLauncher(); else ResumeTop(); }); }
 
         // The options menu of the activity in front (made when it first resumed).
         public static Android.Views.IMenu OptionsMenu { get { return TopActivity == null ? null : TopActivity.OptionsMenu; } }
@@ -308,7 +314,8 @@ namespace Android.App
         {
             var top = TopActivity;
             if (top == null || top.State != Activity.LifeState.Resumed) return;
-            if ((next.Flags & ActivityFlags.NoUserAction) == 0) top.PerformUserLeaveHint();
+            // An activity the launch finishes (ClearTop, ClearTask) is not left by the user: it gets no hint.
+            if ((next.Flags & ActivityFlags.NoUserAction) == 0 && !top.IsFinishing) top.PerformUserLeaveHint();
             if (top.State == Activity.LifeState.Resumed) top.PerformPause();
         }
 
