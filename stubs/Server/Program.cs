@@ -97,11 +97,6 @@ static partial class Server
                     Console.WriteLine("main server: " + (OutageDrop || OutageError != null ? "outage " + OutageError : "back"));
                     reply = Encoding.UTF8.GetBytes("ok");
                 }
-                else if (OutageDrop && path.Contains("/IPLPhoneServer/"))
-                {
-                    response.Abort();
-                    return;
-                }
                 else if (path.EndsWith("/control/message"))
                 {
                     // The partner sends its clients a message (its type, attributes and text); each gets it at its next sync.
@@ -121,6 +116,11 @@ static partial class Server
                 else if (path.EndsWith("/control/social"))
                 {
                     reply = Encoding.UTF8.GetBytes(SocialControl(request.QueryString));
+                }
+                else if (OutageDrop && path.Contains("/IPLPhoneServer/"))
+                {
+                    response.Abort();
+                    return;
                 }
                 else if (path.Contains("/vk/method/") || path.Contains("/instagram/v1/"))
                 {
