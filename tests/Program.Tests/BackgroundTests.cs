@@ -81,13 +81,7 @@ namespace Program.Tests
             var sent = _phone.ServerSays("client analytics: ");
 
             // The app's process ends and starts again; its files stay.
-            _phone.Run(() =>
-            {
-                foreach (var activity in ActivityThread.Activities.Reverse().ToList()) activity.Finish();
-                ActivityThread.RunUntilIdle();
-                ActivityThread.Reset();
-                _phone.Device.Start();
-            });
+            _phone.Run(() => _phone.Device.Restart());
             Main();
 
             _phone.WaitUntil(() => _phone.ServerSays("client analytics: ") > sent, "the sessions reached the analytics server");

@@ -15,16 +15,7 @@ namespace Program.Tests
 
         public ExternalRegistrationTests(Phone phone) { _phone = phone; }
 
-        // The last code the server "sent" by SMS to the phone.
-        string LastCode(string phone)
-        {
-            return Regex.Matches(_phone.ServerLog, "SMS to \\" + phone + ": .*?(\\d+)\\r?\\n").Cast<Match>().Last().Groups[1].Value;
-        }
-
-        int Requests(string type)
-        {
-            return Regex.Matches(_phone.ServerLog, "/" + type + " ").Count;
-        }
+        int Requests(string type) { return _phone.ServerSays("/" + type + " "); }
 
         // Backspace, as a user presses it, until the phone field holds only its prefix.
         void ErasePhone()
@@ -69,7 +60,7 @@ namespace Program.Tests
                 Assert.StartsWith("== SmsAuthorizationActivity", _phone.Do("tap btnOneContinueButton"));
                 Assert.Contains("CRM: new client Ivan Petrov, +79990000077", _phone.ServerLog);
 
-                var wrong = LastCode("+79990000077") == "1111" ? "2222" : "1111";
+                var wrong = _phone.LastCode("+79990000077") == "1111" ? "2222" : "1111";
                 _phone.Do("keys sms_authorization_refer_by_phone_code " + wrong);
                 Assert.Contains("Wrong code", _phone.Do("tap btnOneContinueButton"));
                 _phone.Do("tap OK");
@@ -81,7 +72,7 @@ namespace Program.Tests
                 Assert.Contains("SEND AGAIN  (disabled)", _phone.WaitFor("SEND AGAIN  (disabled)"));
                 Assert.Equal(requests + 1, Requests("sms-code-request"));
 
-                _phone.Do("type sms_authorization_refer_by_phone_code " + LastCode("+79990000077"));
+                _phone.Do("type sms_authorization_refer_by_phone_code " + _phone.LastCode("+79990000077"));
                 var syncs = Requests("sync");
                 _phone.Do("tap btnOneContinueButton");
                 Assert.Contains("== MainScreenActivity", _phone.WaitFor("MainScreenList"));

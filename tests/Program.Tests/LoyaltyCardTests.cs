@@ -1,12 +1,6 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Android.Graphics.Drawables;
-using Android.Widget;
 using Xunit;
-using ZXing;
-using ZXing.Common;
-using ZXing.QrCode;
 
 namespace Program.Tests
 {
@@ -33,14 +27,14 @@ namespace Program.Tests
         public void BonusCardShowsTheCodeForTheSumAndTheServerCreditsItsPoints()
         {
             var before = Points(Home());
-            var accepted = Count("bonuscard 101 accepted");
+            var accepted = _phone.ServerSays("bonuscard 101 accepted");
             OpenCard("Bonus card");
             _phone.Do("tap btn1", "tap btn5", "tap btn0", "tap NEXT");
 
             var screen = _phone.WaitFor("== SpecialCardValidationActivity");
             Assert.Contains("title  Show this code at the cash desk", screen);
             Assert.Contains("ValidationMessage  TextView  150 RUB", screen);
-            Assert.StartsWith("DK4", QrCode("QrCodeImage"));
+            Assert.StartsWith("DK4", _phone.QrCode("QrCodeImage"));
 
             _phone.Do("tap AutoModeSwitcher");
             screen = _phone.WaitFor("DigitalCodeShow  TextView  Your code");
@@ -51,7 +45,7 @@ namespace Program.Tests
             _phone.Do("tap DONE");
             screen = _phone.WaitFor("textViewPoints  TextView  " + (before + 7) + "\n");
             Assert.Equal(before + 7, Points(screen));
-            Assert.Equal(accepted + 1, Count("bonuscard 101 accepted"));
+            Assert.Equal(accepted + 1, _phone.ServerSays("bonuscard 101 accepted"));
             DismissPointsMessage();
         }
 
@@ -71,16 +65,16 @@ namespace Program.Tests
         public void DiscountCardShowsItsDiscountAndSyncsTheUse()
         {
             Home();
-            var accepted = Count("discountcard 102 accepted");
+            var accepted = _phone.ServerSays("discountcard 102 accepted");
             OpenCard("Discount card 10%");
 
             var screen = _phone.WaitFor("== SpecialCardValidationActivity");
             Assert.Contains("title  10% off your order", screen);
-            Assert.StartsWith("DK4", QrCode("QrCodeImage"));
+            Assert.StartsWith("DK4", _phone.QrCode("QrCodeImage"));
 
             _phone.Do("tap DONE");
             Assert.Contains("== MainScreenActivity", _phone.WaitFor("MainScreenList"));
-            Assert.True(WaitForServer(() => Count("discountcard 102 accepted") > accepted));
+            _phone.WaitUntil(() => _phone.ServerSays("discountcard 102 accepted") > accepted, "the server accepted the discount card", 30);
         }
 
         [Fact]
@@ -93,11 +87,11 @@ namespace Program.Tests
             _phone.Do("tap CONTINUE");
             screen = _phone.WaitFor("== CardValidationActivity");
             Assert.Contains("preview_text_view  TextView  Pay with points", screen);
-            Assert.StartsWith("DK4", QrCode("qrcode_container"));
+            Assert.StartsWith("DK4", _phone.QrCode("qrcode_container"));
 
             _phone.Do("tap DONE");
             Assert.Equal(before - 1, Points(_phone.WaitFor("MainScreenList")));
-            Assert.True(WaitForServer(() => _phone.ServerLog.Contains("pay-with-points-card 103 accepted, points " + (before - 1) + "\n")));
+            _phone.WaitUntil(() => _phone.ServerLog.Contains("pay-with-points-card 103 accepted, points " + (before - 1) + "\n"), "the server accepted the points card", 30);
         }
 
         [Fact]
@@ -119,12 +113,12 @@ namespace Program.Tests
 
             var screen = _phone.WaitFor("== CardValidationActivity");
             Assert.Contains("preview_text_view  TextView  Wi-Fi", screen);
-            Assert.Equal("WIFI:S:DK-Coffee;T:WPA;P:coffee2024;;", QrCode("qrcode_container"));
+            Assert.Equal("WIFI:S:DK-Coffee;T:WPA;P:coffee2024;;", _phone.QrCode("qrcode_container"));
 
-            var syncs = Count("v2/sync -> 200");
+            var syncs = _phone.ServerSays("v2/sync -> 200");
             _phone.Do("tap DONE");
             Assert.Contains("== MainScreenActivity", _phone.WaitFor("MainScreenList"));
-            Assert.True(WaitForServer(() => Count("v2/sync -> 200") > syncs));
+            _phone.WaitUntil(() => _phone.ServerSays("v2/sync -> 200") > syncs, "the app synced", 30);
         }
 
         // Taps the card with this text in the main screen's list.
@@ -169,27 +163,6 @@ namespace Program.Tests
         void DismissPointsMessage()
         {
             if (_phone.Screen.Contains("dialogFragmentSharePointsViewGroup")) _phone.Do("tap dialogFragmentSharePointsViewGroup");
-        }
-
-        int Count(string text) { return Regex.Matches(_phone.ServerLog, Regex.Escape(text)).Count; }
-
-        bool WaitForServer(System.Func<bool> condition)
-        {
-            return _phone.Run(() => _phone.Device.WaitFor(condition, 30));
-        }
-
-        // The text of the QR code the image view shows, read as the cashier's scanner reads it.
-        string QrCode(string imageView)
-        {
-            return _phone.Run(() =>
-            {
-                var bitmap = ((BitmapDrawable)((ImageView)_phone.Device.Find(imageView)).Drawable).Bitmap;
-                var gray = new byte[bitmap.Width * bitmap.Height];
-                for (var i = 0; i < gray.Length; i++) gray[i] = (byte)bitmap.GetPixel(i % bitmap.Width, i / bitmap.Width);
-                var source = new RGBLuminanceSource(gray, bitmap.Width, bitmap.Height, RGBLuminanceSource.BitmapFormat.Gray8);
-                var hints = new Dictionary<DecodeHintType, object> { { DecodeHintType.PURE_BARCODE, true } };
-                return new QRCodeReader().decode(new BinaryBitmap(new HybridBinarizer(source)), hints).Text;
-            });
         }
     }
 }

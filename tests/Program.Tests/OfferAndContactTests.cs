@@ -32,7 +32,7 @@ namespace Program.Tests
             Assert.StartsWith("== CardActivity", screen);
             Assert.Contains("card_title_label  TextView  Autumn menu", screen);
             Assert.Contains("Pumpkin latte is back", screen);
-            Assert.True(_phone.Run(() => _phone.Device.WaitFor(() => ((ImageView)_phone.Device.Find("navigation_card_back_image")).Drawable != null)), "the offer's image");
+            _phone.WaitUntil(() => ((ImageView)_phone.Device.Find("navigation_card_back_image")).Drawable != null, "the offer's image");
             Assert.Contains("btnRight  Button  BOOK A TABLE", screen);
             Assert.Contains("act=android.intent.action.DIAL dat=tel:+74950000001", _phone.IntentsOf("tap btnRight"));
         }
@@ -107,7 +107,7 @@ namespace Program.Tests
 
             Assert.StartsWith("== InfoScreenActivity", screen);
             Assert.Contains("tv_get_app_name  TextView  DK Coffee", screen);
-            Assert.True(_phone.Run(() => _phone.Device.WaitFor(() => ((ImageView)_phone.Device.Find("partner_logo")).Drawable != null)), "the partner's logo");
+            _phone.WaitUntil(() => ((ImageView)_phone.Device.Find("partner_logo")).Drawable != null, "the partner's logo");
             Assert.Contains("dat=tel:+74950000001", _phone.IntentsOf("tap +7 495 000-00-01"));
             Assert.Contains("dat=https://dk-coffee.example", _phone.IntentsOf("tap dk-coffee.example"));
             Assert.Contains("dat=https://facebook.com/dkcoffee", _phone.IntentsOf("tap DK Coffee on Facebook"));

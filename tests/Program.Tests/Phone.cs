@@ -2,6 +2,7 @@
 // own (the app's main thread), started once for the whole run; tests hand the device their work with Run.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -10,7 +11,12 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using Android.Graphics.Drawables;
+using Android.Widget;
 using Xunit;
+using ZXing;
+using ZXing.Common;
+using ZXing.QrCode;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -107,10 +113,46 @@ namespace Program.Tests
         // How many times the server printed the text.
         public int ServerSays(string text) { return Regex.Matches(ServerLog, Regex.Escape(text)).Count; }
 
-        // Runs the app until the condition holds (checked on the app's main thread).
-        public void WaitUntil(Func<bool> condition, string what)
+        // The last code the server "sent" by SMS to the phone.
+        public string LastCode(string phone)
         {
-            Assert.True(Run(() => Device.WaitFor(condition)), what);
+            return Regex.Matches(ServerLog, @"SMS to \" + phone + @": .*?(\d+)\r?\n").Cast<Match>().Last().Groups[1].Value;
+        }
+
+        // Runs the app until the condition holds (checked on the app's main thread).
+        public void WaitUntil(Func<bool> condition, string what, double seconds = 20)
+        {
+            Assert.True(Run(() => Device.WaitFor(condition, seconds)), what);
+        }
+
+        // The main screen with the hints and points messages on it answered.
+        public string Main()
+        {
+            var screen = Home();
+            for (var i = 0; i < 5; i++)
+            {
+                if (screen.Contains("dialogFragmentSharePointsValue")) screen = Do("tap dialogFragmentSharePointsValue");
+                else if (screen.Contains("-- dialog") && screen.Contains("\"CONTINUE\"")) screen = Do("tap CONTINUE");
+                else break;
+            }
+            return screen;
+        }
+
+        // The client's points, as the app holds them.
+        public int Points { get { return Run(() => BackendLibrary.LpBackend.Instance.Points); } }
+
+        // The text of the QR code the image view shows, read as the cashier's scanner reads it.
+        public string QrCode(string imageView)
+        {
+            return Run(() =>
+            {
+                var bitmap = ((BitmapDrawable)((ImageView)Device.Find(imageView)).Drawable).Bitmap;
+                var gray = new byte[bitmap.Width * bitmap.Height];
+                for (var i = 0; i < gray.Length; i++) gray[i] = (byte)bitmap.GetPixel(i % bitmap.Width, i / bitmap.Width);
+                var source = new RGBLuminanceSource(gray, bitmap.Width, bitmap.Height, RGBLuminanceSource.BitmapFormat.Gray8);
+                var hints = new Dictionary<DecodeHintType, object> { { DecodeHintType.PURE_BARCODE, true } };
+                return new QRCodeReader().decode(new BinaryBitmap(new HybridBinarizer(source)), hints).Text;
+            });
         }
 
         // The intents that left the app while the commands ran.

@@ -14,48 +14,33 @@ namespace Program.Tests
 
         public PresentTests(Phone phone) { _phone = phone; }
 
-        int Points { get { return _phone.Run(() => LpBackend.Instance.Points); } }
-
-        // The main screen with the hints and points messages on it answered.
-        string Main()
-        {
-            var screen = _phone.Home();
-            for (var i = 0; i < 5; i++)
-            {
-                if (screen.Contains("dialogFragmentSharePointsValue")) screen = _phone.Do("tap dialogFragmentSharePointsValue");
-                else if (screen.Contains("-- dialog") && screen.Contains("\"CONTINUE\"")) screen = _phone.Do("tap CONTINUE");
-                else break;
-            }
-            return screen;
-        }
-
         // Taps the main screen's card with this title.
         string Open(string title)
         {
-            var index = Regex.Match(Main(), @"\[(\d+)\] " + Regex.Escape(title) + @"\b").Groups[1].Value;
+            var index = Regex.Match(_phone.Main(), @"\[(\d+)\] " + Regex.Escape(title) + @"\b").Groups[1].Value;
             return _phone.Do("item MainScreenList " + index);
         }
 
         // Buys for 4000 with the bonus card at the cash desk until the points cover the price.
         void EarnPoints(int price)
         {
-            while (Points < price)
+            while (_phone.Points < price)
             {
-                var before = Points;
+                var before = _phone.Points;
                 Open("Bonus card");
                 var screen = _phone.Do("tap btn4", "tap btn0", "tap btn0", "tap btn0", "tap btnOneContinueButton");
                 if (screen.Contains("click_to_continue")) _phone.Do("tap click_to_continue");
                 _phone.Do("tap btnOneContinueButton");
                 _phone.WaitUntil(() => LpBackend.Instance.Points > before, "the purchase brought points");
             }
-            Main();
+            _phone.Main();
         }
 
         [Fact]
         public void RedeemingAPresentShowsItsCodeTakesItsPointsAndTheSyncCarriesTheUse()
         {
             EarnPoints(50);
-            var before = Points;
+            var before = _phone.Points;
             var uses = _phone.ServerSays("present 202 accepted");
 
             Open("Croissant");
@@ -65,7 +50,7 @@ namespace Program.Tests
             Assert.StartsWith("== CardValidationActivity", screen);
             Assert.Contains("preview_text_view  TextView  Croissant", screen);
             Assert.Contains("qrcode_container", screen);
-            Assert.Equal(before - 50, Points);
+            Assert.Equal(before - 50, _phone.Points);
             _phone.WaitUntil(() => _phone.ServerSays("present 202 accepted") > uses, "the sync carried the use");
             var server = int.Parse(Regex.Match(_phone.ServerLog, @"present 202 accepted, points (\d+)\s*$", RegexOptions.Multiline | RegexOptions.RightToLeft).Groups[1].Value);
             _phone.WaitUntil(() => LpBackend.Instance.Points == server, "the app's points agree with the server's");
@@ -76,8 +61,8 @@ namespace Program.Tests
         [Fact]
         public void TooFewPointsForAPresentGetTheAppsMessageAndNothingIsTaken()
         {
-            Main();
-            var before = Points;
+            _phone.Main();
+            var before = _phone.Points;
             var uses = _phone.ServerSays("present 203");
             Assert.True(before < 100000, "fewer points than the coffee machine costs");
 
@@ -86,7 +71,7 @@ namespace Program.Tests
 
             Assert.Contains("Not enough points. This present costs 100000 points.", screen);
             Assert.StartsWith("== CardActivity", _phone.Do("tap OK"));
-            Assert.Equal(before, Points);
+            Assert.Equal(before, _phone.Points);
             Assert.Equal(uses, _phone.ServerSays("present 203"));
             _phone.Do("back");
         }
@@ -99,7 +84,7 @@ namespace Program.Tests
             try
             {
                 Sync(true);
-                var before = Points;
+                var before = _phone.Points;
                 var presents = _phone.ServerSays("present 202 accepted");
                 var bonus = _phone.ServerSays("bonuscard 101 accepted");
 
@@ -114,7 +99,7 @@ namespace Program.Tests
 
                 screen = _phone.Do("tap multicode_activity_change_points_working_days_button");
                 Assert.StartsWith("== SpecialCardValidationActivity", screen);
-                Assert.Equal(before - 50, Points);
+                Assert.Equal(before - 50, _phone.Points);
                 _phone.WaitUntil(() => _phone.ServerSays("present 202 accepted") > presents && _phone.ServerSays("bonuscard 101 accepted") > bonus, "the sync carried each use");
                 if (screen.Contains("click_to_continue")) _phone.Do("tap click_to_continue");
                 _phone.Do("tap btnOneContinueButton");

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Android.App;
 using Android.Views;
 using Android.Widget;
 using BackendLibrary;
@@ -21,34 +20,16 @@ namespace Program.Tests
 
         public ProfileAndFormTests(Phone phone) { _phone = phone; }
 
-        int Points { get { return _phone.Run(() => LpBackend.Instance.Points); } }
-
         string Correct { get { return _phone.Run(() => I18N.PERSONAL_INFO_SCREEN_ENTER_CORRECT_INFO); } }
 
         static string Unique(string text) { return text + Guid.NewGuid().ToString("N").Substring(0, 6); }
-
-        // The main screen with the hints and points messages on it answered.
-        string Main()
-        {
-            var screen = _phone.Home();
-            for (var i = 0; i < 5; i++)
-            {
-                if (screen.Contains("dialogFragmentSharePointsValue")) screen = _phone.Do("tap dialogFragmentSharePointsValue");
-                else if (screen.Contains("-- dialog") && screen.Contains("\"CONTINUE\"")) screen = _phone.Do("tap CONTINUE");
-                else break;
-            }
-            return screen;
-        }
 
         // The next start of the app (its process gone, its files kept), run until it is past the loading screen.
         string Restart()
         {
             return _phone.Run(() =>
             {
-                foreach (var activity in ActivityThread.Activities.Reverse().ToList()) activity.Finish();
-                ActivityThread.RunUntilIdle();
-                ActivityThread.Reset();
-                _phone.Device.Start();
+                _phone.Device.Restart();
                 _phone.Device.WaitFor(() => !_phone.Device.Screen().StartsWith("== StartActivity"));
                 return _phone.Device.Screen();
             });
@@ -75,7 +56,7 @@ namespace Program.Tests
 
         string Settings(string button)
         {
-            Main();
+            _phone.Main();
             _phone.Do("tap up", "item left_drawer 3");
             return _phone.Do("tap " + button);
         }
@@ -96,7 +77,7 @@ namespace Program.Tests
         [Fact]
         public void ProfileAnswersReachTheServerAndComeBackAtTheNextStart()
         {
-            Main();
+            _phone.Main();
             Assert.StartsWith("== FormActivity", Settings("ChangePersonalInfoButtonContainer"));
             Answer("Name", "");
             Assert.Contains(Correct, _phone.Do("tap btnOneContinueButton"));
@@ -119,7 +100,7 @@ namespace Program.Tests
         [Fact]
         public void AFormCardSendsItsAnswersAndShowsTheServersMessage()
         {
-            var index = Regex.Match(Main(), @"\[(\d+)\] Work with us\b").Groups[1].Value;
+            var index = Regex.Match(_phone.Main(), @"\[(\d+)\] Work with us\b").Groups[1].Value;
             Assert.Contains("Become a barista", _phone.Do("item MainScreenList " + index));
             Assert.Contains(Correct, _phone.Do("tap btnOneContinueButton"));
             _phone.Do("tap OK");
@@ -134,11 +115,6 @@ namespace Program.Tests
             Assert.StartsWith("== MainScreenActivity", _phone.Do("tap OK"));
         }
 
-        string LastCode(string phone)
-        {
-            return Regex.Matches(_phone.ServerLog, @"SMS to \" + phone + @": .*?(\d+)\r?\n").Cast<Match>().Last().Groups[1].Value;
-        }
-
         // Enters the phone on the phone dialog and waits for the code the server "sends"; returns the code dialog.
         string GetCode(string phone)
         {
@@ -151,7 +127,7 @@ namespace Program.Tests
         [Fact]
         public void WhereThePartnerRequiresItThePhoneIsConfirmedWithTheSmsCode()
         {
-            Main();
+            _phone.Main();
             _phone.Control("control/data?element=phone-confirmation&attribute=required&value=true");
             try
             {
@@ -160,20 +136,20 @@ namespace Program.Tests
                 Assert.Contains("Confirm your phone to keep your points safe.", screen);
                 var phone = "+7916" + new Random().Next(1000000, 9999999);
                 Assert.Contains("Enter the code from the SMS", GetCode(phone));
-                _phone.Do("type input " + (LastCode(phone) == "1111" ? "2222" : "1111"), "tap CONTINUE");
+                _phone.Do("type input " + (_phone.LastCode(phone) == "1111" ? "2222" : "1111"), "tap CONTINUE");
                 var wrong = _phone.Run(() => I18N.WRONG_CODE);
                 Assert.Contains(wrong, _phone.WaitFor(wrong));
                 // Back on the phone dialog: a new code, and this time the right one.
                 _phone.Do("tap " + _phone.Run(() => I18N.RETRY_ENTER_CODE));
                 GetCode(phone);
-                _phone.Do("type input " + LastCode(phone), "tap CONTINUE");
+                _phone.Do("type input " + _phone.LastCode(phone), "tap CONTINUE");
                 Assert.StartsWith("== MainScreenActivity", _phone.WaitFor("MainScreenList"));
                 Assert.True(_phone.Run(() => Engine.Instance.Model.PhoneConfirmation.IsConfirmed));
             }
             finally
             {
                 _phone.Control("control/data?element=phone-confirmation&attribute=required&value=false");
-                Main();
+                _phone.Main();
                 Sync(() => !Engine.Instance.Model.PhoneConfirmation.IsRequired);
             }
         }
@@ -181,8 +157,8 @@ namespace Program.Tests
         [Fact]
         public void RestoringByEmailMovesTheOldAccountsPointsHere()
         {
-            var main = Main();
-            if (Points == 0)
+            var main = _phone.Main();
+            if (_phone.Points == 0)
             {
                 var index = Regex.Match(main, @"\[(\d+)\] Bonus card\b").Groups[1].Value;
                 _phone.Do("item MainScreenList " + index);
@@ -191,13 +167,13 @@ namespace Program.Tests
                 _phone.Do("tap btnOneContinueButton");
                 _phone.WaitUntil(() => LpBackend.Instance.Points > 0, "the purchase brought points");
             }
-            var old = Points;
+            var old = _phone.Points;
             var email = Unique("anna") + "@example.com";
             SaveProfile(Unique("Anna"), email);
 
             _phone.Reinstall();
-            Main();
-            Assert.Equal(0, Points);
+            _phone.Main();
+            Assert.Equal(0, _phone.Points);
             Settings("RecoverAccountButtonContainer");
             _phone.Do("type input " + email, "tap CONTINUE");
             var message = _phone.WaitFor("points have been moved to this phone.");

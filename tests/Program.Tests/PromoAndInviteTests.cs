@@ -5,14 +5,9 @@ using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Android.App;
-using Android.Graphics.Drawables;
-using Android.Widget;
 using BackendLibrary;
 using BackendLibrary.Backend.EngineFolder;
 using Xunit;
-using ZXing;
-using ZXing.Common;
-using ZXing.QrCode;
 
 namespace Program.Tests
 {
@@ -25,8 +20,6 @@ namespace Program.Tests
 
         public PromoAndInviteTests(Phone phone) { _phone = phone; }
 
-        int Points { get { return _phone.Run(() => LpBackend.Instance.Points); } }
-
         // The invite screen with the user's code (from the main screen's card).
         string InviteScreen()
         {
@@ -36,20 +29,6 @@ namespace Program.Tests
         }
 
         static string Code(string screen) { return Regex.Match(screen, @"TextViewPromoCodeValue  TextView  (\d+)").Groups[1].Value; }
-
-        // The text of the QR code the image view shows, read as a scanner reads it.
-        string QrCode(string imageView)
-        {
-            return _phone.Run(() =>
-            {
-                var bitmap = ((BitmapDrawable)((ImageView)_phone.Device.Find(imageView)).Drawable).Bitmap;
-                var gray = new byte[bitmap.Width * bitmap.Height];
-                for (var i = 0; i < gray.Length; i++) gray[i] = (byte)bitmap.GetPixel(i % bitmap.Width, i / bitmap.Width);
-                var source = new RGBLuminanceSource(gray, bitmap.Width, bitmap.Height, RGBLuminanceSource.BitmapFormat.Gray8);
-                var hints = new Dictionary<DecodeHintType, object> { { DecodeHintType.PURE_BARCODE, true } };
-                return new QRCodeReader().decode(new BinaryBitmap(new HybridBinarizer(source)), hints).Text;
-            });
-        }
 
         // A new install's first start up to the promo-code question (the language and city pickers answered).
         string FirstStart()
@@ -105,7 +84,7 @@ namespace Program.Tests
             Assert.StartsWith("== InviteFriendPromoCodeActivity", screen);
             Assert.Contains("generate-invite-friend-promo-code -> 200", _phone.ServerLog);
             Assert.Matches(@"^\d{6}$", code);
-            Assert.Equal("https://dk-coffee.example/app", QrCode("QrCodeImageView"));
+            Assert.Equal("https://dk-coffee.example/app", _phone.QrCode("QrCodeImageView"));
 
             _phone.Do("tap Y");
             var sms = _phone.Run(() => ActivityThread.OutgoingIntents.Last());
@@ -128,7 +107,7 @@ namespace Program.Tests
         public void FriendEntersTheInviteCodeOnFirstStartSeesTheSlideshowAndTheInviterGetsTheReward()
         {
             var code = Code(InviteScreen());
-            var inviterPoints = Points;
+            var inviterPoints = _phone.Points;
             var inviter = _phone.Run(() => Installed());
             _phone.Control("control/data?element=enter-promo-code&attribute=enabled&value=true");
             _phone.Control("control/feature?name=welcome-screen-slideshow&on=true");
@@ -141,7 +120,7 @@ namespace Program.Tests
                 Assert.Equal(checks, _phone.ServerSays("check-promo-code -> "));
                 _phone.Do("tap TRY AGAIN", "type dialogFragmentEdittextEditText 9999", "tap ENTER PROMO CODE");
                 Assert.Contains("There is no such promo code. Check it and try again.", _phone.WaitFor("no such promo code"));
-                var friendPoints = Points;
+                var friendPoints = _phone.Points;
                 _phone.Do("tap TRY AGAIN", "type dialogFragmentEdittextEditText " + code, "tap ENTER PROMO CODE");
 
                 // Accepted: the friend's bonus comes with the sync, and the slideshow follows, Next on its last page.

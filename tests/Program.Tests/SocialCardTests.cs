@@ -23,7 +23,7 @@ namespace Program.Tests
         // The server got the sync with the like (it prints each like it rewards).
         void AssertServerGot(string like)
         {
-            Assert.True(_phone.Run(() => _phone.Device.WaitFor(() => _phone.ServerLog.Contains(": like " + like))), "no like " + like);
+            _phone.WaitUntil(() => _phone.ServerLog.Contains(": like " + like), "no like " + like);
         }
 
         void BackToMainScreen()
