@@ -5,6 +5,7 @@
 using System.Globalization;
 using System.IO.Compression;
 using System.Net;
+using System.Text.Json;
 using System.Text;
 using System.Web;
 using System.Xml.Linq;
@@ -227,9 +228,23 @@ static partial class Server
         Console.WriteLine("SMS to +" + phone + ": " + Say("sms-text", code));
     }
 
+    /// <summary>
+    /// The app's sessions, one JSON a line, each entry's type as its code ("at": 1 state, 2 navigation, 3 action).
+    /// </summary>
     static XElement Analytics(string sessions)
     {
-        Console.WriteLine("client analytics: " + sessions.Split('\n', StringSplitOptions.RemoveEmptyEntries).Length + " sessions");
+        foreach (var line in sessions.Split('\n', StringSplitOptions.RemoveEmptyEntries))
+        {
+            var session = JsonDocument.Parse(line).RootElement;
+            var entries = session.GetProperty("entries");
+            // Json.NET writes a list with its type as {"$type": ..., "$values": [...]}.
+            if (entries.ValueKind == JsonValueKind.Object) entries = entries.GetProperty("$values");
+            var name = "client analytics: session " + session.GetProperty("sid") + " of client " + session.GetProperty("cid") + ": ";
+            var codes = entries.EnumerateArray().Select(entry => entry.TryGetProperty("at", out var at) && at.ValueKind == JsonValueKind.Number ? at.GetInt32() : 0).ToList();
+            Console.WriteLine(name + codes.Count(c => c == 1) + " state, " + codes.Count(c => c == 2) + " navigation, " + codes.Count(c => c == 3) + " action entries");
+            foreach (var entry in entries.EnumerateArray().Where((entry, i) => codes[i] < 1 || codes[i] > 3))
+                Console.WriteLine(name + "an entry without its type code: " + entry);
+        }
         return Reply("client-analytics");
     }
 

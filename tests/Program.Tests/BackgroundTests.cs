@@ -85,6 +85,7 @@ namespace Program.Tests
             Main();
 
             _phone.WaitUntil(() => _phone.ServerSays("client analytics: ") > sent, "the sessions reached the analytics server");
+            Assert.Matches(@"client analytics: session \d+ of client \d+: 1 state, [1-9]\d* navigation, \d+ action entries\r?\n", _phone.ServerLog);
         }
 
         [Fact]
