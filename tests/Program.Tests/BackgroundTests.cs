@@ -75,6 +75,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AZoneKeptFromTheLastProcessReachesTheAppByItsBroadcast()
+        {
+            Main();
+            // The app's process ends, with the zones it holds, and starts again; the cached start does not set the
+            // plugin up again.
+            _phone.Run(() => { BackendLibrary.Backend.EngineFolder.Engine.GeofencingModule = null; _phone.Device.Restart(); });
+            Main();
+            Assert.False(_phone.Run(() => Geofence.Plugin.CrossGeofence.IsInitialized));
+            var triggered = _phone.ServerSays("/geofence-triggered -> 200");
+
+            _phone.Do("geofence 1");
+
+            _phone.WaitUntil(() => _phone.ServerSays("/geofence-triggered -> 200") > triggered, "geofence-triggered reached the server");
+            _phone.Do("home", "launch");
+            Assert.Contains("You are near DK Coffee Riverside", _phone.WaitFor("You are near DK Coffee Riverside"));
+            _phone.Do("tap OK");
+        }
+
+        [Fact]
         public void AnalyticsOfTheLastStartAreSentAtTheNextStart()
         {
             Main();

@@ -1,7 +1,13 @@
 // Stand-in for the Geofence plugin (Geofence.Plugin, Geofence.Plugin.Abstractions): keeps the regions the app
-// monitors and tells the app's listener of a transition when the device enters a zone.
+// monitors (the persistent ones also in the device's storage, as the phone keeps them after the app's process ends)
+// and tells the app's listener of a transition when the device enters a zone, or, when the plugin has not been set
+// up in this process, tells the app by its broadcast PACKAGE.ACTION_RECEIVE_GEOFENCE.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Android.App;
+using Android.Content;
 using Geofence.Plugin.Abstractions;
 
 namespace Geofence.Plugin.Abstractions
@@ -78,10 +84,21 @@ namespace Geofence.Plugin
         }
 
         // Device: the phone enters the zone of a monitored region. Tells the listener of an Entered transition
-        // and returns true; false when no monitored region has that id (or no listener is set).
+        // and returns true; false when no monitored region has that id. Set up in another process, only the
+        // persistent regions are left, and the app hears of them by its broadcast.
         public static bool ReportEntered(string regionId)
         {
-            if (GeofenceListener == null || !_current.Monitored.ContainsKey(regionId))
+            if (GeofenceListener == null)
+            {
+                if (!GeofenceImplementation.Kept().Contains(regionId))
+                    return false;
+                var intent = new Intent(ActivityThread.PackageName + ".ACTION_RECEIVE_GEOFENCE");
+                intent.PutExtra(Android.Gms.Location.GeofencingEvent.ExtraTransition, Android.Gms.Location.Geofence.GeofenceTransitionEnter);
+                intent.PutExtra(Android.Gms.Location.GeofencingEvent.ExtraGeofenceList, regionId);
+                ActivityThread.SendBroadcast(intent);
+                return true;
+            }
+            if (!_current.Monitored.ContainsKey(regionId))
                 return false;
             GeofenceListener.OnRegionStateChanged(new GeofenceResult
             {
@@ -92,9 +109,25 @@ namespace Geofence.Plugin
             return true;
         }
 
+        // The app's process ends: what the plugin was set up with in it is gone; the kept regions stay.
+        internal static void ProcessEnded()
+        {
+            _current.Monitored.Clear();
+            GeofenceListener = null;
+            IsInitialized = false;
+        }
+
         sealed class GeofenceImplementation : IGeofence
         {
             internal readonly Dictionary<string, GeofenceCircularRegion> Monitored = new Dictionary<string, GeofenceCircularRegion>();
+
+            // The ids of the persistent regions, a line each, in the app's data folder.
+            static string KeptFile { get { return Path.Combine(ActivityThread.DataDir, "geofences"); } }
+
+            internal static HashSet<string> Kept()
+            {
+                return File.Exists(KeptFile) ? new HashSet<string>(File.ReadAllLines(KeptFile)) : new HashSet<string>();
+            }
 
             public IReadOnlyDictionary<string, GeofenceCircularRegion> Regions { get { return Monitored; } }
 
@@ -106,11 +139,13 @@ namespace Geofence.Plugin
                     if (GeofenceListener != null)
                         GeofenceListener.OnMonitoringStarted(region.Id);
                 }
+                File.WriteAllLines(KeptFile, Kept().Union(regions.Where(region => region.Persistent).Select(region => region.Id)));
             }
 
             public void StopMonitoringAllRegions()
             {
                 Monitored.Clear();
+                File.Delete(KeptFile);
                 if (GeofenceListener != null)
                     GeofenceListener.OnMonitoringStopped();
             }

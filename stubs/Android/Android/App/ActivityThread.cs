@@ -228,6 +228,7 @@ namespace Android.App
             _resources = null;
             lock (_systemServices) _systemServices.Clear();
             TaskId = 1;
+            Geofence.Plugin.CrossGeofence.ProcessEnded();
         }
 
         // ---- Activities
