@@ -91,8 +91,8 @@ static partial class Server
                 }
                 else if (path.EndsWith("/control/outage"))
                 {
-                    // The main server fails until a call without arguments: it drops the connection (drop=true) or answers
-                    // an error reply (error=internal-error).
+                    // The main server fails until a call without arguments: it and the image server drop the connection
+                    // (drop=true), or it answers an error reply (error=internal-error).
                     OutageDrop = request.QueryString["drop"] == "true";
                     OutageError = request.QueryString["error"];
                     Console.WriteLine("main server: " + (OutageDrop || OutageError != null ? "outage " + OutageError : "back"));
@@ -118,7 +118,7 @@ static partial class Server
                 {
                     reply = Encoding.UTF8.GetBytes(SocialControl(request.QueryString));
                 }
-                else if (OutageDrop && path.Contains("/IPLPhoneServer/"))
+                else if (OutageDrop && (path.Contains("/IPLPhoneServer/") || path.Contains("/ImageServer/")))
                 {
                     response.Abort();
                     return;

@@ -1,3 +1,5 @@
+using Android.Widget;
+using BackendLibrary.Backend.EngineFolder;
 using Xunit;
 
 namespace Program.Tests
@@ -19,6 +21,20 @@ namespace Program.Tests
             Assert.Contains("Bonus card", screen);
             Assert.Contains("Welcome coffee", screen);
             Assert.Contains("register", _phone.ServerLog);
+
+            // The next start, with the partner's servers out of reach: the loading screen's and the main screen's
+            // images come from the app's cache.
+            _phone.Control("control/outage?drop=true");
+            try
+            {
+                _phone.Run(() => _phone.Device.Restart());
+                _phone.WaitUntil(() => Engine.Instance.Model.BonusCard.PreviewImage.IsLoaded() && Engine.Instance.Model.PartnerInfo.InfoScreenImage.IsLoaded()
+                    && ((ImageView)_phone.Device.Find("MainScreenCardImage")).Drawable != null, "the images from the cache");
+            }
+            finally
+            {
+                _phone.Control("control/outage");
+            }
         }
     }
 }
