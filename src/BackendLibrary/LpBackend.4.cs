@@ -178,7 +178,7 @@ namespace BackendLibrary
             }
 
             // The indicator stays until the download task calls back, where it is hidden before
-            // the prompt.
+            // the prompt, or until the download fails.
             Frontend.ShowLoadingIndicator(I18N.PLEASE_WAIT);
 
             Engine.ScheduleTaskImmediately(

@@ -122,13 +122,13 @@ namespace Device
             return true;
         }
 
-        // The view with the given id name, or the clickable text with that text ("OK"), in the dialog in front,
-        // else in the activity in front.
+        // The view with the given id name, or the clickable text with that text ("OK"), in the window in front: the
+        // dialog in front, else the activity in front (only that window takes touches).
         public View Find(string name)
         {
             var id = IdNames.FirstOrDefault(p => p.Value == name).Key;
             var text = name.Trim('"');
-            foreach (var root in Roots().Reverse())
+            foreach (var root in TopWindow())
             {
                 var view = IdNames.ContainsKey(id) ? Views(root).FirstOrDefault(v => v.Id == id && v.IsShown) : null;
                 if (view != null) return view;
@@ -136,7 +136,7 @@ namespace Device
                 if (view != null) return view;
             }
             // Else a text that takes no clicks itself (a tap on it goes to the view around it that does).
-            var shown = Roots().Reverse().SelectMany(Views).FirstOrDefault(v => v.IsShown && v is TextView && string.Equals(((TextView)v).Text, text, StringComparison.OrdinalIgnoreCase));
+            var shown = TopWindow().SelectMany(Views).FirstOrDefault(v => v.IsShown && v is TextView && string.Equals(((TextView)v).Text, text, StringComparison.OrdinalIgnoreCase));
             if (shown != null) return shown;
             throw new ArgumentException("No view " + name + " on the screen");
         }
@@ -166,7 +166,7 @@ namespace Device
             // options menu in the action bar.
             var menu = ActivityThread.OptionsMenu;
             var id = IdNames.FirstOrDefault(p => p.Value == name).Key;
-            if (name == "up" || (menu != null && IdNames.ContainsKey(id) && menu.FindItem(id) != null && menu.FindItem(id).IsVisible))
+            if (!ActivityThread.Dialogs.Any() && (name == "up" || (menu != null && IdNames.ContainsKey(id) && menu.FindItem(id) != null && menu.FindItem(id).IsVisible)))
             {
                 ActivityThread.SelectOptionsItem(name == "up" ? Android.Resource.Id.Home : id);
                 return;
@@ -185,6 +185,14 @@ namespace Device
             if (item == null) throw new ArgumentException("No item " + index + " in " + listName);
             if (list is AdapterView adapterView) adapterView.PerformItemClick(item, index, index);
             else (Views(item).FirstOrDefault(v => v.IsShown && v.Clickable) ?? item).PerformClick();
+        }
+
+        // The roots of the window in front, in the order a view is looked for: the dialog in front, else the action
+        // bar's views and the activity in front.
+        IEnumerable<View> TopWindow()
+        {
+            var dialog = ActivityThread.Dialogs.LastOrDefault();
+            return dialog != null ? new[] { dialog.Window.DecorView } : Roots().Reverse();
         }
 
         IEnumerable<View> Roots()

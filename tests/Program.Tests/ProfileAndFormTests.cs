@@ -143,7 +143,9 @@ namespace Program.Tests
                 _phone.Do("tap " + _phone.Run(() => I18N.RETRY_ENTER_CODE));
                 GetCode(phone);
                 _phone.Do("type input " + _phone.LastCode(phone), "tap CONTINUE");
-                Assert.StartsWith("== MainScreenActivity", _phone.WaitFor("MainScreenList"));
+                var main = _phone.WaitFor("MainScreenList");
+                Assert.StartsWith("== MainScreenActivity", main);
+                Assert.DoesNotContain("-- dialog", main);
                 Assert.True(_phone.Run(() => Engine.Instance.Model.PhoneConfirmation.IsConfirmed));
             }
             finally

@@ -90,7 +90,8 @@ namespace Program.Tests
             _phone.Do("back");
             screen = _phone.WaitFor("How was your visit");
             Assert.Contains("dialog_stars", screen);
-            screen = _phone.Do("tap dialog_cancel");
+            // Then the news page, still open over the main screen, is closed.
+            screen = _phone.Do("tap dialog_cancel", "back");
             Assert.Contains("feedback_message  TextView  How was your visit", screen);
             Assert.DoesNotContain("feedback_message", _phone.Do("tap not_this_time"));
         }

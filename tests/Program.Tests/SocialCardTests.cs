@@ -34,7 +34,7 @@ namespace Program.Tests
         [Fact]
         public void LikingThePartnerOnFacebookHidesTheCardAndSyncsTheLike()
         {
-            _phone.Home();
+            _phone.Main();
             Assert.Contains("== LikeFacebookActivity", OpenCard("Like us on Facebook"));
 
             Assert.Contains("Thank you! You got 10 points.", _phone.Do("tap login_button"));
@@ -47,7 +47,7 @@ namespace Program.Tests
         [Fact]
         public void JoiningThePartnersVkGroupIsCheckedAndSynced()
         {
-            _phone.Home();
+            _phone.Main();
             Assert.Contains("https://oauth.vk.com/authorize", OpenCard("Join us on VK"));
             Assert.Contains("http://m.vk.com/dkcoffee", _phone.Do("navigate https://oauth.vk.com/blank.html#access_token=vk-token&user_id=42"));
 
@@ -61,7 +61,7 @@ namespace Program.Tests
         [Fact]
         public void FollowingThePartnerOnInstagramIsCheckedAndSynced()
         {
-            _phone.Home();
+            _phone.Main();
             Assert.Contains("https://www.instagram.com/oauth/authorize", OpenCard("Follow us on Instagram"));
             Assert.Contains("https://www.instagram.com/dkcoffee", _phone.Do("navigate http://partner-app.example/facebook_auth#access_token=ig-token"));
 
@@ -75,7 +75,7 @@ namespace Program.Tests
         [Fact]
         public void ASubmittedTripadvisorReviewIsSyncedAndAnUnsubmittedOneIsNot()
         {
-            _phone.Home();
+            _phone.Main();
             Assert.Contains("https://tripadvisor.com/dkcoffee", OpenCard("Review us on TripAdvisor"));
 
             Assert.DoesNotContain("Thank you for your review!", _phone.Do("navigate https://tripadvisor.com/dkcoffee/write <form class=\"review\">Your review</form>"));

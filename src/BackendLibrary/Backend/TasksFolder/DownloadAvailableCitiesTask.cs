@@ -27,6 +27,20 @@ namespace BackendLibrary.Backend.TasksFolder
         }
         public override void ExecuteTask()
         {
+            try
+            {
+                Download();
+            }
+            catch
+            {
+                // The user who waits for the continuation is not left under its loading indicator.
+                if (_continuationAction != null) LpBackend.Instance.Frontend.HideLoadingIndicator();
+                throw;
+            }
+        }
+
+        private void Download()
+        {
             GetCitiesRequest request = new GetCitiesRequest();
             string requestString = request.GenerateRequestAndCatchExceptions();
             if (string.IsNullOrWhiteSpace(requestString))

@@ -24,6 +24,20 @@ namespace BackendLibrary.Backend.TasksFolder
         }
         public override void ExecuteTask()
         {
+            try
+            {
+                Download();
+            }
+            catch
+            {
+                // The user who waits for the continuation is not left under its loading indicator.
+                if (_continuationAction != null) LpBackend.Instance.Frontend.HideLoadingIndicator();
+                throw;
+            }
+        }
+
+        private void Download()
+        {
             GetLanguagesRequest request = new GetLanguagesRequest();
             string requestString = request.GenerateRequestAndCatchExceptions();
             if (string.IsNullOrWhiteSpace(requestString))

@@ -50,6 +50,9 @@ namespace BackendLibrary.Backend.TasksFolder
 
 		private void ApplyResponseToModel(ConfirmPhoneResponse response)
 		{
+			// Hidden first, so the indicator goes away whatever the status.
+			LpBackend.Instance.Frontend.HideLoadingIndicator();
+
 			switch (response.ConfirmationStatus)
 			{
 				// Only "accepted" changes the model, and the model is saved before leaving the

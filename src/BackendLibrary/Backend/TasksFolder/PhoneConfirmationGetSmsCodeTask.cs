@@ -46,6 +46,9 @@ namespace BackendLibrary.Backend.TasksFolder
 
 		private void ApplyResponseToModel(PhoneConfirmationGetSmsCodeResponse response)
 		{
+			// Hidden first, so the indicator goes away whatever the status.
+			LpBackend.Instance.Frontend.HideLoadingIndicator();
+
 			// No case changes the model. A status other than these three is ignored and no message
 			// is shown.
 			switch (response.ConfirmationStatus)
