@@ -142,7 +142,7 @@ namespace BackendLibrary
 
             if (!LpBackendUtils.LuhnCheck(pan.Replace(" ", "")))
             {
-                Frontend.SetTextFieldError(I18N.CREDIT_CARD_INCORRECT_DATE, TextFieldErrorType.BankCardPanError);
+                Frontend.SetTextFieldError(I18N.CREDIT_CARD_INCORRECT_CHECKSUM, TextFieldErrorType.BankCardPanError);
                 isAnyError = true;
             }
             if (pan.Length < 19 && pan.Length > 0)

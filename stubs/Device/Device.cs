@@ -2,8 +2,9 @@
 // and shows it as text. After each change it prints the activity in front (its action bar's title and menu items
 // with the views they show), the dialogs, each visible view that
 // has an id (`id-name  Type  text`), list items with their index, and new toasts, outgoing intents and
-// notifications. It takes the commands `tap ID`, `type ID TEXT`, `keys ID TEXT` (types it key by key at the end
-// of the field, as on the keyboard), `item LIST-ID INDEX`, `back`, `screen`,
+// notifications. It takes the commands, which act on the window in front, `tap ID`, `type ID TEXT` (`type time
+// HH:MM` on a time picker), `keys ID TEXT` (types it key by key at the end of the field, as on the keyboard),
+// `item LIST-ID INDEX`, `back`, `screen`,
 // `wait SECONDS`, `push JSON`, `geofence ZONE-ID`, `home` (the Home key), `launch` (the app's icon: back from the
 // background), `notification ID` (opens it), `navigate URL [HTML]` (the page in the web view on the screen goes to
 // URL), `marker TITLE` (taps the map's marker; the screen lists a map's markers), `location [LAT LON]` (the
@@ -91,11 +92,20 @@ namespace Device
             return held;
         }
 
+        // The commands that take arguments, with how many they need.
+        static readonly Dictionary<string, int> Arguments = new Dictionary<string, int>
+        {
+            { "tap", 1 }, { "type", 1 }, { "keys", 1 }, { "item", 2 }, { "wait", 1 }, { "push", 1 }, { "geofence", 1 },
+            { "notification", 1 }, { "swipe", 1 }, { "marker", 1 }, { "navigate", 1 },
+        };
+
         // Carries out one command line; false for `quit`.
         public bool Execute(string line)
         {
             var parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0) return true;
+            int needs;
+            if (Arguments.TryGetValue(parts[0], out needs) && parts.Length <= needs) throw new ArgumentException(parts[0] + " needs " + needs + " argument(s)");
             var rest = line.Trim().Substring(parts[0].Length).Trim();
             switch (parts[0])
             {
@@ -103,7 +113,16 @@ namespace Device
                 case "screen": Print(true); return true;
                 case "wait": ActivityThread.RunFor(TimeSpan.FromSeconds(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture))); Print(false); return true;
                 case "tap": Tap(rest); break;
-                case "type": ((TextView)Find(parts[1])).Text = parts.Length > 2 ? parts[2] : ""; break;
+                case "type":
+                    // `type time HH:MM`: the time of the time picker in front.
+                    var timePicker = ActivityThread.Dialogs.LastOrDefault() as TimePickerDialog;
+                    if (timePicker != null && parts[1] == "time")
+                    {
+                        var time = TimeSpan.Parse(parts.Length > 2 ? parts[2] : "", System.Globalization.CultureInfo.InvariantCulture);
+                        timePicker.UpdateTime(time.Hours, time.Minutes);
+                    }
+                    else ((TextView)Find(parts[1])).Text = parts.Length > 2 ? parts[2] : "";
+                    break;
                 case "keys": ((EditText)Find(parts[1])).Type(parts.Length > 2 ? parts[2] : ""); break;
                 case "item": Item(parts[1], int.Parse(parts[2])); break;
                 case "back": ActivityThread.PressBack(); break;
@@ -111,11 +130,16 @@ namespace Device
                 case "geofence": if (!Geofence.Plugin.CrossGeofence.ReportEntered(parts[1])) _out.WriteLine("! No monitored zone " + parts[1]); break;
                 case "home": ActivityThread.PressHome(); break;
                 case "launch": ActivityThread.BringToFront(); break;
-                case "notification": lock (ActivityThread.Notifications) ActivityThread.Notifications[int.Parse(parts[1])].ContentIntent.Send(); break;
+                case "notification":
+                    Notification notification;
+                    lock (ActivityThread.Notifications)
+                        if (!ActivityThread.Notifications.TryGetValue(int.Parse(parts[1]), out notification)) throw new ArgumentException("No notification " + parts[1]);
+                    notification.ContentIntent.Send();
+                    break;
                 case "location": Android.Gms.Location.LocationServices.LastLocation = parts.Length < 3 ? null : new Android.Locations.Location("gps") { Latitude = double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), Longitude = double.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture) }; break;
                 case "swipe": ((ViewPager)Find(parts[1])).CurrentItem += parts.Length > 2 && parts[2] == "back" ? -1 : 1; break;
                 case "marker": foreach (var map in Maps()) foreach (var marker in map.Markers.Where(m => m.Title == rest).ToList()) map.PerformMarkerClick(marker); break;
-                case "navigate": ((WebView)Roots().Reverse().SelectMany(Views).First(v => v is WebView && v.IsShown)).Navigate(parts[1], parts.Length > 2 ? parts[2] : null); break;
+                case "navigate": ((WebView)Roots().Reverse().SelectMany(Views).FirstOrDefault(v => v is WebView && v.IsShown) ?? throw new ArgumentException("No web view on the screen")).Navigate(parts[1], parts.Length > 2 ? parts[2] : null); break;
                 default: _out.WriteLine("? commands: tap ID, type ID TEXT, keys ID TEXT, item LIST-ID INDEX, back, screen, wait SECONDS, push JSON, geofence ZONE-ID, home, launch, notification ID, navigate URL [HTML], marker TITLE, location [LAT LON], swipe PAGER-ID [back], quit"); return true;
             }
             Settle();
@@ -183,6 +207,7 @@ namespace Device
             var list = (ViewGroup)Find(listName);
             var item = list.GetChildAt(index);
             if (item == null) throw new ArgumentException("No item " + index + " in " + listName);
+            if (list is ListView listView && !listView.IsEnabled(index)) throw new ArgumentException("Item " + index + " of " + listName + " takes no taps");
             if (list is AdapterView adapterView) adapterView.PerformItemClick(item, index, index);
             else (Views(item).FirstOrDefault(v => v.IsShown && v.Clickable) ?? item).PerformClick();
         }

@@ -16,7 +16,7 @@ namespace Device
                 {
                     if (!device.Execute(line)) break;
                 }
-                catch (ArgumentException e)
+                catch (Exception e) when (e is ArgumentException || e is FormatException)
                 {
                     Console.WriteLine("! " + e.Message);
                 }

@@ -543,7 +543,8 @@ static partial class Server
             PaymentOption = (string)request.Attribute("payment-option"), Total = total, Request = new XElement(request)
         };
         Orders.Add(order);
-        Console.WriteLine("client " + client.PublicId + ": order " + order.Id + " (" + order.DeliveryType + ", " + order.PaymentOption + ") " + Money(total));
+        Console.WriteLine("client " + client.PublicId + ": order " + order.Id + " (" + order.DeliveryType + ", " + order.PaymentOption + ") " + Money(total)
+            + ": " + string.Join(", ", request.Elements("entered-answer").Select(answer => answer.Element("answer")?.Value)));
         return Reply("add-delivery-order", new XAttribute("accepted", "true"), new XAttribute("order-id", order.Id), new XElement("result-text", Say("order-accepted", order.Id)));
     }
 

@@ -1,9 +1,11 @@
 // The social networks' APIs the app asks whether the user joined the partner's group or follows its page
 // (VKontakte groups.isMember, Instagram's relationship): plain stand-ins that answer "not joined" unless a test
 // says the user joined (POST /control/social?network=vk|instagram&group=ID&member=true|false). VKontakte's
-// wall.post (an invite posted on the user's wall) is printed and answered as posted.
+// wall.post (an invite posted on the user's wall) is printed and answered as posted; users.get answers the profile
+// of the user an access token was given to (partner.xml's vk-users).
 using System.Collections.Specialized;
 using System.Text;
+using System.Text.Json;
 
 namespace PartnerServer;
 
@@ -25,6 +27,13 @@ static partial class Server
 
     static byte[] Social(string path, NameValueCollection query)
     {
+        if (path.EndsWith("/method/users.get"))
+        {
+            var user = Data.Element("vk-users")?.Elements().FirstOrDefault(vkUser => (string)vkUser.Attribute("access-token") == query["access_token"]);
+            return Encoding.UTF8.GetBytes(user == null ? "{\"error\":{\"error_code\":5,\"error_msg\":\"User authorization failed: invalid access_token\"}}"
+                : JsonSerializer.Serialize(new { response = new[] { user.Attributes().Where(a => a.Name != "access-token")
+                    .ToDictionary(a => a.Name.LocalName.Replace('-', '_'), a => a.Name == "id" ? (object)(int)a : a.Value) } }));
+        }
         if (path.EndsWith("/method/groups.isMember"))
             return Encoding.UTF8.GetBytes("{\"response\":" + (SocialMembers.Contains("vk/" + query["group_id"]) ? 1 : 0) + "}");
         if (path.EndsWith("/method/wall.post"))

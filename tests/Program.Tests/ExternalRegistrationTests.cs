@@ -50,6 +50,12 @@ namespace Program.Tests
                 Assert.StartsWith("== SmsAuthorizationActivity", _phone.Do("tap btnOneContinueButton"));
                 Assert.StartsWith("== ExternalRegistrationGreetingActivity", _phone.Do("back"));
 
+                // "I am already a club member" with a phone the CRM doesn't know: the partner's message and its call button.
+                ErasePhone();
+                _phone.Do("keys external_greeting_phone_ET 9990000066", "tap external_greeting_eula_acceptence_checkbox");
+                Assert.Contains("We could not find a club member with this phone.", _phone.Do("tap btnOneContinueButton"));
+                Assert.Contains("dat=tel:+74950000000", _phone.IntentsOf("tap \"CALL US\"", "tap external_greeting_eula_acceptence_checkbox"));
+
                 // A new phone: the form, then the CRM registers it and sends the code.
                 ErasePhone();
                 _phone.Do("keys external_greeting_phone_ET 9990000077");

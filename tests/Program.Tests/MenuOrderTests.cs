@@ -68,7 +68,7 @@ namespace Program.Tests
         // The menu, with an empty cart.
         string Menu()
         {
-            var main = _phone.Home();
+            var main = _phone.Main();
             _phone.Run(() => Engine.Instance.Model.Menu.SetDeliveryCartEmpty());
             return Hours(Pick(main, "MainScreenList", "Order to go"));
         }
@@ -135,13 +135,17 @@ namespace Program.Tests
             _phone.Do("item dialogFragmentChoiceListView 2", "tap OK");
             Answer("Name", "Anna");
             Answer("Phone", "+79161234567");
+            TapIn("question_container", "Pick-up time", Frontend.Resource.Id.question_input);
+            _phone.Do("type time 18:30", "tap positive");
             screen = _phone.Do("tap btnOneContinueButton", "item dialogFragmentChoiceListView 1", "tap NEXT");
             Assert.Contains("Order total 500 RUB. Confirm the order?", screen);
             _phone.Do("tap OK");
             screen = _phone.WaitFor("== PaymentStartActivity", 10);
             Assert.StartsWith("== PaymentStartActivity", screen);
             Assert.Contains("payment_amount_input  EditText  500.00", screen);
-            Assert.Contains("(pickup, bank-card-app) 500.00 RUB", ServerOrder(orders));
+            var order = ServerOrder(orders);
+            Assert.Contains("(pickup, bank-card-app) 500.00 RUB", order);
+            Assert.Contains("18:30", order);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Program.Tests
         // Back on the main screen: the command that taps the card with that text.
         string Card(string text)
         {
-            var screen = _phone.Home();
+            var screen = _phone.Main();
             return "item MainScreenList " + Regex.Match(screen, @"\[(\d+)\] " + Regex.Escape(text) + @"( \||\r?$)", RegexOptions.Multiline).Groups[1].Value;
         }
 
@@ -102,7 +102,7 @@ namespace Program.Tests
         [Fact]
         public void AboutUsShowsThePartnerAndCallsAndOpensItsLinks()
         {
-            _phone.Home();
+            _phone.Main();
             var screen = _phone.Do("tap up", "item left_drawer 1");
 
             Assert.StartsWith("== InfoScreenActivity", screen);

@@ -177,6 +177,7 @@ namespace Program.Tests
             var screen = PayWithNewCard("4111111111111112", false);
 
             Assert.StartsWith("== BankCardInputInformationActivity", screen);
+            Assert.Contains("Credit card incorrect checksum", screen);
             Assert.Equal(intents, ServerSays("payment-intent"));
         }
     }

@@ -23,7 +23,7 @@ namespace Program.Tests
         // The invite screen with the user's code (from the main screen's card).
         string InviteScreen()
         {
-            var index = Regex.Match(_phone.Home(), @"\[(\d+)\] Invite a friend\b").Groups[1].Value;
+            var index = Regex.Match(_phone.Main(), @"\[(\d+)\] Invite a friend\b").Groups[1].Value;
             Assert.StartsWith("== InviteFriendDescriptionActivity", _phone.Do("item MainScreenList " + index));
             return _phone.Do("tap btn_invite_friends");
         }

@@ -328,16 +328,16 @@ namespace Program.Tests
                 Main();
                 Assert.StartsWith("== DebugActivity", Drawer("Debug"));
                 var syncs = _phone.ServerSays("/v2/sync ->");
-                _phone.Do("tap debug_screen_do_sync_button");
+                _phone.Do("tap Do sync");
                 _phone.WaitUntil(() => _phone.ServerSays("/v2/sync ->") > syncs, "the sync went");
                 var logs = _phone.ServerSays("/v2/log ->");
-                _phone.Do("tap debug_screen_send_all_logs_button");
+                _phone.Do("tap Send logs");
                 _phone.WaitUntil(() => _phone.ServerSays("/v2/log ->") > logs, "the logs went");
 
                 // The new server's address: the app forgets its client and data, and starts anew against it.
                 var registered = _phone.ServerSays("registered client");
                 var url = _phone.ServerUrl.Replace("127.0.0.1", "localhost") + "/IPLPhoneServer";
-                _phone.Do("type debug_screen_server_url_input " + url, "tap debug_screen_apply_patity_id_and_server_changes_button");
+                _phone.Do("type debug_screen_server_url_input " + url, "tap Apply partner id and server");
                 _phone.WaitFor("Please restart the application.");
                 _phone.Do("tap OK", "launch");
 

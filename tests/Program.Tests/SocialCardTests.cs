@@ -50,6 +50,7 @@ namespace Program.Tests
             _phone.Main();
             Assert.Contains("https://oauth.vk.com/authorize", OpenCard("Join us on VK"));
             Assert.Contains("http://m.vk.com/dkcoffee", _phone.Do("navigate https://oauth.vk.com/blank.html#access_token=vk-token&user_id=42"));
+            _phone.WaitUntil(() => BackendLibrary.LpBackend.Instance.VkontakteAccount.BirthDate == "12.3.1990", "the signed-in user's profile");
 
             _phone.Control("control/social?network=vk&group=dkcoffee&member=true");
             Assert.Contains("Thank you! You got 10 points.", _phone.Do("back"));

@@ -633,8 +633,9 @@ namespace BackendLibrary.Backend.ModelFolder
 
 
                 // The list is flattened as each parent followed directly by its children. Sections
-                // that are neither ParentSection nor ChildSection are never included.
-                SortedSections = new List<Section>();
+                // that are neither ParentSection nor ChildSection are never included. It is filled
+                // before it is published, since the main thread reads SortedSections.
+                var sortedSections = new List<Section>();
                 foreach (ParentSection parentSection in parentSections)
                 {
                     // A parent that has children shows all of its own cards. Otherwise the
@@ -648,9 +649,10 @@ namespace BackendLibrary.Backend.ModelFolder
                         parentSection.CardsCountToShow = parentSection.ServerCardsCountToShow;
                     }
 
-                    SortedSections.Add(parentSection);
-                    SortedSections.AddRange(parentSection.ChildSections.Cast<Section>());
+                    sortedSections.Add(parentSection);
+                    sortedSections.AddRange(parentSection.ChildSections.Cast<Section>());
                 }
+                SortedSections = sortedSections;
 
                 // Main-screen images are scheduled on every sort, and so on every read of
                 // SectionsToView.

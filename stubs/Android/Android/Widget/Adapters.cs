@@ -273,8 +273,8 @@ namespace Android.Widget
     public partial class ListView : AbsListView
     {
         IListAdapter _adapter;
-        readonly List<Tuple<View, Java.Lang.Object>> _headers = new List<Tuple<View, Java.Lang.Object>>();
-        readonly List<Tuple<View, Java.Lang.Object>> _footers = new List<Tuple<View, Java.Lang.Object>>();
+        readonly List<Tuple<View, Java.Lang.Object, bool>> _headers = new List<Tuple<View, Java.Lang.Object, bool>>();
+        readonly List<Tuple<View, Java.Lang.Object, bool>> _footers = new List<Tuple<View, Java.Lang.Object, bool>>();
 
         public ListView(Context context) : base(context) { }
         public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -291,8 +291,17 @@ namespace Android.Widget
         internal override IAdapter RawAdapter { get { return _adapter; } }
         internal override int HeaderCount { get { return _headers.Count; } }
 
-        public void AddHeaderView(View v, Java.Lang.Object data, bool isSelectable) { _headers.Add(Tuple.Create(v, data)); Refill(); }
-        public void AddFooterView(View v, Java.Lang.Object data, bool isSelectable) { _footers.Add(Tuple.Create(v, data)); Refill(); }
+        public void AddHeaderView(View v, Java.Lang.Object data, bool isSelectable) { _headers.Add(Tuple.Create(v, data, isSelectable)); Refill(); }
+        public void AddFooterView(View v, Java.Lang.Object data, bool isSelectable) { _footers.Add(Tuple.Create(v, data, isSelectable)); Refill(); }
+
+        // Whether the row at the position takes a tap: a header or footer only when added as selectable.
+        internal bool IsEnabled(int position)
+        {
+            int count = _adapter == null ? 0 : _adapter.Count;
+            if (position < _headers.Count) return _headers[position].Item3;
+            position -= _headers.Count + count;
+            return position < 0 || _footers[position].Item3;
+        }
         internal override List<View> Headers() { return _headers.ConvertAll(h => h.Item1); }
         internal override List<View> Footers() { return _footers.ConvertAll(f => f.Item1); }
 
