@@ -24,17 +24,15 @@ namespace Program.Tests
 
             // The next start, with the partner's servers out of reach: the loading screen's and the main screen's
             // images come from the app's cache.
-            _phone.Control("control/outage?drop=true");
-            try
+            _phone.Outage("drop=true", () =>
             {
                 _phone.Run(() => _phone.Device.Restart());
                 _phone.WaitUntil(() => Engine.Instance.Model.BonusCard.PreviewImage.IsLoaded() && Engine.Instance.Model.PartnerInfo.InfoScreenImage.IsLoaded()
-                    && ((ImageView)_phone.Device.Find("MainScreenCardImage")).Drawable != null, "the images from the cache");
-            }
-            finally
-            {
-                _phone.Control("control/outage");
-            }
+                    && (Android.App.ActivityThread.TopActivity?.FindViewById(Frontend.Resource.Id.MainScreenCardImage) as ImageView)?.Drawable != null, "the images from the cache");
+                // The app's checks end in its message before the servers come back.
+                _phone.WaitFor("No internet connection");
+                _phone.Do("tap OK");
+            });
         }
     }
 }

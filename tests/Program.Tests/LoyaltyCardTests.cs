@@ -152,7 +152,7 @@ namespace Program.Tests
         {
             OpenCard("Bonus card");
             _phone.Do("tap btn2", "tap btn0", "tap btn0", "tap NEXT");
-            _phone.WaitFor("== SpecialCardValidationActivity");
+            if (_phone.WaitFor("== SpecialCardValidationActivity").Contains("click_to_continue")) _phone.Do("tap click_to_continue");
             _phone.Do("tap DONE");
             _phone.WaitFor("textViewPoints  TextView  " + (before + 10) + "\n");
             DismissPointsMessage();

@@ -207,6 +207,24 @@ namespace Program.Tests
             using (var client = new WebClient()) return client.UploadString(ServerUrl + "/" + path, "");
         }
 
+        // Runs the work while the partner's main server fails (outage: "drop=true" is out of reach, "error=..." an
+        // error reply) and the page the app checks the internet with is out of reach at once (the app's own page
+        // would keep its check running for 30 s, past the test).
+        public void Outage(string outage, Action work)
+        {
+            Environment.SetEnvironmentVariable("LP_CONNECTION_CHECK_URL", "http://127.0.0.1:1/");
+            Control("control/outage?" + outage);
+            try
+            {
+                work();
+            }
+            finally
+            {
+                Control("control/outage");
+                Environment.SetEnvironmentVariable("LP_CONNECTION_CHECK_URL", null);
+            }
+        }
+
         static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

@@ -253,23 +253,15 @@ namespace Program.Tests
             }
         }
 
-        // A fresh install while the partner's main server fails (outage: "drop=true" is out of reach, "error=..." an
-        // error reply) and the page the app checks the internet with is out of reach; the work runs, then the server
-        // comes back and the app, started again, makes its first start.
+        // A fresh install while the partner's main server fails; the work runs, then the server comes back and the
+        // app, started again, makes its first start.
         void FirstStartFailing(string outage, Action work)
         {
-            Environment.SetEnvironmentVariable("LP_CONNECTION_CHECK_URL", "http://127.0.0.1:1/");
-            _phone.Control("control/outage?" + outage);
-            try
+            _phone.Outage(outage, () =>
             {
                 _phone.Reinstall();
                 work();
-            }
-            finally
-            {
-                _phone.Control("control/outage");
-                Environment.SetEnvironmentVariable("LP_CONNECTION_CHECK_URL", null);
-            }
+            });
         }
 
         [Fact]
