@@ -659,10 +659,11 @@ namespace Frontend
 		public void HideSoftKeyboard()
 		{
 			var methodManager = (InputMethodManager)GetSystemService(InputMethodService);
-			if (CurrentFocus == null)
+			var focused = CurrentFocus;
+			if (focused == null)
 				return;
-			CurrentFocus.ClearFocus();
-			methodManager.HideSoftInputFromWindow(CurrentFocus.WindowToken, HideSoftInputFlags.None);
+			focused.ClearFocus();
+			methodManager.HideSoftInputFromWindow(focused.WindowToken, HideSoftInputFlags.None);
 		}
 
 		public void LoadLPImage(View view, LPImage lpImage, Consts.ImageTypesToLoad type = Consts.ImageTypesToLoad.ImageView)

@@ -53,10 +53,15 @@ namespace Program.Tests
             });
         }
 
-        // Types the answer to the form's question.
+        // Types the answer to the form's question (the field takes the focus, as under a user's finger).
         void Answer(string question, string text)
         {
-            _phone.Run(() => ((TextView)Row(_phone.Device.Find("question_container"), question).FindViewById(Frontend.Resource.Id.question_input)).Text = text);
+            _phone.Run(() =>
+            {
+                var input = (TextView)Row(_phone.Device.Find("question_container"), question).FindViewById(Frontend.Resource.Id.question_input);
+                input.RequestFocus();
+                input.Text = text;
+            });
         }
 
         // Outside the partner's working hours the app says so; past that word.
@@ -135,7 +140,7 @@ namespace Program.Tests
             _phone.Do("item dialogFragmentChoiceListView 2", "tap OK");
             Answer("Name", "Anna");
             Answer("Phone", "+79161234567");
-            TapIn("question_container", "Pick-up time", Frontend.Resource.Id.question_input);
+            Assert.Contains("TimePickerDialog", TapIn("question_container", "Pick-up time", Frontend.Resource.Id.question_input));
             _phone.Do("type time 18:30", "tap positive");
             screen = _phone.Do("tap btnOneContinueButton", "item dialogFragmentChoiceListView 1", "tap NEXT");
             Assert.Contains("Order total 500 RUB. Confirm the order?", screen);
