@@ -150,7 +150,7 @@ static partial class Server
                         reply = Encrypted(Analytics(Crypto.Decrypt(body)));
                     else
                     {
-                        var answer = OutageError != null && type != "log" ? Error(OutageError) : MainServer(type, body);
+                        var answer = OutageError != null ? Error(OutageError) : MainServer(type, body);
                         // The app reads the log reply without decrypting it.
                         reply = type == "log" ? Encoding.UTF8.GetBytes(answer.ToString(SaveOptions.DisableFormatting)) : Encrypted(answer);
                     }
