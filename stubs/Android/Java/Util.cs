@@ -63,6 +63,9 @@ namespace Java.Util
 
         // Offset from UTC in milliseconds, daylight saving left out.
         public int RawOffset { get { return (int)_zone.BaseUtcOffset.TotalMilliseconds; } }
+
+        // Offset from UTC in milliseconds at the given time (milliseconds since 1970 UTC), daylight saving included.
+        public int GetOffset(long date) { return (int)_zone.GetUtcOffset(DateTimeOffset.FromUnixTimeMilliseconds(date)).TotalMilliseconds; }
     }
 
     public partial interface IIterator

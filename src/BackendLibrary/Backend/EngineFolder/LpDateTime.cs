@@ -23,9 +23,9 @@ namespace BackendLibrary.Backend.EngineFolder
                     // Milliseconds since the epoch in UTC, from the Java clock.
                     long now = Java.Lang.JavaSystem.CurrentTimeMillis();
                     var timeZone = Java.Util.TimeZone.Default;
-                    // RawOffset excludes daylight saving. The result is local wall-clock time
+                    // GetOffset includes daylight saving. The result is local wall-clock time
                     // although it is marked as UTC: 0 ms in a +3 h zone gives 1970-01-01 03:00.
-                    now += timeZone.RawOffset;
+                    now += timeZone.GetOffset(now);
 
                     var epoch =
                     DateTime.SpecifyKind(
