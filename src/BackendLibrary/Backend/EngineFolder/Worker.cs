@@ -73,6 +73,8 @@ namespace BackendLibrary.Backend.EngineFolder
       ClearTaskQueue();
       AddTask(new WorkerDestroyTask());
       _isStopping = true;
+      lock (PauseMutex)
+        Monitor.PulseAll(PauseMutex);
     }
 
     public void Pause()
