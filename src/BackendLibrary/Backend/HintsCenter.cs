@@ -402,7 +402,7 @@ namespace BackendLibrary.Backend
 
         public static void ClosePointsHint()
         {
-            LpBackend.Instance.Frontend.RemoveAllHintsFromMainScreen();
+            LpBackend.Instance.Frontend.RemoveAllHintsFromPresentScreen();
             OnEndShowingHint(HintType.PresentScreenPoints);
 
             Engine.Instance.Analytics.HINT_CLOSED(HintType.PresentScreenPoints);
