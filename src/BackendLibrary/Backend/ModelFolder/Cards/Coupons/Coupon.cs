@@ -456,6 +456,10 @@ namespace BackendLibrary.Backend.ModelFolder.Cards.Coupons
             // Must run before LpLink is read, because the link tail belongs to the text picked
             // here.
             LpLink = LpLinkWithoutPrefix + tail;
+            if (Engine.Instance.Model.InviteFriendPromoCode == null)
+            {
+                return String.Empty;
+            }
             return String.Format(textWithLink.Value, Engine.Instance.Model.InviteFriendPromoCode.Code);
         }
 
@@ -674,7 +678,7 @@ namespace BackendLibrary.Backend.ModelFolder.Cards.Coupons
                             calendarLabel = I18N.TODAY;
                             showCalendarIcon = false;
                         }
-                        else if (now.AddDays(1).Day == intervalBegin.Day)
+                        else if (now.AddDays(1).Date == intervalBegin.Date)
                         {
                             calendarLabel = I18N.TOMORROW;
                             showCalendarIcon = false;
