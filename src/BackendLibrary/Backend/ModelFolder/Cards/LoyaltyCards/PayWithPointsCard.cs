@@ -80,9 +80,9 @@ namespace BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards
             Description = description;
             SumEnterText = sumEnterText;
             QRCodeScreenText = qrCodeScreenText;
-            // The rate arrives as a float and is widened to double, so 0.1 is stored as
-            // 0.100000001490116.
-            PointsToAmountConversionRate = pointsToAmountConversionRate;
+            // The rate arrives as a float and is converted through decimal to double, so 0.1 is
+            // stored as 0.1.
+            PointsToAmountConversionRate = (double)(decimal)pointsToAmountConversionRate;
 
             PreviewImage = LPImage.CreatePreviewImage(this, imageUrl);
         }
