@@ -84,8 +84,8 @@ namespace BackendLibrary.Backend.ModelFolder.Cards
                 // With multiplier 1 the amount is in whole units, and the int cast drops any
                 // fraction that parses.
                 if (multiplier == 1) {
-                    sum = sum.Replace ('.', ',');
-                    return (int)Double.Parse (sum);
+                    sum = sum.Replace (',', '.');
+                    return (int)Double.Parse (sum, System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 // A comma and a dot are both accepted as the decimal separator.
