@@ -128,7 +128,7 @@ namespace BackendLibrary.Backend.ModelFolder.Questions
                     // For this partner id the phone must also start with PhonePrefix and be
                     // exactly 12 characters.
                     if (Engine.Instance.PersistenceFields.PartnerId == 1919) {
-                        if (!answer.StartsWith(Engine.Instance.Model.PartnerInfo.PhonePrefix)) {
+                        if (!answer.StartsWith(Engine.Instance.Model.PartnerInfo.PhonePrefix ?? string.Empty)) {
                             return false;
                         }
                         if(answer.Length != 12) {
