@@ -28,19 +28,22 @@ namespace BackendLibrary.Backend.Network.Responses
             //Parsing gift certificate images
             List<XElement> giftCertificatesImages = RootElement.GetElementsList("gift-certificates-images", 
                 "gift-certificate-image");
-            // Images have no per-item try: one bad image ends Parse, later images are not added,
-            // and GiftCertificateItems stays empty.
+            // Images are parsed one by one; a bad image is logged and skipped.
             foreach (XElement giftCertificateImage in giftCertificatesImages)
             {
-                int giftId = Convert.ToInt32(giftCertificateImage.GetAttributeValue("id"));
-                long giftPriority = Convert.ToInt64(giftCertificateImage.GetAttributeValue("priority"));              
-                string imageUrlPart = giftCertificateImage.GetAttributeValue("image-url-part");
-                GiftCertificatesImages.Add(new GiftCertificateImage(giftId, giftPriority, imageUrlPart));
+                try {
+                    int giftId = Convert.ToInt32(giftCertificateImage.GetAttributeValue("id"));
+                    long giftPriority = Convert.ToInt64(giftCertificateImage.GetAttributeValue("priority"));              
+                    string imageUrlPart = giftCertificateImage.GetAttributeValue("image-url-part");
+                    GiftCertificatesImages.Add(new GiftCertificateImage(giftId, giftPriority, imageUrlPart));
+                } catch (Exception ex) {
+                    LpLogger.LOG_W ("Cannot parse gift certificate image: " + giftCertificateImage.GetAttributeValue ("id"), ex);
+                }
             }
             //Parsing gift certificate items
             List<XElement> giftCertificatesItems = RootElement.GetElementsList("gift-certificates-items",
                 "gift-certificates-item");
-            // Items, unlike images, are parsed one by one; a bad item is logged and skipped.
+            // Items, like images, are parsed one by one; a bad item is logged and skipped.
             foreach (XElement giftCertificateItem in giftCertificatesItems)
             {
                 try {
