@@ -444,7 +444,7 @@ namespace BackendLibrary.Backend.Network.Responses
                     // null.
                     string description = cardElement.Contains("short-description") ? cardElement.GetCData("short-description") : "";
                     string shortDesc = cardElement.Contains("offer-details") ? cardElement.GetCData("offer-details") : "";
-                    long expTimestamp = cardElement.GetElement("expiration-timestamp") != null ? Convert.ToInt64(cardElement.GetAttributeValue("expiration-timestamp")) : 0;
+                    long expTimestamp = cardElement.Attribute("expiration-timestamp") != null ? Convert.ToInt64(cardElement.GetAttributeValue("expiration-timestamp")) : 0;
 
                     string type = cardElement.GetAttributeValue("type");
 
