@@ -855,7 +855,7 @@ namespace BackendLibrary.Backend.Network.Responses
 					var previewText = cardElement.GetCData("previewtext");
 					var shortDescription = cardElement.Contains("short-description") ? cardElement.GetCData("short-description") : "";
 					var shortDescriptionFull = cardElement.Contains("offer-details") ? cardElement.GetCData("offer-details") : "";
-					var expirationTimestamp = cardElement.GetElement("expiration-timestamp") != null ? Convert.ToInt64(cardElement.GetAttributeValue("expiration-timestamp")) : 0;
+					var expirationTimestamp = cardElement.Attribute("expiration-timestamp") != null ? Convert.ToInt64(cardElement.GetAttributeValue("expiration-timestamp")) : 0;
 					var cardType = cardElement.GetAttributeValue("type");
 
 					switch (cardType)
@@ -1056,7 +1056,7 @@ namespace BackendLibrary.Backend.Network.Responses
 								var buttonPriority = Convert.ToInt32(buttonElement.GetAttributeValue("priority"));
 								var buttonText = buttonElement.GetCData("text");
 								var buttonUrl = buttonElement.GetCData("url");
-							    var id = cardElement.Contains("id") ? cardElement.GetCData("id") : null;
+							    var id = buttonElement.Contains("id") ? buttonElement.GetCData("id") : null;
 								if (!buttonUrl.StartsWith("http://") && !buttonUrl.StartsWith("https://"))
 								{
 									buttonUrl = buttonUrl.Insert(0, "http://");
