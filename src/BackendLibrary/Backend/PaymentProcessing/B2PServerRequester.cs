@@ -8,6 +8,7 @@ using TorriDor;
 using RestSharp;
 using System.Net;
 using System.Linq;
+using System.Globalization;
 
 namespace BackendLibrary.Backend.PaymentProcessing
 {
@@ -95,7 +96,7 @@ namespace BackendLibrary.Backend.PaymentProcessing
                 string body = "";
                 if (knownCard)
                 {
-                    body = string.Format("sector={0}&id={1}&action=pay&amount={2}&currency={3}&cvc={4}&token={5}&signature={6}&fee={7}",
+                    body = string.Format(CultureInfo.InvariantCulture, "sector={0}&id={1}&action=pay&amount={2}&currency={3}&cvc={4}&token={5}&signature={6}&fee={7}",
                                          sector,
                                          orderId,
                                          amount,
@@ -107,7 +108,7 @@ namespace BackendLibrary.Backend.PaymentProcessing
                 }
                 else
                 {
-                    body = string.Format("sector={0}&id={1}&get_token=1&action=pay&amount={2}&currency={3}&pan={4}&name={5}&cvc={6}&month={7}&year={8}&signature={9}&fee={10}",
+                    body = string.Format(CultureInfo.InvariantCulture, "sector={0}&id={1}&get_token=1&action=pay&amount={2}&currency={3}&pan={4}&name={5}&cvc={6}&month={7}&year={8}&signature={9}&fee={10}",
                                          sector,
                                          orderId,
                                          amount,
