@@ -147,9 +147,9 @@ namespace BackendLibrary.Backend.TasksFolder
            
             // An unchanged list keeps whichever server is current. The first entry is picked only
             // when none is set or the list differs.
-            var needToChangeImageServer = Engine.CurrentImageServer == null || !Engine.Instance.Model.ImageServers.SequenceEqual(response.ImageServers);
+            var needToChangeImageServer = Engine.CurrentImageServer == null || response.ImageServers == null || Engine.Instance.Model.ImageServers == null || !Engine.Instance.Model.ImageServers.SequenceEqual(response.ImageServers);
             Engine.Instance.Model.ImageServers = response.ImageServers;
-            if (needToChangeImageServer)
+            if (needToChangeImageServer && response.ImageServers != null && response.ImageServers.Count > 0)
             {
                 Engine.CurrentImageServer = Engine.Instance.Model.ImageServers[0];
             }
@@ -407,7 +407,7 @@ namespace BackendLibrary.Backend.TasksFolder
         /// card preview is loaded from cache or downloaded before the message becomes a plain text
         /// message. Messages are added to the model and the message center together after the loop.
         /// </summary>
-        private static async void ApplyMessages(SyncResponse response, Model model)
+        private static void ApplyMessages(SyncResponse response, Model model)
         {
             var messagesToAdd = new List<ServerMessage>();
             foreach (var message in response.Messages)
@@ -433,12 +433,12 @@ namespace BackendLibrary.Backend.TasksFolder
                         if (ImagesCache.ImageExists(card.PreviewImage))
                         {
                             LpLogger.LOG_I("[MSG_WITH_CARD] Load card image from cache");
-                            await System.Threading.Tasks.Task.Run(() => new LoadImagesFromCacheTask(card.PreviewImage).DoTaskAndCatchExceptions());
+                            new LoadImagesFromCacheTask(card.PreviewImage).DoTaskAndCatchExceptions();
                         }
                         else
                         {
                             LpLogger.LOG_I("[MSG_WITH_CARD] Load card image from imageserver");
-                            await System.Threading.Tasks.Task.Run(() => new DownloadImageFromInetTask(card.PreviewImage).DoTaskAndCatchExceptions());
+                            new DownloadImageFromInetTask(card.PreviewImage).DoTaskAndCatchExceptions();
                         }
                         LpLogger.LOG_I("[MSG_WITH_CARD] Image is loaded");
                        
