@@ -161,7 +161,7 @@ namespace BackendLibrary.CacheFolder
         }
 
         /// <summary>
-        /// Keeps gift certificate files whose name remainder equals a preview URL in the model and
+        /// Keeps gift certificate files whose name remainder, without the size suffix, equals a preview URL in the model and
         /// deletes the rest. Does nothing when the model has no list.
         /// </summary>
         public static void DeleteOldGiftCertificatesImages()
@@ -172,6 +172,8 @@ namespace BackendLibrary.CacheFolder
             foreach (var fileName in filesWithPrefix)
             {
                 var url = fileName.Replace(GiftCertificateImageCachePrefix, "");
+                var sizeIndex = url.LastIndexOf('w');
+                if (sizeIndex >= 0) url = url.Substring(0, sizeIndex);
 
                 var gcImage = Engine.Instance.Model.GiftCertificateImages.FirstOrDefault( image => image.PreviewImage.ImageUrl == url);
                 if (gcImage == null) 
