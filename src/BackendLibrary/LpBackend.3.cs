@@ -511,9 +511,9 @@ namespace BackendLibrary
             int iPhonePlatformNumber = 2;
             if (LpBackend.Instance.PlatformConfiguration.PlatformNumber == iPhonePlatformNumber)
             {
-                // Only the first character of the OS version is parsed, so "7.1" reads as 7 and
-                // gives true.
-                string osVersion = LpBackend.Instance.PlatformConfiguration.OSVersion.Substring(0, 1);
+                // Only the major part of the OS version, before the first dot, is parsed, so "7.1"
+                // reads as 7 and gives true.
+                string osVersion = LpBackend.Instance.PlatformConfiguration.OSVersion.Split('.')[0];
                 try
                 {
                     var versionNoStr = float.Parse(osVersion);
