@@ -488,8 +488,9 @@ namespace BackendLibrary
             get
             {
                 // Partner outlets take precedence; the map card's outlets are used only when
-                // PartnerInfo.Outlets is null.
-                return Engine.Instance.Model.PartnerInfo.Outlets ?? PosOnMapCard.Outlets;
+                // PartnerInfo.Outlets is null. With neither, the list is empty.
+                var posOnMapCard = PosOnMapCard;
+                return Engine.Instance.Model.PartnerInfo.Outlets ?? (posOnMapCard == null ? new List<Outlet>() : posOnMapCard.Outlets);
             }
         }
 
