@@ -39,6 +39,10 @@ namespace BackendLibrary
             // The result is ordered: header card, description, details button, then the category's
             // cards.
             var currentMenuCategory = Engine.Instance.Model.Menu.SortedCategories.FirstOrDefault(cat => cat.Id == categoryId);
+            if (currentMenuCategory == null)
+            {
+                return new List<IMainScreenElement>();
+            }
 
             var result = new List<IMainScreenElement>();
 
