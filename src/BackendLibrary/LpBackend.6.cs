@@ -175,10 +175,16 @@ namespace BackendLibrary
 			string[] dateParams = date.Split(new char[]{'/'});
             string month = dateParams[0];
             string year = "20" + dateParams[1];
+            int monthValue, yearValue;
+            if (!int.TryParse(month, out monthValue) || !int.TryParse(year, out yearValue))
+            {
+                Frontend.SetTextFieldError(I18N.CREDIT_CARD_INCORRECT_DATE, TextFieldErrorType.BankCardDateError);
+                return;
+            }
 
 			Frontend.ShowLoadingIndicator(I18N.PLEASE_WAIT);
-			Engine.ScheduleTaskImmediately(new PaymentIntentTask(null, cvv, pan, null, Convert.ToInt32(month),
-				Convert.ToInt32(year), needToRemember));
+			Engine.ScheduleTaskImmediately(new PaymentIntentTask(null, cvv, pan, null, monthValue,
+				yearValue, needToRemember));
 		}
 
 		public void OnClickedShowCVVHint()
