@@ -146,7 +146,7 @@ namespace BackendLibrary {
 
 		public string TextAboutApp {
 			get {
-				string textAboutApp = Engine.Instance.Model.PartnerInfo.TextAboutApp;
+				string textAboutApp = (Engine.Instance.Model.PartnerInfo != null) ? Engine.Instance.Model.PartnerInfo.TextAboutApp : null;
 				// The EULA is joined after two HTML line breaks: "About" and "Terms" give
 				// "About<br/><br/>Terms". With empty about text, the EULA stands alone. EulaText
 				// is "" when there is no partner info, so nothing is appended then.
