@@ -56,6 +56,7 @@ namespace Frontend.Activities.Delivery
 			var menuItemId = Intent.GetIntExtra ("DELIVERY_MENU_ITEM_ID", -1);
 			_menuItem = LpBackend.Instance.GetMenuItem (menuItemId);
 			if (_menuItem == null) {
+				Finish ();
 				return;
 			}
 			_itemPrice  = FindViewById<TextView> (Resource.Id.item_price);
