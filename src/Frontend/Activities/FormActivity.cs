@@ -358,15 +358,18 @@ namespace Frontend.Activities
                         {
                             answersInput.Text = saved;
                         }
-                        // Time rows always open at one hour from now, so the row never starts
-                        // empty.
-                        answersInput.Text = LpDateTime.Now.AddHours(1).ToString("HH:mm");
-                        // OnTimeSet writes only into _currentDateTimePickerView and then clears
-                        // it, so the field must be set just before the call.
-                        _currentDateTimePickerView = answersInput;
-                        // This call formats the default through the same zero-padded path the
-                        // picker uses.
-                        OnTimeSet(null, LpDateTime.Now.Hour + 1, LpDateTime.Now.Minute); 
+                        else
+                        {
+                            // Without a saved entry, time rows open at one hour from now, so the
+                            // row never starts empty.
+                            answersInput.Text = LpDateTime.Now.AddHours(1).ToString("HH:mm");
+                            // OnTimeSet writes only into _currentDateTimePickerView and then clears
+                            // it, so the field must be set just before the call.
+                            _currentDateTimePickerView = answersInput;
+                            // This call formats the default through the same zero-padded path the
+                            // picker uses.
+                            OnTimeSet(null, LpDateTime.Now.AddHours(1).Hour, LpDateTime.Now.AddHours(1).Minute);
+                        }
 
                         answersInput.InputType = InputTypes.Null;
 
@@ -632,7 +635,7 @@ namespace Frontend.Activities
                 }
                 else
                 {
-                    timePicker = TimePickerFragment.NewInstance(LpDateTime.Now.Hour + 1, LpDateTime.Now.Minute);
+                    timePicker = TimePickerFragment.NewInstance(LpDateTime.Now.AddHours(1).Hour, LpDateTime.Now.AddHours(1).Minute);
                 }
 
                 timePicker.Show(SupportFragmentManager, "timePicker");
