@@ -228,7 +228,7 @@ namespace Frontend.Activities
 				// thread.
 				if (_card is Present && (_card as Present).ShowTimerOnValidationScreen)
 				{
-					codeTimerText.Visibility = ViewStates.Gone;
+					codeTimerText.Visibility = ViewStates.Visible;
 					// Initial text matches the 60-second duration until the first tick arrives.
 					codeTimerText.Text = "01:00";
 					new AndroidCountDownTimer(
