@@ -113,13 +113,14 @@ namespace Frontend.Activities
                 var sum1 = LpBackend.Instance.GetSumFromDigitsString (sumString);
                 // With no saved cards, the pager holds only the placeholder, so the payment goes
                 // straight to the other-card flow.
-                if (LpBackend.Instance.PaymentProcessingModel.BankCards == null ||
+                if (LpBackend.Instance.PaymentProcessingModel == null ||
+                    LpBackend.Instance.PaymentProcessingModel.BankCards == null ||
                     LpBackend.Instance.PaymentProcessingModel.BankCards.Count == 0)
                 {
                     LpBackend.Instance.OnClickedUseOtherBankCardForPayment(sum1);
                     return;
                 }
-                var card = cards [_viewPager.CurrentItem];
+                var card = LpBackend.Instance.PaymentProcessingModel.BankCards [_viewPager.CurrentItem];
                 LpBackend.Instance.OnSelectBankCardForPayment(card, sum1);
             });
 
@@ -127,7 +128,7 @@ namespace Frontend.Activities
             {
                 // The last page is the placeholder tile, which takes its own click, so Continue is
                 // disabled while it is shown.
-                NavigationButtons.SingleNaviButton.Enabled = args.Position != cards.Count - 1;
+                NavigationButtons.SingleNaviButton.Enabled = args.Position != _viewPager.Adapter.Count - 1;
             };
 
             // A count of 1 means only the placeholder is present, so there are no saved cards to
@@ -136,7 +137,7 @@ namespace Frontend.Activities
 
             _amountInput.TextChanged += AmountInputOnTextChanged;
             _amountInput.SetSelection (_amountInput.Text.Length);
-            if (LpBackend.Instance.PaymentProcessingModel.NeedToShowComission ()) {
+            if (LpBackend.Instance.PaymentProcessingModel != null && LpBackend.Instance.PaymentProcessingModel.NeedToShowComission ()) {
                 FindViewById (Resource.Id.payment_comission_container).Visibility = ViewStates.Visible;
                 FindViewById<TextView> (Resource.Id.payment_comission_label).Text = I18N.COMMISSION_VALUE;
                 FindViewById<TextView> (Resource.Id.payment_final_amount_label).Text = I18N.COMMISSION_FINAL_AMOUNT;
