@@ -28,6 +28,8 @@ namespace Frontend.Customviews
         protected TextView _star4;
         protected TextView _star5;
 
+        private Android.Graphics.Color _iconColor;
+
         protected CustomRatingLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
@@ -103,6 +105,7 @@ namespace Frontend.Customviews
                     _star3.SetTextColor(iconColor);
                     _star4.SetTextColor(iconColor);
                     _star5.SetTextColor(iconColor);
+                    _iconColor = iconColor;
                 }
             }
 
@@ -194,14 +197,14 @@ namespace Frontend.Customviews
             // The active and inactive stars differ only in the glyph from the icon font. Both use
             // the same colour.
             textView.Text = "B";
-            textView.SetTextColor(this.Resources.GetColor(Resource.Color.lp_mustard_color));
+            textView.SetTextColor(_iconColor != new Android.Graphics.Color () ? _iconColor : this.Resources.GetColor(Resource.Color.lp_mustard_color));
         }
 
         private void SetInactiveStar(TextView textView) {
             Typeface typeface = FontsLoader.LoadTypeface(textView.Context, "icon_fonts.ttf");
             textView.SetTypeface(typeface, TypefaceStyle.Normal);
             textView.Text = "C";
-            textView.SetTextColor(this.Resources.GetColor(Resource.Color.lp_mustard_color));
+            textView.SetTextColor(_iconColor != new Android.Graphics.Color () ? _iconColor : this.Resources.GetColor(Resource.Color.lp_mustard_color));
         }
     }
 }
