@@ -49,17 +49,18 @@ namespace Frontend.Customviews
             mPaint.Color = Context.Resources.GetColor (Resource.Color.lp_color_main);
             mPaint.StrokeWidth = 0;
 
-            // The path is added to on every draw and never reset.
+            // The path is reset and rebuilt on every draw.
+            mPath.Reset ();
             mPath.MoveTo (0, 0);
-            // A quarter of the width is cut off at the bottom, unless Bottom is no larger than
-            // that, in which case a plain rectangle is drawn. For example, width 100 and Bottom
+            // A quarter of the width is cut off at the bottom, unless Height is no larger than
+            // that, in which case a plain rectangle is drawn. For example, width 100 and Height
             // 200 give side lines ending at y = 175 and a point at (50, 200).
-            int chamferHeight = this.Bottom <= this.Width / 4 ? 0 : this.Width / 4;
-            int rightDiagonalMinusY = this.Bottom - chamferHeight;
+            int chamferHeight = this.Height <= this.Width / 4 ? 0 : this.Width / 4;
+            int rightDiagonalMinusY = this.Height - chamferHeight;
             mPath.LineTo (0, rightDiagonalMinusY);
-            mPath.LineTo((Right - Left) / 2, Bottom);
-            mPath.LineTo(Right, rightDiagonalMinusY);
-            mPath.LineTo (Right, 0);
+            mPath.LineTo(Width / 2, Height);
+            mPath.LineTo(Width, rightDiagonalMinusY);
+            mPath.LineTo (Width, 0);
             mPath.LineTo (0, 0);
             canvas.DrawPath (mPath, mPaint);
         }
