@@ -109,6 +109,7 @@ namespace Frontend.Fragments
                 // Buttons set through the SetXxxButton methods during this call are placed by
                 // ProceedWithButtons right after it. Buttons set later are never added to the
                 // container.
+                PositiveButton = NegativeButton = NeutralButton = null;
                 OnCreateDialogView(inflater, _container, savedInstanceState);
                 ProceedWithButtons();
                 // -1 is MATCH_PARENT, so the window fills the screen in both directions.
@@ -259,7 +260,7 @@ namespace Frontend.Fragments
         public void SetPositiveButton(string text, System.EventHandler handler)
         {
 			var buttonsContainer = RootView.FindViewById<LinearLayout>(Resource.Id.buttons_container);
-            // The button is created once and reused. A repeated call replaces the text but adds
+            // The button is created once per view and reused. A repeated call replaces the text but adds
             // another handler, so earlier handlers keep firing.
             if (PositiveButton == null)
             {
