@@ -37,7 +37,7 @@ namespace Frontend.Fragments {
 				var convertView = inflater.Inflate(Resource.Layout.bill_succeeded_fragment, null);
 				var tvHead = convertView.FindViewById<TextView>(Resource.Id.message_number);
 				var tvValue = convertView.FindViewById<TextView>(Resource.Id.message_coupon);
-				convertView.FindViewById<Button>(Resource.Id.banner_button_ok);
+				convertView.FindViewById<Button>(Resource.Id.banner_button_ok).Click += (sender, e) => Dismiss();
 				tvHead.Text = Arguments.GetString("MESSAGE_TEXT");
 				tvValue.Text = Arguments.GetString("MESSAGE_AMOUNT");
 				return convertView;
