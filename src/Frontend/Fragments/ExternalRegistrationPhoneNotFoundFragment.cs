@@ -69,7 +69,7 @@ namespace Frontend.Fragments
             _messageText = view.FindViewById<TextView>(Resource.Id.text_block_in_alert_dialog);
             var settings = LpBackend.Instance.ExternalRegistrationSettings;
             SetTitle(settings.ExternalAccountNotFoundHeader);
-            _messageText.Text = _message.Text;
+            _messageText.Text = _message != null ? _message.Text : null;
             container.AddView(view);
 
             // Each lambda captures its own foreach variable (C# 5 and later), so every button
