@@ -128,7 +128,9 @@ namespace Program.Tests
                 Assert.Contains("promo code " + code + " accepted", _phone.ServerLog);
                 _phone.WaitUntil(() => LpBackend.Instance.Points == friendPoints + 30, "the friend got the partner's bonus");
                 Assert.Contains("NEXT  (disabled)", screen);
-                screen = _phone.Do("swipe slideshow_pager", "swipe slideshow_pager", "swipe slideshow_pager", "swipe slideshow_pager", "swipe slideshow_pager");
+                screen = _phone.Do("swipe slideshow_pager", "swipe slideshow_pager", "swipe slideshow_pager", "swipe slideshow_pager");
+                Assert.Contains("NEXT  (disabled)", screen);
+                screen = _phone.Do("swipe slideshow_pager");
                 Assert.DoesNotContain("NEXT  (disabled)", screen);
                 Assert.Contains("== MainScreenActivity", _phone.Do("tap NEXT"));
 

@@ -1,4 +1,5 @@
 using Android.Support.V4.App;
+using Android.Views;
 using Android.Widget;
 namespace Frontend.Fragments
 {
@@ -8,9 +9,9 @@ namespace Frontend.Fragments
     public class SlideshowFragmentAdapter : FragmentPagerAdapter
     {
         /// <summary>
-        /// Pages are created by FragmentPagerAdapter through GetItem. Each call also updates the
-        /// shared bottom button, so the button's state depends on which page index the pager last
-        /// instantiated.
+        /// Pages are created by FragmentPagerAdapter through GetItem. The shared bottom button is
+        /// updated in SetPrimaryItem, so the button's state depends on which page index is currently
+        /// shown.
         /// </summary>
         private readonly Button _bottomButton;
         private int _count;
@@ -27,10 +28,14 @@ namespace Frontend.Fragments
         /// <returns>Фрагмент.</returns>
         public override Android.Support.V4.App.Fragment GetItem(int position)
         {
-            // With _count = 6 the button is enabled only when page 5 (the last) is created; pages
+            return new SlideshowFragment(position);
+        }
+        public override void SetPrimaryItem(ViewGroup container, int position, Java.Lang.Object @object)
+        {
+            base.SetPrimaryItem(container, position, @object);
+            // With _count = 6 the button is enabled only when page 5 (the last) is shown; pages
             // 0 to 4 disable it.
             _bottomButton.Enabled = position >= _count - 1;
-            return new SlideshowFragment(position);
         }
         /// <summary>
         /// Количество страниц.

@@ -34,6 +34,9 @@ namespace Android.Support.V4.View
 
         public abstract bool IsViewFromObject(View view, Java.Lang.Object objectValue);
 
+        // The pager tells which page it shows now, each time it has laid out its pages.
+        public virtual void SetPrimaryItem(ViewGroup container, int position, Java.Lang.Object objectValue) { }
+
         public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) { return null; }
 
         internal string GetPageTitle(int position)
@@ -175,6 +178,8 @@ namespace Android.Support.V4.View
                 if (position < 0 || position >= count || _pages.Exists(p => p.Position == position)) continue;
                 _pages.Add(new Page { Position = position, Object = _adapter.InstantiateItem(this, position) });
             }
+            var current = _pages.Find(p => p.Position == _currentItem);
+            if (current != null) _adapter.SetPrimaryItem(this, _currentItem, current.Object);
             _adapter.FinishUpdate(this);
         }
     }
