@@ -92,7 +92,7 @@ namespace Frontend.Fragments
 
             // Outside first launch, the proposed city is the district whose Id equals the selected
             // city Id. If none matches, the progress view stays as it is.
-            if (!_message.IsFirstLaunchMessage)
+            if (_message != null && !_message.IsFirstLaunchMessage)
             {
                 var districtOfSelectedCity = _message.Districts.FirstOrDefault(district =>
                         district.Id == Engine.Instance.Model.SelectedCityId);
@@ -102,7 +102,7 @@ namespace Frontend.Fragments
                 }
             }
 
-            if (_message.IsFirstLaunchMessage)
+            if (_message != null && _message.IsFirstLaunchMessage)
             {
                 // On first launch Yes stays disabled until UpdateAutoDetectionCityText delivers a
                 // city.
@@ -127,7 +127,7 @@ namespace Frontend.Fragments
             base.OnStart();
             // Connect and Disconnect are paired on start and stop, and only for first-launch
             // messages.
-            if (_message.IsFirstLaunchMessage)
+            if (_message != null && _message.IsFirstLaunchMessage)
             {
                 _googleApiClient.Connect();
             }
@@ -137,7 +137,7 @@ namespace Frontend.Fragments
         public override void OnStop()
         {
             base.OnStop();
-            if (_message.IsFirstLaunchMessage)
+            if (_message != null && _message.IsFirstLaunchMessage)
             {
                 _googleApiClient.Disconnect();
             }
