@@ -247,7 +247,13 @@ namespace Frontend.Fragments {
             	
             public async void OnTriggeredOpenUrlCardPageLoaded(string url, OpenUrlCard card) {
                 var client = new WebClient();
-                var htmlPage = await client.DownloadStringTaskAsync(url);
+                string htmlPage;
+                try {
+                    htmlPage = await client.DownloadStringTaskAsync(url);
+                }
+                catch (Exception) {
+                    return;
+                }
                 if (Regex.IsMatch(htmlPage, card.TriggerHtmlRegex)) {
                     _dialog.Dismiss();
                     LpBackend.Instance.OnOpenUrlCardTriggered(card.Id);
@@ -503,6 +509,7 @@ namespace Frontend.Fragments {
             this._lrt = lrt;
         }
 
+        [JavascriptInterface]
         public void Println(string html) {
             LpBackend.Instance.OnHtmlLoadedOnAddReviewTripadvisorScreen(html, _lrt.Id);
         }
@@ -517,6 +524,7 @@ namespace Frontend.Fragments {
             _card = card;
         }
 
+        [JavascriptInterface]
         public void Println(string html) {
             if (Regex.IsMatch(html, _card.TriggerHtmlRegex)) {
                 _dialog.Dismiss();
@@ -540,6 +548,7 @@ namespace Frontend.Fragments {
             _view = view;
         }
 
+        [JavascriptInterface]
         public void Println(string html) {
             if (string.IsNullOrEmpty(html)) {
                 return;

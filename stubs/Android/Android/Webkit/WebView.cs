@@ -13,6 +13,10 @@ namespace Android.Webkit
 {
     public enum CacheModes { Default = -1, Normal = 0, CacheElseNetwork = 1, NoCache = 2, CacheOnly = 3 }
 
+    // Marks a method of a JavaScript interface that the page's scripts may call.
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed partial class JavascriptInterfaceAttribute : Attribute { }
+
     public partial class WebSettings : Java.Lang.Object
     {
         internal WebSettings() { }
