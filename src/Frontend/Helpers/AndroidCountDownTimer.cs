@@ -38,13 +38,13 @@ namespace Frontend.Helpers
 
         public override void OnFinish()
         {
-            _finishAction();
+            _finishAction?.Invoke();
         }
 
         public override void OnTick(long millisUntilFinished)
         {
             // millisUntilFinished is passed through unchanged.
-            _tickAction(millisUntilFinished);
+            _tickAction?.Invoke(millisUntilFinished);
         }
     }
 }
