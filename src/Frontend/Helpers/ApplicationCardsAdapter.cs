@@ -552,6 +552,7 @@ namespace Frontend.Helpers
                 // Menu dish cards use smaller sizes than other cards: 16sp, dropping to 13sp from
                 // 100 upward.
                 orderCountValue.SetTextSize(ComplexUnitType.Sp, orderCount > 99 ? 13 : 16);
+                offerValueActual.Visibility = ViewStates.Gone;
                 if (card.PriceVisible)
                 {
                     bool isActualLp;
