@@ -93,7 +93,7 @@ namespace Frontend.Helpers
                     imageView.SetImageBitmap(bitmap);
                 }
             }
-            else
+            else if (this == GetBitmapWorkerTask(imageView))
             {
                 imageView.SetImageDrawable(null);
             }
@@ -126,8 +126,9 @@ namespace Frontend.Helpers
 
 		public void Cancel(bool cancel)
 		{
-			_task.Dispose();
 			IsCancelled = cancel;
+			if (_task != null && _task.IsCompleted)
+				_task.Dispose();
 		}
     }
 }
