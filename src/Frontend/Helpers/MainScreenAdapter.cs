@@ -88,11 +88,8 @@ namespace Frontend.Helpers
 			notThisTime.Text = I18N.LEAVE_FEEDBACK_NOT_THIS_TIME.ToUpper();
 			// The removal is announced at position 1, so the feedback row is expected at that
 			// index when dismissed.
-			notThisTime.Click += (sender, args) =>
-			                     {
-				                     LpBackend.Instance.OnClickedDismissButtonOnFeedbackMessageCard();
-				                     NotifyItemRemoved(1);
-			                     };
+			notThisTime.Click -= OnNotThisTimeClick;
+			notThisTime.Click += OnNotThisTimeClick;
 
 			CustomRatingLayout rating = viewHolder.FindViewById<CustomRatingLayout>(Resource.Id.smileBar);
 		    // Rows are rebound on recycling, so the rating handler is attached only once per bar.
@@ -105,6 +102,12 @@ namespace Frontend.Helpers
 				    rating.Rating = 0;
 			    };
 		    }
+		}
+
+		private void OnNotThisTimeClick(object sender, EventArgs args)
+		{
+			LpBackend.Instance.OnClickedDismissButtonOnFeedbackMessageCard();
+			NotifyItemRemoved(1);
 		}
 
 		public override void ProceedWithSpecialCardElement(AdapterViewHolder viewHolder, 
@@ -134,15 +137,14 @@ namespace Frontend.Helpers
 
 			// The gift counter shows only when the feature is on, at least one multicode present
 			// exists and the card is a BonusCard. Otherwise the container is hidden so a recycled
-			// row keeps no old count. The typeface is taken from image.Context, so this branch
-			// relies on the image view being present.
+			// row keeps no old count. The typeface is taken from the present icon view's context.
 			if (LpBackend.Instance.IsFeatureActive("teaspoon-integration") && 
 			    LpBackend.Instance.GetMulticodePresentsCount() > 0 &&
 			    card is BonusCard)
 			{
 				viewHolder.FindViewById<View>(Resource.Id.default_present_container).Visibility = ViewStates.Visible;
 				viewHolder.FindViewById<TextView>(Resource.Id.default_present_text).Text = LpBackend.Instance.GetMulticodePresentsCount().ToString();
-				Typeface font = FontsLoader.LoadTypeface(image.Context, "icon_fonts.ttf");
+				Typeface font = FontsLoader.LoadTypeface(viewHolder.FindViewById<TextView>(Resource.Id.default_present_image).Context, "icon_fonts.ttf");
 				viewHolder.FindViewById<TextView>(Resource.Id.default_present_image).SetTypeface(font, TypefaceStyle.Normal);
                 viewHolder.FindViewById<TextView>(Resource.Id.default_present_image).Text = "@";
 			}
