@@ -1675,7 +1675,7 @@ namespace Frontend
 			{
 				try
 				{
-					return Context.PackageManager.GetApplicationInfo(Context.PackageName, PackageInfoFlags.MetaData).Name;
+					return Context.PackageManager.GetApplicationInfo(Context.PackageName, PackageInfoFlags.MetaData).LoadLabel(Context.PackageManager);
 				}
 				catch
 				{

@@ -575,6 +575,18 @@ namespace Android.App
             }
         }
 
+        // The android:label of the manifest's <application>, when AndroidManifest.xml lies next to the app's assembly.
+        internal static string ApplicationLabel
+        {
+            get
+            {
+                if (AppAssembly == null) return null;
+                var manifest = Path.Combine(Path.GetDirectoryName(AppAssembly.Location) ?? AppContext.BaseDirectory, "AndroidManifest.xml");
+                var application = File.Exists(manifest) ? System.Xml.Linq.XDocument.Load(manifest).Root.Element("application") : null;
+                return application == null ? null : (string)application.Attribute(System.Xml.Linq.XName.Get("label", "http://schemas.android.com/apk/res/android"));
+            }
+        }
+
         internal static string SourceDir { get { return "/data/app/" + PackageName + "-1/base.apk"; } }
 
         private static Application CreateApplication(Type type)

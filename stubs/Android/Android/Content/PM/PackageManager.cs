@@ -69,6 +69,10 @@ namespace Android.Content.PM
     {
         public string Name { get; set; }
         public string PackageName { get; set; }
+        internal string Label { get; set; }
+
+        // The label shown to the user: the manifest's, else the name, else the package.
+        public string LoadLabel(PackageManager pm) { return Label ?? Name ?? PackageName; }
     }
 
     public partial class ApplicationInfo : PackageItemInfo
@@ -79,6 +83,7 @@ namespace Android.Content.PM
             if (packageName == ActivityThread.PackageName)
             {
                 Name = ActivityThread.ApplicationClassName;
+                Label = ActivityThread.ApplicationLabel;
                 SourceDir = ActivityThread.SourceDir;
             }
             else
