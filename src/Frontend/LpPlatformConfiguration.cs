@@ -221,7 +221,7 @@ namespace Frontend
         public bool IsCellularDataEnabled()
         {
             var cm = (Android.Net.ConnectivityManager)LpFrontend.Context.GetSystemService(Android.Content.Context.ConnectivityService);
-            return cm.ActiveNetworkInfo != null && cm.ActiveNetworkInfo.IsConnected;
+            return cm.ActiveNetworkInfo != null && cm.ActiveNetworkInfo.IsConnected && cm.ActiveNetworkInfo.Type == Android.Net.ConnectivityType.Mobile;
         }
 
         public bool IsWiFiEnabled()

@@ -55,7 +55,7 @@ namespace Android.Net
             get
             {
                 if (!Android.App.ActivityThread.IsOnline) return null;
-                return new NetworkInfo(true);
+                return new NetworkInfo(true, Android.App.ActivityThread.IsOnWifi ? ConnectivityType.Wifi : ConnectivityType.Mobile);
             }
         }
 
@@ -63,15 +63,16 @@ namespace Android.Net
         {
             bool wifi = Android.App.ActivityThread.IsOnWifi;
             bool connected = Android.App.ActivityThread.IsOnline && (networkType == ConnectivityType.Wifi) == wifi;
-            return new NetworkInfo(connected);
+            return new NetworkInfo(connected, networkType);
         }
     }
 
     public partial class NetworkInfo : Java.Lang.Object
     {
-        internal NetworkInfo(bool connected) { IsConnected = connected; }
+        internal NetworkInfo(bool connected, ConnectivityType type) { IsConnected = connected; Type = type; }
 
         public bool IsConnected { get; private set; }
+        public ConnectivityType Type { get; private set; }
         public bool IsConnectedOrConnecting { get { return IsConnected; } }
     }
 
