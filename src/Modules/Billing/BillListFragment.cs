@@ -78,6 +78,7 @@ namespace Modules.Billing
 			{
 				_billsListAdapter = new BillsListAdapter(isAllBillsView) {HasStableIds = true};
 				_billsListAdapter.Update();
+				View?.FindViewById<RecyclerView>(Resource.Id.billsList)?.SetAdapter(_billsListAdapter);
 			}
 		}
 
