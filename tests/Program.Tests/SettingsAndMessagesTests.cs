@@ -100,9 +100,10 @@ namespace Program.Tests
         public void FeedbackWithStarsCommentAndOutletGoesToTheServerWithTheNextSync()
         {
             Assert.Contains("How was your visit today?", Open("Leave feedback"));
-            Assert.StartsWith("== FeedbackSearchActivity", _phone.Do("tap feedback_outlet"));
-            _phone.Do("item lpOutletsListView 1", "type feedback_edittext Lovely flat white");
             Assert.Contains("dialog_positive  Button  RATE", _phone.Do("tap RatingStar4"));
+            // The stars open the whole dialog, which stays whole after the outlet list.
+            Assert.StartsWith("== FeedbackSearchActivity", _phone.Do("tap feedback_outlet"));
+            Assert.Contains("dialog_positive  Button  RATE", _phone.Do("item lpOutletsListView 1", "type feedback_edittext Lovely flat white"));
 
             Assert.Contains("Feedback thank you max rating", ToastsOf("tap dialog_positive"));
 

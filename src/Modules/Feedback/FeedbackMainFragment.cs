@@ -126,6 +126,7 @@ namespace Modules.Feedback {
                 // In half view, a rating change grows the dialog to full screen.
                 if (!_isStartFromFullView) {
                     SwitchFromHalfViewToFull();    
+                    _isStartFromFullView = true;
                 }
             };
 
@@ -151,6 +152,8 @@ namespace Modules.Feedback {
                     return;
                 }
                 _mapButton.Text = "!";
+                _selectedOutlet = null;
+                LastOutletId = -1;
                 _feedbackOutletText.Text = "";
                 // The map is offered only when there are 5 or more outlets. Fewer than that get
                 // the list only.
