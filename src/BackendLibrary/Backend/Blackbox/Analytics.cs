@@ -10,7 +10,7 @@ namespace BackendLibrary.Backend.Blackbox
   /// </summary>
   public class Analytics : IAnalytics
   {
-    public readonly GoogleAnalyticas GoogleAnalytics;
+    public readonly GoogleAnalytics GoogleAnalytics;
     public AnalyticsSession CurrentAnalyticsSession;
 
     /// <summary>
@@ -34,7 +34,7 @@ namespace BackendLibrary.Backend.Blackbox
     /// </summary>
     public Analytics()
     {
-      GoogleAnalytics = new GoogleAnalyticas();
+      GoogleAnalytics = new GoogleAnalytics();
       CurrentAnalyticsSession = new AnalyticsSession();
       CurrentAnalyticsSession.StartSession();
     }

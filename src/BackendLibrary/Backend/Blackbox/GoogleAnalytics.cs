@@ -11,7 +11,7 @@ namespace BackendLibrary.Backend.Blackbox
 	/// Sends each app event to the shared tracker as category, action and an optional label.
 	/// Reports group by these exact strings, so renaming one splits the data.
 	/// </summary>
-	public class GoogleAnalyticas : IAnalytics
+	public class GoogleAnalytics : IAnalytics
 	{
 		/// <summary>
 		/// Partner copies of events are sent only when this key is non-blank. A null, empty or
