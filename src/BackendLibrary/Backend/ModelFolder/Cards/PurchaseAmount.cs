@@ -102,18 +102,18 @@ namespace BackendLibrary.Backend.ModelFolder.Cards
                 
                 // A trailing point means a zero fraction. Digits past two are cut, not rounded, so
                 // "12.345" gives 1234 with multiplier 100.
-                String jopeck = pointPosition == sum.Length - 1 ? "0" : sum.Substring (pointPosition + 1);
-                if (jopeck.Length > 2) {
-                    jopeck = jopeck.Substring (0, 2);
+                String fractionDigits = pointPosition == sum.Length - 1 ? "0" : sum.Substring (pointPosition + 1);
+                if (fractionDigits.Length > 2) {
+                    fractionDigits = fractionDigits.Substring (0, 2);
                 }
                 
-                int oredrednoepopiher = Int32.Parse (jopeck);
+                int fraction = Int32.Parse (fractionDigits);
                 // A single fractional digit means tenths: "12.3" gives 1230, while "12.03" gives
                 // 1203.
-                if ((oredrednoepopiher < 10) && (jopeck.Length == 1)) {
-                    oredrednoepopiher *= 10;
+                if ((fraction < 10) && (fractionDigits.Length == 1)) {
+                    fraction *= 10;
                 }
-                return rub * multiplier + oredrednoepopiher;
+                return rub * multiplier + fraction;
             } catch (Exception e) {
                 // Any failure, including null or non-numeric text, is rethrown as
                 // ArgumentException carrying the input.
