@@ -23,7 +23,7 @@ namespace BackendLibrary.Backend
         /// CanShowDialogNow, the hint lookup and any checks outside the availability methods still
         /// apply.
         /// </summary>
-        private static bool OLOLO_HINTS_DEBUG_MODE_SHOW_ALWAYS = false; // to check hints even when conditions are not met
+        private static bool HINTS_DEBUG_MODE_SHOW_ALWAYS = false; // to check hints even when conditions are not met
 
         #endregion
 
@@ -178,9 +178,9 @@ namespace BackendLibrary.Backend
         /// <returns></returns>
         private static bool IsBonusCardHintOnMainScreenAvaliable()
         {
-            if (OLOLO_HINTS_DEBUG_MODE_SHOW_ALWAYS && !_wasBonusCardOnMainScreenShown && !IsShowingHintNow)
+            if (HINTS_DEBUG_MODE_SHOW_ALWAYS && !_wasBonusCardOnMainScreenShown && !IsShowingHintNow)
             {
-                LpLogger.LOG_D("OLOLO_HINTS_DEBUG_MODE_SHOW_ALWAYS is on for MainScreenBonusCard hint");
+                LpLogger.LOG_D("HINTS_DEBUG_MODE_SHOW_ALWAYS is on for MainScreenBonusCard hint");
                 return true;
             }
             
@@ -258,9 +258,9 @@ namespace BackendLibrary.Backend
         /// </summary>
         private static bool IsFirstPresentHintOnMainScreenAvaliable()
         {
-            if (OLOLO_HINTS_DEBUG_MODE_SHOW_ALWAYS && !_wasFirstPresentOnMainScreenShown && !IsShowingHintNow)
+            if (HINTS_DEBUG_MODE_SHOW_ALWAYS && !_wasFirstPresentOnMainScreenShown && !IsShowingHintNow)
             {
-                LpLogger.LOG_D("OLOLO_HINTS_DEBUG_MODE_SHOW_ALWAYS is on for MainScreenFirstPresent hint");
+                LpLogger.LOG_D("HINTS_DEBUG_MODE_SHOW_ALWAYS is on for MainScreenFirstPresent hint");
                 return true;
             }
 
@@ -374,9 +374,9 @@ namespace BackendLibrary.Backend
 
         private static bool IsPointsHintAvaliable()
         {
-            if (OLOLO_HINTS_DEBUG_MODE_SHOW_ALWAYS && !IsShowingHintNow)
+            if (HINTS_DEBUG_MODE_SHOW_ALWAYS && !IsShowingHintNow)
             {
-                LpLogger.LOG_D("OLOLO_HINTS_DEBUG_MODE_SHOW_ALWAYS is on for PresentScreenPoints hint");
+                LpLogger.LOG_D("HINTS_DEBUG_MODE_SHOW_ALWAYS is on for PresentScreenPoints hint");
                 return true;
             }
 
@@ -457,9 +457,9 @@ namespace BackendLibrary.Backend
 
         private static bool IsGetPresentHintAvaliable(int cardId)
         {
-            if (OLOLO_HINTS_DEBUG_MODE_SHOW_ALWAYS && !IsShowingHintNow)
+            if (HINTS_DEBUG_MODE_SHOW_ALWAYS && !IsShowingHintNow)
             {
-                LpLogger.LOG_D("OLOLO_HINTS_DEBUG_MODE_SHOW_ALWAYS is on for PresentScreenHowToGetPresent hint");
+                LpLogger.LOG_D("HINTS_DEBUG_MODE_SHOW_ALWAYS is on for PresentScreenHowToGetPresent hint");
                 return true;
             }
 
@@ -517,9 +517,9 @@ namespace BackendLibrary.Backend
         /// </summary>
         private static bool IsValidateBonusCardHintAvaliable()
         {
-            if (OLOLO_HINTS_DEBUG_MODE_SHOW_ALWAYS && !IsShowingHintNow)
+            if (HINTS_DEBUG_MODE_SHOW_ALWAYS && !IsShowingHintNow)
             {
-                LpLogger.LOG_D("OLOLO_HINTS_DEBUG_MODE_SHOW_ALWAYS is on for SumScreenHowToUseBonusCard hint");
+                LpLogger.LOG_D("HINTS_DEBUG_MODE_SHOW_ALWAYS is on for SumScreenHowToUseBonusCard hint");
                 return true;
             }
 
@@ -624,9 +624,9 @@ namespace BackendLibrary.Backend
 
         private static bool IsExitPresentValidationHintAvaliable()
         {
-            if (OLOLO_HINTS_DEBUG_MODE_SHOW_ALWAYS && !IsShowingHintNow)
+            if (HINTS_DEBUG_MODE_SHOW_ALWAYS && !IsShowingHintNow)
             {
-                LpLogger.LOG_D("OLOLO_HINTS_DEBUG_MODE_SHOW_ALWAYS is on for MainScreenDoNotForgetBonusCard hint");
+                LpLogger.LOG_D("HINTS_DEBUG_MODE_SHOW_ALWAYS is on for MainScreenDoNotForgetBonusCard hint");
                 return true;
             }
 
@@ -721,9 +721,9 @@ namespace BackendLibrary.Backend
 
         private static bool IsDigitalQrCodeButtonHintAvaliable()
         {
-            if (OLOLO_HINTS_DEBUG_MODE_SHOW_ALWAYS && !IsShowingHintNow)
+            if (HINTS_DEBUG_MODE_SHOW_ALWAYS && !IsShowingHintNow)
             {
-                LpLogger.LOG_D("OLOLO_HINTS_DEBUG_MODE_SHOW_ALWAYS is on for DigitalQrCodeButtonHint hint");
+                LpLogger.LOG_D("HINTS_DEBUG_MODE_SHOW_ALWAYS is on for DigitalQrCodeButtonHint hint");
                 return true;
             }
 
