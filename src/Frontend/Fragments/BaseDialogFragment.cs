@@ -138,15 +138,15 @@ namespace Frontend.Fragments
             // Example: a 1080 px screen with 16 px padding gives 1080 - 2*16 = 1048 px.
             int viewMaximumWidth = LpBackend.Instance.PlatformConfiguration.GetScreenWidthPx()-(2*Activity.Resources.GetDimensionPixelSize(Resource.Dimension.padding));
             Dialog.Window.DecorView.Measure(View.MeasureSpec.MakeMeasureSpec(LpBackend.Instance.PlatformConfiguration.GetScreenWidthPx(), MeasureSpecMode.AtMost),View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
-			int notitiveButtonWidth = 0, notitiveButtonCount = 0;
+			int neutralButtonWidth = 0, neutralButtonCount = 0;
             if (NeutralButton != null)
             {
                 buttonsContainer.AddView(NeutralButton);
                 // Measure(0, 0) is UNSPECIFIED in both directions, so MeasuredWidth is the
                 // button's natural text width.
                 NeutralButton.Measure(0, 0);
-                notitiveButtonWidth = NeutralButton.MeasuredWidth;
-                notitiveButtonCount = 1;
+                neutralButtonWidth = NeutralButton.MeasuredWidth;
+                neutralButtonCount = 1;
             }
 			int activeButtonWidth = 0, activeButtonCount = 0;
             if (NegativeButton != null)
@@ -169,8 +169,8 @@ namespace Frontend.Fragments
 			// Space is reduced by one inner margin per button, two more inner margins for the row
 			// edges, and button_spacing only when a positive button exists. Example: 1048 px wide,
 			// 3 buttons, padding 8, spacing 12 gives 1048 - 24 - 16 - 12 = 996 px.
-			int availableSpace = viewMaximumWidth - (positiveButtonCount+activeButtonCount+notitiveButtonCount) * buttonInnerMargin - 2 * buttonInnerMargin - positiveButtonCount * buttonMargin;            
-            int minimumButtonWidth = positiveButtonWidth*positiveButtonCount + activeButtonWidth*activeButtonCount + notitiveButtonWidth*notitiveButtonCount;
+			int availableSpace = viewMaximumWidth - (positiveButtonCount+activeButtonCount+neutralButtonCount) * buttonInnerMargin - 2 * buttonInnerMargin - positiveButtonCount * buttonMargin;            
+            int minimumButtonWidth = positiveButtonWidth*positiveButtonCount + activeButtonWidth*activeButtonCount + neutralButtonWidth*neutralButtonCount;
             if (availableSpace < minimumButtonWidth)
             {
                 // The horizontally added buttons are removed first, because a view can be added to
