@@ -149,9 +149,9 @@ namespace BackendLibrary.Backend.EngineFolder
     public void AddHighPriorityTask(Task task)
     {
       if (task is AbstractLoadImageTask && !(task is LoadImagesOnLoadingScreenTask))
-        _imagesBackgroundWorker.AddBabushkaPriorityTask(task);
+        _imagesBackgroundWorker.AddHighPriorityTask(task);
       else if (task is SyncTask || task is SyncMenuTask || task is SendUserDataTask)
-        _mainBackgroundWorker.AddBabushkaPriorityTask(task);
+        _mainBackgroundWorker.AddHighPriorityTask(task);
       else
         _instantBackgroundWorker.AddTask(task);
     }
@@ -173,8 +173,8 @@ namespace BackendLibrary.Backend.EngineFolder
           anotherTasks.Add(task);
       }
 
-      _instantBackgroundWorker.AddBabushkaWithFriendsPriorityTask(anotherTasks);
-      _imagesBackgroundWorker.AddBabushkaWithFriendsPriorityTask(imageTasks);
+      _instantBackgroundWorker.AddHighPriorityListOfTasks(anotherTasks);
+      _imagesBackgroundWorker.AddHighPriorityListOfTasks(imageTasks);
     }
 
     /// <summary>

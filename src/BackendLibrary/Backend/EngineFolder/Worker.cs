@@ -166,7 +166,7 @@ namespace BackendLibrary.Backend.EngineFolder
       }
     }
 
-    public void AddBabushkaPriorityTask(Task task)
+    public void AddHighPriorityTask(Task task)
     {
       if (_isStopping)
         return;
@@ -180,7 +180,7 @@ namespace BackendLibrary.Backend.EngineFolder
       }
     }
 
-    public void AddBabushkaWithFriendsPriorityTask(List<Task> tasks)
+    public void AddHighPriorityListOfTasks(List<Task> tasks)
     {
       if (_isStopping)
         return;
