@@ -428,7 +428,7 @@ namespace Modules.Feedback {
             _selectedOutlet = outlet;
             LastOutletId = _selectedOutlet.Id;
             _feedbackOutletText.Text = outlet.Name;
-            _mapButton.Text = "l".ToLower();
+            _mapButton.Text = "l";
             _mapButton.SetAllCaps(false);
             _mapButton.Visibility = ViewStates.Visible;
         }
