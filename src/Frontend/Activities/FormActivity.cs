@@ -362,13 +362,14 @@ namespace Frontend.Activities
                         {
                             // Without a saved entry, time rows open at one hour from now, so the
                             // row never starts empty.
-                            answersInput.Text = LpDateTime.Now.AddHours(1).ToString("HH:mm");
+                            var inAnHour = LpDateTime.Now.AddHours(1);
+                            answersInput.Text = inAnHour.ToString("HH:mm");
                             // OnTimeSet writes only into _currentDateTimePickerView and then clears
                             // it, so the field must be set just before the call.
                             _currentDateTimePickerView = answersInput;
                             // This call formats the default through the same zero-padded path the
                             // picker uses.
-                            OnTimeSet(null, LpDateTime.Now.AddHours(1).Hour, LpDateTime.Now.AddHours(1).Minute);
+                            OnTimeSet(null, inAnHour.Hour, inAnHour.Minute);
                         }
 
                         answersInput.InputType = InputTypes.Null;
@@ -635,7 +636,8 @@ namespace Frontend.Activities
                 }
                 else
                 {
-                    timePicker = TimePickerFragment.NewInstance(LpDateTime.Now.AddHours(1).Hour, LpDateTime.Now.AddHours(1).Minute);
+                    var inAnHour = LpDateTime.Now.AddHours(1);
+                    timePicker = TimePickerFragment.NewInstance(inAnHour.Hour, inAnHour.Minute);
                 }
 
                 timePicker.Show(SupportFragmentManager, "timePicker");
