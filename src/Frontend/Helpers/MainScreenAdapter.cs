@@ -144,9 +144,10 @@ namespace Frontend.Helpers
 			{
 				viewHolder.FindViewById<View>(Resource.Id.default_present_container).Visibility = ViewStates.Visible;
 				viewHolder.FindViewById<TextView>(Resource.Id.default_present_text).Text = LpBackend.Instance.GetMulticodePresentsCount().ToString();
-				Typeface font = FontsLoader.LoadTypeface(viewHolder.FindViewById<TextView>(Resource.Id.default_present_image).Context, "icon_fonts.ttf");
-				viewHolder.FindViewById<TextView>(Resource.Id.default_present_image).SetTypeface(font, TypefaceStyle.Normal);
-                viewHolder.FindViewById<TextView>(Resource.Id.default_present_image).Text = "@";
+				var presentImage = viewHolder.FindViewById<TextView>(Resource.Id.default_present_image);
+				Typeface font = FontsLoader.LoadTypeface(presentImage.Context, "icon_fonts.ttf");
+				presentImage.SetTypeface(font, TypefaceStyle.Normal);
+                presentImage.Text = "@";
 			}
 			else
 			{
