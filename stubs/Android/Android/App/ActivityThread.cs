@@ -580,9 +580,8 @@ namespace Android.App
         {
             get
             {
-                if (AppAssembly == null) return null;
-                var manifest = Path.Combine(Path.GetDirectoryName(AppAssembly.Location) ?? AppContext.BaseDirectory, "AndroidManifest.xml");
-                var application = File.Exists(manifest) ? System.Xml.Linq.XDocument.Load(manifest).Root.Element("application") : null;
+                var manifest = AppAssembly == null ? null : Manifest(AppAssembly);
+                var application = manifest == null ? null : manifest.Element("application");
                 return application == null ? null : (string)application.Attribute(System.Xml.Linq.XName.Get("label", "http://schemas.android.com/apk/res/android"));
             }
         }
@@ -599,13 +598,16 @@ namespace Android.App
 
         private static string ReadPackageName(Assembly app)
         {
+            var manifest = Manifest(app);
+            var package = manifest == null ? null : manifest.Attribute("package");
+            return package != null ? package.Value : app.GetName().Name.ToLowerInvariant();
+        }
+
+        // The root of AndroidManifest.xml next to the app's assembly, or null.
+        private static System.Xml.Linq.XElement Manifest(Assembly app)
+        {
             var manifest = Path.Combine(Path.GetDirectoryName(app.Location) ?? AppContext.BaseDirectory, "AndroidManifest.xml");
-            if (File.Exists(manifest))
-            {
-                var package = System.Xml.Linq.XDocument.Load(manifest).Root.Attribute("package");
-                if (package != null) return package.Value;
-            }
-            return app.GetName().Name.ToLowerInvariant();
+            return File.Exists(manifest) ? System.Xml.Linq.XDocument.Load(manifest).Root : null;
         }
 
         // A folder under the app's data folder (made when missing).
