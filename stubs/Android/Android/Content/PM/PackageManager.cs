@@ -69,10 +69,11 @@ namespace Android.Content.PM
     {
         public string Name { get; set; }
         public string PackageName { get; set; }
-        internal string Label { get; set; }
-
-        // The label shown to the user: the manifest's, else the name, else the package.
-        public string LoadLabel(PackageManager pm) { return Label ?? Name ?? PackageName; }
+        // The label shown to the user: the app's manifest's (read when asked), else the name, else the package.
+        public string LoadLabel(PackageManager pm)
+        {
+            return (PackageName == ActivityThread.PackageName ? ActivityThread.ApplicationLabel : null) ?? Name ?? PackageName;
+        }
     }
 
     public partial class ApplicationInfo : PackageItemInfo
@@ -83,7 +84,6 @@ namespace Android.Content.PM
             if (packageName == ActivityThread.PackageName)
             {
                 Name = ActivityThread.ApplicationClassName;
-                Label = ActivityThread.ApplicationLabel;
                 SourceDir = ActivityThread.SourceDir;
             }
             else
