@@ -422,7 +422,12 @@ namespace Frontend
 			ListView mDrawerList = FindViewById<ListView>(Resource.Id.left_drawer);
 			if (mDrawerList == null)
 				return;
+			// The list is built again on each call, but its click handler is added only once, with
+			// its first adapter, so one tap starts one screen.
+			var firstBuild = mDrawerList.Adapter == null;
 			mDrawerList.Adapter = new NavigationDrawerAdapter(this, Resource.Layout.drawer_list_item, _navigationScreensList);
+			if (!firstBuild)
+				return;
 			mDrawerList.ItemClick += (object sender, AdapterView.ItemClickEventArgs args) => {
 				Intent intent = null;
 
