@@ -687,11 +687,16 @@ namespace Frontend
 			try
 			{
 				// A view that already holds an image has its old bitmap recycled and is dropped
-				// from the set before the new decode. This holds even if the new load then fails.
+				// from the set before the new decode. The view lets go of the recycled image, so
+				// if the new load then fails it draws nothing rather than a recycled bitmap.
 				if (_veiwsWithLoadedImages.Contains(view))
 				{
 					RecycleImage(view);
 					_veiwsWithLoadedImages.Remove(view);
+					if (view is ImageView)
+						(view as ImageView).SetImageDrawable(null);
+					else
+						view.SetBackgroundDrawable(null);
 				}
 
 				if (!HasEnoughHeapForImage(image))
