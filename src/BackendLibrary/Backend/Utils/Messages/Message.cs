@@ -76,8 +76,9 @@ namespace BackendLibrary.Backend.Utils.Messages
 		{
 			try
 			{
-				// IsShowing and the center flag are set only after the frontend call returns. If
-				// anything here throws, the center's IsMessageShowing is cleared instead.
+				// IsShowing and the center flag are set again after the frontend call returns. If
+				// anything here throws, IsShowing (set by the center before the call) and the
+				// center's IsMessageShowing are cleared, so the queue is not blocked.
 				FrontendMessage.ShowMessage();
 				IsShowing = true;
 				if (Engine.Instance != null && Engine.Instance.MessageCenter != null)
@@ -98,6 +99,7 @@ namespace BackendLibrary.Backend.Utils.Messages
 			}
 			catch (Exception)
 			{
+				IsShowing = false;
 				Engine.Instance.MessageCenter.IsMessageShowing = false;
 			}
 		}
