@@ -387,25 +387,25 @@ namespace BackendLibrary
             // If neither form has questions, checkout completes at once as Delivery with empty
             // question lists.
             if (Engine.Instance.Model.Menu.PickUpFormQuestions == null && Engine.Instance.Model.Menu.DeliveryQuestions == null
-                || Engine.Instance.Model.Menu.DeliveryQuestions.Count == 0 && Engine.Instance.Model.Menu.PickUpFormQuestions.Count == 0)
+                || (Engine.Instance.Model.Menu.DeliveryQuestions?.Count ?? 0) == 0 && (Engine.Instance.Model.Menu.PickUpFormQuestions?.Count ?? 0) == 0)
             {
                 Engine.Instance.Model.Menu.Type = Menu.DeliveryType.Delivery;
                 OnClickedCompleteCheckoutButtonOnDeliveryFormScreen(new List<Question>(), new List<IQuestionProxy>(), true);
             }
             else if (Engine.Instance.Model.Menu.DeliveryQuestions != null && Engine.Instance.Model.Menu.PickUpFormQuestions == null
-                || Engine.Instance.Model.Menu.DeliveryQuestions.Count != 0 && Engine.Instance.Model.Menu.PickUpFormQuestions.Count == 0)
+                || (Engine.Instance.Model.Menu.DeliveryQuestions?.Count ?? 0) != 0 && (Engine.Instance.Model.Menu.PickUpFormQuestions?.Count ?? 0) == 0)
             {
                 Engine.Instance.Model.Menu.Type = Menu.DeliveryType.Delivery;
                 Frontend.ShowDeliveryOrderFormScreen(Engine.Instance.Model.Menu.DeliveryQuestions, Engine.Instance.Model.Menu.DeliveryFormText);
             }
             else if (Engine.Instance.Model.Menu.PickUpFormQuestions != null && Engine.Instance.Model.Menu.DeliveryQuestions == null
-                || Engine.Instance.Model.Menu.DeliveryQuestions.Count == 0 && Engine.Instance.Model.Menu.PickUpFormQuestions.Count != 0)
+                || (Engine.Instance.Model.Menu.DeliveryQuestions?.Count ?? 0) == 0 && (Engine.Instance.Model.Menu.PickUpFormQuestions?.Count ?? 0) != 0)
             {
                 Engine.Instance.Model.Menu.Type = Menu.DeliveryType.PickUp;
                 Frontend.ShowDeliveryOrderFormScreen(Engine.Instance.Model.Menu.PickUpFormQuestions, Engine.Instance.Model.Menu.PickUpFormText);
             }
             else if (Engine.Instance.Model.Menu.PickUpFormQuestions != null && Engine.Instance.Model.Menu.DeliveryQuestions != null
-                || Engine.Instance.Model.Menu.DeliveryQuestions.Count != 0 && Engine.Instance.Model.Menu.PickUpFormQuestions.Count != 0)
+                || (Engine.Instance.Model.Menu.DeliveryQuestions?.Count ?? 0) != 0 && (Engine.Instance.Model.Menu.PickUpFormQuestions?.Count ?? 0) != 0)
             {
                 ApplicationMessage.CreateChooseDeliveryFormMessage();
             }
